@@ -128,7 +128,7 @@ namespace CyroRio
 
                     double gradientLine = cadAdd.GetPolylineTangentRotationAtPoint(selPln, insPtLbl, 10 * MapMeter);
                     // This fallback angle is used unchanged when the tangent comes back NaN.
-                    double gradientLine2 = (Math.PI * 1.5) + GetLabelOrientation(insPtLbl);
+                    double gradientLine2 = (Math.PI * 1.5) + new UI.MyDrawPalette().GetLabelOrientation(insPtLbl);
 
                     if (!double.IsNaN(gradientLine))
                     {

@@ -598,7 +598,7 @@ namespace CyroRio
                             // rad, more than 1.745, so the rotation becomes 3.24. NaN keeps the
                             // preferred direction.
                             double ang = cad.GetPolylineTangentRotationAtPoint(anTemp, p, 10 * maprefscale);
-                            double myRotation = (3 * System.Math.PI / 2) + GetLabelOrientation(p);
+                            double myRotation = (3 * System.Math.PI / 2) + new MyDrawPalette().GetLabelOrientation(p);
                             if (!Double.IsNaN(ang))
                             {
                                 if (System.Math.Abs(ang - myRotation) < System.Math.PI / 180 * 100) myRotation = ang;

@@ -2752,7 +2752,7 @@ namespace CyroRio.Classes
         /// <param name="id"></param>
         /// <param name="select"></param>
         /// <param name="zoomFactor"></param>
-        public void ZoomToObject(Autodesk.AutoCAD.DatabaseServices.ObjectId id, bool select, double zoomFactor)
+        public void ZoomToObject(Autodesk.AutoCAD.DatabaseServices.ObjectId id, bool select, double zoomFactor = 1)
         {
             Autodesk.AutoCAD.DatabaseServices.Entity curobj = null;
             try
@@ -2794,7 +2794,7 @@ namespace CyroRio.Classes
         /// </summary>
         /// <param name="layername"></param>
         /// <param name="select"></param>
-        public void ZoomToLayer(string layername, bool select)
+        public void ZoomToLayer(string layername, bool select = false)
         {
             // Starting at the extremes lets the first entity set all four bounds.
             double xmin = double.MaxValue;

@@ -13,6 +13,24 @@ namespace CyroRio.Classes
     public class MyFlagTypes
     {
         /// <summary>
+        /// One flag of each check group, used to find that group's Category.
+        /// </summary>
+        public enum FlagTypeIDs
+        {
+            ft_layer_not_in_standard = 77,
+            ft_feature_not_in_standard = 1,
+            ft_block_with_name_of_category = 17,
+            ft_height_point_wrong_format = 23,
+            ft_height_with_building = 73,
+            ft_ownership_bounadry_not_in_standard = 7,
+            ft_contour_wrong_format = 25,
+            ft_contour_with_intersection_or_overshoot = 54,
+            ft_station_label_wrong_layer = 35,
+            ft_station_has_height_label = 71,
+            ft_sheet_number_wrong_format = 69
+        }
+
+        /// <summary>
         /// Entries are grouped by Category, not sorted by Value, so codes jump around (77 sits
         /// among 0, 2 and 3). Rows in ToDatatale follow this list order. Every lookup below returns
         /// the first match, so each Value and each Name must stay unique, or the later entry can

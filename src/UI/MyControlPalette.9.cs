@@ -20,19 +20,6 @@ namespace CyroRio.UI
         /// Each check uses CurrentMapScale / 1000 as sc, so 2000 gives sc = 2. The search windows
         /// and most tolerances below scale with it.
         /// </summary>
-        public double CurrentMapScale { get; set; }
-        Database currDB;
-        Document cadDoc;
-        Editor ed;
-        /// <summary>
-        /// One row per problem found, with featuretype, featurelayer, featurehandle, flagtype,
-        /// flagtypeid and flagcategory.
-        /// </summary>
-        public DataTable objList;
-        /// <summary>
-        /// Known stations. The checks read name, x, y and z and write found.
-        /// </summary>
-        public DataTable pointsList;
        
         /// <summary>
         /// Checks each station name text against pointsList, then the matching block's XY and Z and

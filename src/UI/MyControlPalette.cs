@@ -17,40 +17,6 @@ namespace CyroRio.UI
     {
         System.Data.DataView featDV;
 
-        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
-        private System.Data.DataSet dataSet_standard;
-        private System.Windows.Forms.DataGridView dataGridView_featlist;
-        private System.Windows.Forms.ToolStrip toolStrip1;
-        private System.Windows.Forms.ContextMenuStrip contextMenuStrip1;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_remove;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_fix;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_ignore;
-        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
-        private System.Windows.Forms.ToolStripSplitButton toolStripSplitButton_run;
-        private System.Windows.Forms.ToolStrip toolStrip2;
-        private System.Windows.Forms.ToolStripButton toolStripButton_importlist;
-        private System.Windows.Forms.ToolStripButton toolStripButton_exportlist;
-        private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.ToolStrip toolStrip4;
-        private System.Windows.Forms.ToolStripDropDownButton toolStripDropDownButton_filter;
-        private System.Windows.Forms.GroupBox groupBox1;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_fixall;
-        private System.Windows.Forms.ToolStripSplitButton toolStripSplitButton_start;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checklayers;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkfeatures;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_contours;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkcontours;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkcontoursintersections;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkcontourswithothers;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_stations;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkstations;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkstationswithcontours;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_heightpoints;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkheightpoints;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkpointswithfeatures;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkcadastre;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checksheets;
-        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem_checkblocks;
 
         double _currscale;
         public double CurrentMapScale
@@ -112,7 +78,6 @@ namespace CyroRio.UI
         public DataTable pointsList = new DataTable();
         public DataTable controlsList = new DataTable();
 
-        private System.ComponentModel.IContainer components = null;
 
 
         #region "Main Operations"
