@@ -145,11 +145,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
 
-        public DBObjectCollection GetSplitCurves(DoubleCollection parameters)
-        {
-            throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable);
-        }
-
         public override void Explode(DBObjectCollection entitySet)
         {
             foreach (var p in Pieces_())
@@ -166,12 +161,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        internal void CopyLook(Entity from)
-        {
-            typeof(Entity).GetField("layer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(this, from.Layer);
-            typeof(Entity).GetField("linetype", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(this, from.Linetype);
-            Color = from.Color; LinetypeScale = from.LinetypeScale; LineWeight = from.LineWeight;
-        }
     }
 
     public class DoubleCollection : List<double> { }

@@ -85,6 +85,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (db != null && !table(db).Has(name)) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.KeyNotFound, name);
         }
 
+        /// <summary>Takes the other entity's layer, linetype, colour and scales, without checking the names.</summary>
+        internal void CopyLook(Entity from)
+        {
+            layer = from.layer; linetype = from.linetype;
+            Color = from.Color; LinetypeScale = from.LinetypeScale; LineWeight = from.LineWeight;
+        }
+
         internal void ResolveNames(Database db)
         {
             Check(db, d => d.Layers, layer);

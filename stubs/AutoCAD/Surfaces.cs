@@ -140,7 +140,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var polys = Areas.Polygons(Area_).ToList();
             if (polys.Count > 1)
             {
-                foreach (var p in polys) { var r = new Region { Area_ = p }; r.CopyLookFrom(this); entitySet.Add(r); }
+                foreach (var p in polys) { var r = new Region { Area_ = p }; r.CopyLook(this); entitySet.Add(r); }
                 return;
             }
             foreach (var piece in Outline())
@@ -150,8 +150,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 entitySet.Add(l);
             }
         }
-
-        void CopyLookFrom(Entity e) { Color = e.Color; LinetypeScale = e.LinetypeScale; typeof(Entity).GetField("layer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(this, e.Layer); }
 
         internal override NetTopologySuite.Geometries.Geometry Shape() => Area_;
         internal override IEnumerable<Point3d> ExtentPoints() => Area_.Coordinates.Select(c => new Point3d(c.X, c.Y, 0));
