@@ -134,8 +134,9 @@ namespace CyroRio
                     {
                         // The tangent fixes only the line's axis, so it and its reverse are both
                         // valid. Keep whichever lies within 100 degrees of the fallback angle so
-                        // labels keep a consistent reading direction.
-                        if (Math.Abs(gradientLine - gradientLine2) < (Math.PI / 180.0) * 100)
+                        // labels keep a consistent reading direction. The angles are compared
+                        // the short way round the circle, so 0 and 2π count as equal.
+                        if (Math.Abs(Math.IEEERemainder(gradientLine - gradientLine2, 2 * Math.PI)) < (Math.PI / 180.0) * 100)
                         {
                             gradientLine2 = gradientLine;
                         }

@@ -186,6 +186,7 @@ namespace CyroRio
                 pdo.AllowNone = true;
                 pdo.AllowZero = true;
                 pdo.DefaultValue = 1;
+                pdo.UseDefaultValue = true;
                 var pdr = ed.GetDouble(pdo);
                 if (pdr.Status == PromptStatus.OK)
                 {
@@ -292,6 +293,7 @@ namespace CyroRio
 
         }
 
+        [CommandMethod("NCCDECREASEHEIGHTPOINTS2")]
         public void NCCDECREASEHEIGHTPOINTS2()
         {
             DataTable tmpDT = new DataTable();
@@ -362,6 +364,7 @@ namespace CyroRio
                 pdo.AllowNone = true;
                 pdo.AllowZero = true;
                 pdo.DefaultValue = 1;
+                pdo.UseDefaultValue = true;
                 var pdr = ed.GetDouble(pdo);
                 if (pdr.Status == PromptStatus.OK)
                 {
@@ -434,12 +437,11 @@ namespace CyroRio
 
                     double firstx = ((double)row1["minx"] + (double)row1["maxx"]) / 2;
                     double firsty = ((double)row1["miny"] + (double)row1["maxy"]) / 2;
-                    // Here the enlarged box is the extent times tolerance/100, not 1 +
-                    // tolerance/100. A factor of 1 gives tolerance 0, a zero-size box at the
-                    // centre, so only a corner landing exactly on the centre hides anything. A
-                    // factor of 2 gives the text's own size, and 3 gives twice its size.
-                    double firstnewWidth = ((double)row1["maxx"] - (double)row1["minx"]) * tolerance / 100;
-                    double firstnewHeight = ((double)row1["maxy"] - (double)row1["miny"]) * tolerance / 100;
+                    // The enlarged box is the extent times 1 + tolerance/100, as in
+                    // NCCDECREASEHEIGHTPOINTS: a factor of 1 gives the text's own size, and 2
+                    // gives twice its size.
+                    double firstnewWidth = ((double)row1["maxx"] - (double)row1["minx"]) * (1 + tolerance / 100);
+                    double firstnewHeight = ((double)row1["maxy"] - (double)row1["miny"]) * (1 + tolerance / 100);
                     double firstnewMinx = firstx - (firstnewWidth / 2);
                     double firstnewMinY = firsty - (firstnewHeight / 2);
                     double firstnewMaxx = firstx + (firstnewWidth / 2);

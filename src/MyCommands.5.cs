@@ -430,6 +430,15 @@ namespace CyroRio
 								pointCollection.Add(new Point2d(curCord.X, curCord.Y));
 							}
 							objIdColl.Add(CADAx.Draw2DPolyline(pointCollection, "0", 256, true));
+							// The single outline gets the standard layer, linetype and scale too.
+							foreach (ObjectId ID in objIdColl)
+							{
+								Entity ent = (Entity)transaction.GetObject(ID, OpenMode.ForWrite);
+								ent.Layer = objlayer;
+								ent.LinetypeId = sIDtype;
+								ent.ColorIndex = 256;
+								ent.LinetypeScale = Settings.Default.CurrentMapScale / 1000.0;
+							}
 							transaction.Commit();
 						}
 					}
@@ -439,7 +448,7 @@ namespace CyroRio
 						var geoms = (geometryCollection).Geometries.OrderByDescending(g => g.Area).ToList();
 						using (Transaction transaction = currDB.TransactionManager.StartTransaction())
 						{
-							Geometry curGeom = geometryCollection.Geometries[0];
+							Geometry curGeom = geoms[0];
 							curGeom = curGeom.Union();
 							Point2dCollection pointCollection = new Point2dCollection();
 								for (int geomIndex = 1; geomIndex < geoms.Count; geomIndex++)

@@ -42,6 +42,7 @@ namespace CyroRio
             // ACADPREFIX holds a ';'-separated list of support folders; only the first is used, so
             // the data, help, linetype and block files must be there.
             string path = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
+            supportPath = path;
 
 
 
@@ -492,6 +493,7 @@ namespace CyroRio
         /// Labels every Major_Contour_Line polyline crossed by a user-dragged line with its
         /// elevation, rotated along the contour.
         /// </summary>
+        [CommandMethod("NCCDRAWMULTICONTOURLABELS")]
         public void NCCDRAWMULTICONTOURLABELS()
         {
 
@@ -594,14 +596,15 @@ namespace CyroRio
                             else actualiintPts.Add(p);
                             // When the tangent is known, the label follows the contour if it is
                             // within 100 degrees of the preferred direction, or is turned by PI
-                            // otherwise. Example: ang 0.1 and myRotation 4.81 differ by about 4.7
-                            // rad, more than 1.745, so the rotation becomes 3.24. NaN keeps the
-                            // preferred direction.
+                            // otherwise, measured the short way round the circle. Example: ang 0.1
+                            // and myRotation 6.28 are 0.1 apart, so the rotation becomes 0.1; ang
+                            // 3.24 and myRotation 0.1 are 3.14 apart, more than 1.745, so it becomes
+                            // 6.38. NaN keeps the preferred direction.
                             double ang = cad.GetPolylineTangentRotationAtPoint(anTemp, p, 10 * maprefscale);
                             double myRotation = (3 * System.Math.PI / 2) + new MyDrawPalette().GetLabelOrientation(p);
                             if (!Double.IsNaN(ang))
                             {
-                                if (System.Math.Abs(ang - myRotation) < System.Math.PI / 180 * 100) myRotation = ang;
+                                if (System.Math.Abs(System.Math.IEEERemainder(ang - myRotation, 2 * System.Math.PI)) < System.Math.PI / 180 * 100) myRotation = ang;
                                 else
                                     myRotation = ang + System.Math.PI;
                             }

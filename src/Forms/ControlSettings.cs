@@ -3,14 +3,13 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using CyroRio.Classes;
-using CyroRio.Properties;
 
 namespace CyroRio.Forms
 {
     /// <summary>
     /// Settings asked before a map check: the map scale, and which checks run. When ControlsList
     /// is set, its rows are shown as a tree of checks; otherwise the flag categories are shown in
-    /// checkedListBox_flagtypes. OK writes the ticks back (ischecked) and saves the layer options.
+    /// checkedListBox_flagtypes. OK writes the ticks back (ischecked).
     /// </summary>
     public class ControlSettings : Form
     {
@@ -18,9 +17,6 @@ namespace CyroRio.Forms
         public CheckedListBox checkedListBox_flagtypes = new CheckedListBox();
         private readonly TreeView treeControls = new TreeView();
         private readonly NumericUpDown numericScale = new NumericUpDown();
-        private readonly CheckBox checkFrozen = new CheckBox();
-        private readonly CheckBox checkOff = new CheckBox();
-        private readonly CheckBox checkStepByStep = new CheckBox();
         private readonly Button buttonOK = new Button();
         private readonly Button buttonCancel = new Button();
 
@@ -63,22 +59,6 @@ namespace CyroRio.Forms
             treeControls.Visible = false;
             treeControls.AfterCheck += TreeControls_AfterCheck;
 
-            checkFrozen.Text = "کنترل عوارض لایه های فریز شده";
-            checkOff.Text = "کنترل عوارض لایه های خاموش";
-            checkStepByStep.Text = "کنترل مرحله به مرحله";
-            checkFrozen.Checked = Settings.Default.ControlFrozenLayers;
-            checkOff.Checked = Settings.Default.ControlOffLayers;
-            checkStepByStep.Checked = Settings.Default.StepByStepControl;
-            FlowLayoutPanel options = new FlowLayoutPanel();
-            options.Dock = DockStyle.Bottom;
-            options.FlowDirection = FlowDirection.TopDown;
-            options.Height = 84;
-            foreach (CheckBox cb in new[] { checkFrozen, checkOff, checkStepByStep })
-            {
-                cb.AutoSize = true;
-                options.Controls.Add(cb);
-            }
-
             buttonOK.Text = "تأیید";
             buttonOK.Dock = DockStyle.Right;
             buttonOK.Click += ButtonOK_Click;
@@ -95,7 +75,6 @@ namespace CyroRio.Forms
             Controls.Add(checkedListBox_flagtypes);
             Controls.Add(treeControls);
             Controls.Add(top);
-            Controls.Add(options);
             Controls.Add(bottom);
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
@@ -170,10 +149,6 @@ namespace CyroRio.Forms
                         ((DataRow)child.Tag)["ischecked"] = child.Checked;
                 }
             }
-            Settings.Default.ControlFrozenLayers = checkFrozen.Checked;
-            Settings.Default.ControlOffLayers = checkOff.Checked;
-            Settings.Default.StepByStepControl = checkStepByStep.Checked;
-            Settings.Default.Save();
             DialogResult = DialogResult.OK;
         }
     }

@@ -359,6 +359,9 @@ namespace CyroRio.UI
 
         private void toolStripMenuItem_ignore_Click(object sender, EventArgs e)
         {
+            DataRowView drv = (DataRowView)contextMenuStrip1.Tag;
+            drv.Row["ignored"] = true;
+            UpdateFilterDropdownItems();
         }
 
         private void toolStripMenuItem_remove_Click(object sender, EventArgs e)

@@ -441,7 +441,7 @@ namespace CyroRio.UI
 
             switch (flag)
             {                
-                case 1: //incorrect color for layers
+                case 0: //incorrect color for layers
                     // This value is overwritten for each row in the loop below. Only the per-row
                     // layer names are used.
                     string fl = r["featurelayer"].ToString();

@@ -102,6 +102,7 @@ namespace CyroRio.UI
                             // count.
                             pm.SetLimit(selectionRes.Value.Count);
                         }
+                        else continue;
 
                         for (int i = 0; i < obIds.Length; i++)
                         {

@@ -142,9 +142,9 @@ namespace CyroRio.UI
                 // another set.
                 ds.Tables.Add(objList.Copy());
                 ds.Tables.Add(dwgProps.Copy());
-                // IgnoreSchema writes the data without column types, so on import ReadXml infers
-                // the columns from the XML alone.
-                ds.WriteXml(sfd.FileName, XmlWriteMode.IgnoreSchema);
+                // WriteSchema keeps the column types, so on import ReadXml rebuilds the same typed
+                // columns instead of inferring strings.
+                ds.WriteXml(sfd.FileName, XmlWriteMode.WriteSchema);
             }
             catch (System.Exception ex)
             {

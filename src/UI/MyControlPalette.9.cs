@@ -215,11 +215,9 @@ namespace CyroRio.UI
                                 }
 
                                 //مختصات Z را کنترل می‌کنیم
-                                dist = Math.Sqrt(Math.Abs((br.Position.Z - Z)));
-                                // The Z difference goes through a square root before the
-                                // comparison, so this test is much tighter than the XY one. With
-                                // sc = 2 the limit is 0.02, and any |dz| above 0.0004 is flagged
-                                // 40.
+                                dist = Math.Sqrt(Math.Pow((br.Position.Z - Z), 2));
+                                // The Z difference has the same limit as the XY one: with sc = 2,
+                                // any |dz| above 0.02 is flagged 40.
                                 if (dist > 0.01 * sc)
                                 {//Z با مختصات تطبیق ندارد
                                     DataRow rw = objList.NewRow();
@@ -301,8 +299,8 @@ namespace CyroRio.UI
 
                     }
 
-                    // Reverse check: every listed station needs at least one entity, of any type
-                    // or layer, within a fixed ±10 drawing units of its coordinates. This window
+                    // Reverse check: every listed station needs at least one text on a station
+                    // layer within a fixed ±10 drawing units of its coordinates. This window
                     // does not follow the map scale. "found" is reset to false here and is not set
                     // back to true in this method.
                     foreach (DataRow rst in pointsList.Rows)
@@ -321,7 +319,7 @@ namespace CyroRio.UI
                         double Y2 = Convert.ToDouble(rst["y"]);
                         double Z2 = Convert.ToDouble(rst["z"]);
 
-                        acSSPrompt2 = ed.SelectCrossingWindow(new Point3d(X2 - 10, Y2 - 10, Z2), new Point3d(X2 + 10, Y2 + 10, Z2));
+                        acSSPrompt2 = ed.SelectCrossingWindow(new Point3d(X2 - 10, Y2 - 10, Z2), new Point3d(X2 + 10, Y2 + 10, Z2), new SelectionFilter(filList2));
                         if (acSSPrompt2.Status != PromptStatus.OK)
                         {
                             DataRow rw = objList.NewRow();

@@ -382,7 +382,7 @@ namespace CyroRio.UI
                 // for favourites, which span all categories.
                 dataGridView_featlist.Columns[3].Visible = true;
                 featDV.RowFilter = "favorite=1";
-                featDV.Sort="category asc";
+                featDV.Sort="class asc";
             }
             else
             {
@@ -1150,11 +1150,11 @@ namespace CyroRio.UI
                             entType = "هاشور";
                             // Removes the suffix added when hatches and texts were drawn, so the
                             // base layer matches Layer_DWG.
-                            layername = layername.Replace("_H", "");
+                            layername = System.Text.RegularExpressions.Regex.Replace(layername, "_H$", "");
                             break;
                         case "DBTEXT":
                             entType = "متن";
-                            layername = layername.Replace("_T", "");
+                            layername = System.Text.RegularExpressions.Regex.Replace(layername, "_T$", "");
                             break;
                     }
                     DataRow[] drv;

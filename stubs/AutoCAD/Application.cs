@@ -102,6 +102,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static object AcadApplication { get; set; } = new Autodesk.AutoCAD.Interop.AcadApplication();
         /// <summary>Where SendCommand puts its text: the host's command line.</summary>
         public static Action<string> SendCommand { get; set; }
+        /// <summary>Where COM's SendCommand puts its text: the host's command line, run before the call
+        /// returns, as the host's COM call is synchronous (SendStringToExecute only queues).</summary>
+        public static Action<string> RunCommand { get; set; }
         public static void ShowAlertDialog(string message) => Console.WriteLine(message);
         public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form form) => form.ShowDialog();
         public static string Version => "stand-in";

@@ -56,7 +56,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                             break;
                         default:
                             var e = Make(db, kind, f);
-                            Look(db, e, f);
+                            // The names resolve in the drawing being read, not in the working one.
+                            var working = HostApplicationServices.WorkingDatabase;
+                            HostApplicationServices.WorkingDatabase = db;
+                            try { Look(db, e, f); } finally { HostApplicationServices.WorkingDatabase = working; }
                             target.AppendEntity(e);
                             break;
                     }

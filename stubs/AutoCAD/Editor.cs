@@ -23,6 +23,8 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>Where more lines come from once the queue is empty; null (the default) means end of input.</summary>
         public static Func<string> ReadMore { get; set; }
         public static void Enqueue(params string[] answers) { foreach (var a in answers) lines.Enqueue(a); }
+        /// <summary>Puts the lines before those already queued.</summary>
+        public static void Push(params string[] answers) { var rest = lines.ToArray(); lines.Clear(); Enqueue(answers); Enqueue(rest); }
         public static void Clear() => lines.Clear();
         public static int Count => lines.Count;
         /// <summary>The next answer, or null at the end of input (taken as Escape).</summary>
@@ -489,6 +491,9 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 var g = e.Shape();
                 if (g == null || g.IsEmpty) return false;
+                // The host finds a text by its characters' strokes, not the blank between them; with no font
+                // here, a window smaller than a tenth of the text height both ways falls between the strokes.
+                if (crossing && e is DBText t && area.EnvelopeInternal.Width < t.Height / 10 && area.EnvelopeInternal.Height < t.Height / 10) return false;
                 return crossing ? area.Intersects(g) : area.Covers(g);
             });
             return Filtered(hits, filter);

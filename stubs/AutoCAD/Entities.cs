@@ -50,11 +50,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public abstract class Entity : DBObject
     {
-        string layer = "0";
+        string layer; // null until set: adding the entity to a database then gives it the current layer, as the host does
         string linetype = "ByLayer";
         public string Layer
         {
-            get => layer;
+            get => layer ?? "0";
             set { Check(Db ?? HostApplicationServices.WorkingDatabase, db => db.Layers, value); layer = value; }
         }
         public ObjectId LayerId
@@ -94,6 +94,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void ResolveNames(Database db)
         {
+            if (layer == null) layer = db.Clayer.Object is LayerTableRecord current ? current.Name : "0";
             Check(db, d => d.Layers, layer);
             Check(db, d => d.Linetypes, linetype);
         }

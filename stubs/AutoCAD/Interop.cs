@@ -10,7 +10,7 @@ namespace Autodesk.AutoCAD.Interop
 
     public class AcadDocument
     {
-        public void SendCommand(string command) => Autodesk.AutoCAD.ApplicationServices.Application.SendCommand?.Invoke(command);
+        public void SendCommand(string command) => Autodesk.AutoCAD.ApplicationServices.Application.RunCommand?.Invoke(command);
     }
 
     public class AcadPreferences

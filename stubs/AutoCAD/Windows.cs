@@ -1,6 +1,7 @@
 // Stand-in of the CAD host's palette set (Autodesk.AutoCAD.Windows): a real window that hosts the
 // controls added to it.
 using System;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -30,7 +31,7 @@ namespace Autodesk.AutoCAD.Windows
         public PaletteSet(string name)
         {
             Name = name;
-            Form = new Form { Text = name, Size = new Size(320, 600), StartPosition = FormStartPosition.Manual, ShowInTaskbar = false };
+            Form = new Form { Text = name, Size = new Size(460, 720), StartPosition = FormStartPosition.Manual, ShowInTaskbar = false };
             Form.FormClosing += (s, e) =>
             {
                 if (e.CloseReason == CloseReason.UserClosing) { e.Cancel = true; Visible = false; }
@@ -55,7 +56,28 @@ namespace Autodesk.AutoCAD.Windows
         {
             if (control.Dock == DockStyle.None || control.Dock == DockStyle.Left) control.Dock = DockStyle.Fill;
             Form.Controls.Add(control);
+            Grids(control);
+            // .NET's toolstrip overflow lends its owner's BindingContext to the controls it hosts;
+            // Mono's has none, so a bound combo box that a narrow set moves there would stay empty.
+            foreach (var strip in Strips(control))
+                foreach (var host in strip.Items.OfType<ToolStripControlHost>()) host.Control.BindingContext = Form.BindingContext;
             return control;
+        }
+        static System.Collections.Generic.IEnumerable<ToolStrip> Strips(Control c) =>
+            c.Controls.Cast<Control>().SelectMany(Strips).Concat(c is ToolStrip s ? new[] { s } : new ToolStrip[0]);
+        /// <summary>The host's .NET shows a grid cell's NullValue (its column's, as styles inherit there) for a
+        /// null or DBNull value; Mono converts the value instead and fails on an image column, so the set's
+        /// grids are given .NET's formatting.</summary>
+        static void Grids(Control control)
+        {
+            if (control is DataGridView grid)
+                grid.CellFormatting += (s, e) =>
+                {
+                    if (e.Value != null && e.Value != DBNull.Value) return;
+                    e.Value = grid.Columns[e.ColumnIndex].InheritedStyle.NullValue;
+                    e.FormattingApplied = true;
+                };
+            foreach (Control child in control.Controls) Grids(child);
         }
         public DockSides DockEnabled { get; set; }
         public DockSides Dock
@@ -69,7 +91,7 @@ namespace Autodesk.AutoCAD.Windows
             }
         }
         DockSides dock;
-        public Size MinimumSize { get => Form.MinimumSize; set { Form.MinimumSize = value; Form.Size = value; } }
+        public Size MinimumSize { get => Form.MinimumSize; set => Form.MinimumSize = value; }
         public Size Size { get => Form.Size; set => Form.Size = value; }
         public Window.State WindowState { get; set; }
         public int Opacity { get => (int)(Form.Opacity * 100); set => Form.Opacity = value / 100.0; }

@@ -26,6 +26,12 @@ namespace Host
             string support = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Support") + Path.DirectorySeparatorChar;
             Application.SetSystemVariable("ACADPREFIX", support);
             Application.SendCommand = text => InputQueue.Enqueue(text.TrimEnd('\n').Split('\n'));
+            Application.RunCommand = text =>
+            {
+                int rest = InputQueue.Count;
+                InputQueue.Push(text.TrimEnd('\n').Split('\n'));
+                while (InputQueue.Count > rest) Execute(InputQueue.Next());
+            };
             Open(drawing);
             Register(plugin);
         }

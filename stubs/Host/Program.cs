@@ -21,6 +21,9 @@ namespace Host
         static int Main(string[] args)
         {
             Application.EnableVisualStyles();
+            // As in the host, an error in a palette's handler is reported and the session goes on.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+            Application.ThreadException += (s, e) => Console.WriteLine("\n; error: " + e.Exception.GetType().Name + ": " + e.Exception.Message);
             var main = new Form { Text = "Host", ShowInTaskbar = false, WindowState = FormWindowState.Minimized };
             Autodesk.AutoCAD.ApplicationServices.Application.MainWindow.Handle = main.Handle;
             var plugin = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CyroRio.dll"));
