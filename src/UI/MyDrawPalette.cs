@@ -811,7 +811,7 @@ namespace CyroRio.UI
                 if (toolStripButton_text.Checked)
                 {
                     AcadApplication acAppl = (AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
-                    // SendCommand queues these commands. They run once this handler has returned.
+                    // SendCommand runs these commands at once, while the feature's layer is current.
                     // Each "\n" answers one -STYLE prompt.
                     acAppl.ActiveDocument.SendCommand("-style\nTELBEVEX_NaskhC\nNASKHEC.SHX\n\n\n\ny\nn\n");
                     acAppl.ActiveDocument.SendCommand("KATEB\n");

@@ -25,7 +25,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Editor Editor { get; }
         public string Name { get; set; }
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
-        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         public DocumentLock LockDocument() => new DocumentLock();
         public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock();
         public Hashtable UserData { get; } = new Hashtable();
@@ -58,7 +57,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
         public int Count => docs.Count;
         public event DocumentCollectionEventHandler DocumentActivated;
-        public event DocumentCollectionEventHandler DocumentCreated;
         public IEnumerator GetEnumerator() => docs.GetEnumerator();
     }
 

@@ -14,7 +14,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal abstract List<Piece> Pieces_();
         internal override List<Piece> Outline() => Pieces_();
         public virtual bool Closed { get => false; set { } }
-        public bool IsPeriodic => Closed;
         public virtual Point3d StartPoint { get { var p = Pieces_(); return p.Count == 0 ? Point3d.Origin : p[0].A; } set { } }
         public virtual Point3d EndPoint { get { var p = Pieces_(); return p.Count == 0 ? Point3d.Origin : p[p.Count - 1].B; } set { } }
         public virtual double StartParam => 0;
@@ -172,7 +171,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Point3d start, end;
         public override Point3d StartPoint { get => start; set => start = value; }
         public override Point3d EndPoint { get => end; set => end = value; }
-        public Vector3d Delta => end - start;
         public double Angle { get { double a = Math.Atan2(end.Y - start.Y, end.X - start.X); return a < 0 ? a + 2 * Math.PI : a; } }
         public Vector3d Normal => Vector3d.ZAxis;
         internal override List<Piece> Pieces_() => new List<Piece> { Piece.Line(start, end) };
@@ -188,8 +186,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Radius = radius; }
         public Point3d Center { get; set; }
         public double Radius { get; set; }
-        public double Diameter { get => 2 * Radius; set => Radius = value / 2; }
-        public double Circumference => 2 * Math.PI * Radius;
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public override bool Closed => true;
         public override double Area => Math.PI * Radius * Radius;
@@ -212,7 +208,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double EndAngle { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         double Sweep { get { double s = EndAngle - StartAngle; while (s <= 0) s += 2 * Math.PI; while (s > 2 * Math.PI) s -= 2 * Math.PI; return s; } }
-        public double TotalAngle => Sweep;
         internal override List<Piece> Pieces_() => new List<Piece> { Piece.Arc(Center, Radius, StartAngle, Sweep) };
         public override double StartParam => StartAngle;
         public override double EndParam => StartAngle + Sweep;
@@ -240,8 +235,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int NumberOfVertices => Vertices.Count;
         public double ConstantWidth { get; set; }
         public bool Plinegen { get; set; }
-        public bool HasBulges => Bulges.Any(b => b != 0);
-        public bool IsOnlyLines => !HasBulges;
         public double Thickness { get; set; }
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
@@ -387,7 +380,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public SplineType Type { get; set; }
         public override bool Closed { get => closed; set => closed = value; }
         public int NumControlPoints => Control.Count;
-        public int NumFitPoints => Control.Count;
         public Point3d GetControlPointAt(int index) => Control[index];
         public void SetControlPointAt(int index, Point3d point) => Control[index] = point;
         public void InsertControlPointAt(double knotParam, Point3d ctrlPt, double weight)

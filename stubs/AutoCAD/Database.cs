@@ -34,10 +34,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject Object => Db != null && Db.Objects.TryGetValue(H, out var o) ? o : null;
         public bool IsValid => Object != null;
         public bool IsErased => Object == null || Object.IsErased;
-        public bool IsEffectivelyErased => IsErased;
         public Handle Handle => new Handle(H);
         public Database Database => Db;
-        public RXClass ObjectClass => Object == null ? null : RXClass.GetClass(Object.GetType());
         public DBObject GetObject(OpenMode mode) => Db.Open(this, mode, false);
         public DBObject Open(OpenMode mode) => GetObject(mode);
         public static bool operator ==(ObjectId a, ObjectId b) => a.Db == b.Db && a.H == b.H;
@@ -70,9 +68,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database => Db;
         public ObjectId OwnerId { get; internal set; }
         public bool IsErased { get; internal set; }
-        public bool IsNewObject => Db == null;
-        public bool IsWriteEnabled => true;
-        public bool IsReadEnabled => true;
 
         public void Erase() => Erase(true);
         public void Erase(bool erasing)
@@ -161,7 +156,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal readonly List<Transaction> Open = new List<Transaction>();
         internal TransactionManager(Database d) { db = d; }
         public Transaction TopTransaction => Open.Count == 0 ? null : Open[Open.Count - 1];
-        public int NumberOfActiveTransactions => Open.Count;
         public Transaction StartTransaction() { var t = new Transaction(this); Open.Add(t); return t; }
         public Transaction StartOpenCloseTransaction() => StartTransaction();
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);

@@ -279,12 +279,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal string BlockName;
         ObjectId btr;
         public ObjectId BlockTableRecord { get => btr; set { btr = value; if (value.Object is BlockTableRecord b) BlockName = b.Name; } }
-        public ObjectId DynamicBlockTableRecord => BlockTableRecord;
         public string Name => BlockTableRecord.Object is BlockTableRecord b ? b.Name : BlockName;
         public Point3d Position { get; set; }
         public Scale3d ScaleFactors { get; set; } = new Scale3d(1);
         public double Rotation { get; set; }
-        public bool IsDynamicBlock => false;
 
         public Matrix3d BlockTransform
         {

@@ -165,16 +165,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromX, Vector3d fromY, Vector3d fromZ, Point3d toOrigin, Vector3d toX, Vector3d toY, Vector3d toZ)
             => Displacement(toOrigin - fromOrigin);
-        public CoordinateSystem3d CoordinateSystem3d => new CoordinateSystem3d(Apply(Point3d.Origin), ApplyVector(Vector3d.XAxis), ApplyVector(Vector3d.YAxis));
-    }
-
-    public struct CoordinateSystem3d
-    {
-        public Point3d Origin { get; }
-        public Vector3d Xaxis { get; }
-        public Vector3d Yaxis { get; }
-        public Vector3d Zaxis => Xaxis.CrossProduct(Yaxis);
-        public CoordinateSystem3d(Point3d o, Vector3d x, Vector3d y) { Origin = o; Xaxis = x; Yaxis = y; }
     }
 
     public class Plane

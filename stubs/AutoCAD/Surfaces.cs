@@ -57,9 +57,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Associative { get; set; }
         public double Elevation { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public int NumberOfLoops => Areas.Polygons(Area_).Sum(p => 1 + p.NumInteriorRings);
         public double Area => Area_.Area;
-        public bool IsSolidFill => PatternName.Equals("SOLID", StringComparison.OrdinalIgnoreCase);
 
         public void SetHatchPattern(HatchPatternType patType, string patName) { PatternType = patType; PatternName = patName; }
         public void SetDatabaseDefaults(bool _) => SetDatabaseDefaults();
@@ -107,7 +105,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal NetTopologySuite.Geometries.Geometry Area_ = Areas.Empty;
         public double Area => Area_.Area;
-        public double Perimeter => Area_.Length;
         public bool IsNull => Area_.IsEmpty;
         public Vector3d Normal => Vector3d.ZAxis;
 

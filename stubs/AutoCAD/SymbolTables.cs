@@ -55,8 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal readonly List<long> Entities = new List<long>();
         public Point3d Origin { get; set; }
         public bool IsLayout => Name != null && Name.StartsWith("*");
-        public bool IsFromExternalReference => false;
-        public bool IsAnonymous => false;
         public string Comments { get; set; } = "";
 
         internal IEnumerable<Entity> Live() =>
@@ -95,9 +93,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLocked { get; set; }
         public bool IsPlottable { get; set; } = true;
         public string Description { get; set; } = "";
-        public bool IsDependent => false;
-        public bool IsHidden => false;
-        public bool IsUsed => true;
         internal string PendingLinetype;
     }
 
