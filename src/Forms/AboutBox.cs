@@ -19,15 +19,7 @@ namespace CyroRio.Forms
             AssemblyCopyrightAttribute copyright = (AssemblyCopyrightAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyCopyrightAttribute));
             string name = product != null && product.Product.Length > 0 ? product.Product : asm.GetName().Name;
 
-            Text = "درباره " + name;
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(320, 170);
+            DialogStyle.Apply(this, "درباره " + name, new Size(320, 170), true);
 
             Label info = new Label();
             info.Dock = DockStyle.Fill;
@@ -38,19 +30,9 @@ namespace CyroRio.Forms
                 + (copyright != null ? copyright.Copyright : "");
 
             Button ok = new Button();
-            ok.Text = "تأیید";
-            ok.Dock = DockStyle.Right;
             ok.DialogResult = DialogResult.OK;
-            Panel bottom = new Panel();
-            bottom.Dock = DockStyle.Bottom;
-            bottom.Height = 34;
-            bottom.Padding = new Padding(4);
-            bottom.Controls.Add(ok);
-
             Controls.Add(info);
-            Controls.Add(bottom);
-            AcceptButton = ok;
-            CancelButton = ok;
+            Controls.Add(DialogStyle.ButtonStrip(this, ok, null, null));
         }
     }
 }

@@ -24,15 +24,7 @@ namespace CyroRio.Forms
 
         public AutoBoundary()
         {
-            Text = "ترسیم خودکار حد پروژه";
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(380, 400);
+            DialogStyle.Apply(this, "ترسیم خودکار حد پروژه", new Size(380, 400), true);
 
             checkBox_spotheight.Text = "نقاط ارتفاعی";
             checkBox_spotheight.Checked = true;
@@ -94,23 +86,9 @@ namespace CyroRio.Forms
             trackBar_precision.ValueChanged += showValues;
             showValues(this, EventArgs.Empty);
 
-            buttonOK.Text = "تأیید";
-            buttonOK.Dock = DockStyle.Right;
             buttonOK.DialogResult = DialogResult.OK;
-            buttonCancel.Text = "انصراف";
-            buttonCancel.Dock = DockStyle.Right;
-            buttonCancel.DialogResult = DialogResult.Cancel;
-            Panel bottom = new Panel();
-            bottom.Dock = DockStyle.Bottom;
-            bottom.Height = 34;
-            bottom.Padding = new Padding(4);
-            bottom.Controls.Add(buttonOK);
-            bottom.Controls.Add(buttonCancel);
-
             Controls.Add(body);
-            Controls.Add(bottom);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
+            Controls.Add(DialogStyle.ButtonStrip(this, buttonOK, buttonCancel, null));
         }
 
         private static Label Caption(string text)

@@ -22,14 +22,7 @@ namespace CyroRio.Forms
 
         public ControlSettings()
         {
-            Text = "تنظیمات کنترل نقشه";
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(400, 460);
+            DialogStyle.Apply(this, "تنظیمات کنترل نقشه", new Size(400, 460), false);
 
             Label scaleLabel = new Label();
             scaleLabel.Text = "مقیاس نقشه   1 :";
@@ -59,25 +52,11 @@ namespace CyroRio.Forms
             treeControls.Visible = false;
             treeControls.AfterCheck += TreeControls_AfterCheck;
 
-            buttonOK.Text = "تأیید";
-            buttonOK.Dock = DockStyle.Right;
             buttonOK.Click += ButtonOK_Click;
-            buttonCancel.Text = "انصراف";
-            buttonCancel.Dock = DockStyle.Right;
-            buttonCancel.DialogResult = DialogResult.Cancel;
-            Panel bottom = new Panel();
-            bottom.Dock = DockStyle.Bottom;
-            bottom.Height = 34;
-            bottom.Padding = new Padding(4);
-            bottom.Controls.Add(buttonOK);
-            bottom.Controls.Add(buttonCancel);
-
             Controls.Add(checkedListBox_flagtypes);
             Controls.Add(treeControls);
             Controls.Add(top);
-            Controls.Add(bottom);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
+            Controls.Add(DialogStyle.ButtonStrip(this, buttonOK, buttonCancel, null));
         }
 
         /// <summary>The map scale denominator shown and edited in the dialog.</summary>

@@ -17,15 +17,7 @@ namespace CyroRio.Forms
 
         public CustomScaleForm(double currentScale)
         {
-            Text = "مقیاس دلخواه";
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(280, 110);
+            DialogStyle.Apply(this, "مقیاس دلخواه", new Size(280, 110), true);
 
             Label current = new Label();
             current.Text = "مقیاس فعلی: 1:" + currentScale.ToString(CultureInfo.InvariantCulture);

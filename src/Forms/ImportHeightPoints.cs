@@ -34,14 +34,7 @@ namespace CyroRio.Forms
 
         public ImportHeightPoints()
         {
-            Text = "ورود نقاط ارتفاعی از فایل";
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new Size(520, 380);
+            DialogStyle.Apply(this, "ورود نقاط ارتفاعی از فایل", new Size(520, 380), false);
 
             grid.Dock = DockStyle.Fill;
             grid.ReadOnly = true;
@@ -59,25 +52,10 @@ namespace CyroRio.Forms
             AddChoice(choices, 2, "ستون Z", comboZ);
             AddChoice(choices, 3, "ستون کد نقطه", comboName);
 
-            buttonOK.Text = "تأیید";
-            buttonOK.Dock = DockStyle.Right;
             buttonOK.Click += ButtonOK_Click;
-            buttonCancel.Text = "انصراف";
-            buttonCancel.Dock = DockStyle.Right;
-            buttonCancel.DialogResult = DialogResult.Cancel;
-
-            Panel bottom = new Panel();
-            bottom.Dock = DockStyle.Bottom;
-            bottom.Height = 34;
-            bottom.Padding = new Padding(4);
-            bottom.Controls.Add(buttonOK);
-            bottom.Controls.Add(buttonCancel);
-
             Controls.Add(grid);
             Controls.Add(choices);
-            Controls.Add(bottom);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
+            Controls.Add(DialogStyle.ButtonStrip(this, buttonOK, buttonCancel, null));
         }
 
         private static void AddChoice(TableLayoutPanel panel, int column, string caption, ComboBox combo)

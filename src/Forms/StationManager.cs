@@ -21,14 +21,7 @@ namespace CyroRio.Forms
 
         public StationManager()
         {
-            Text = "مدیریت ایستگاهها";
-            RightToLeft = RightToLeft.Yes;
-            RightToLeftLayout = true;
-            StartPosition = FormStartPosition.CenterScreen;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-            ClientSize = new System.Drawing.Size(460, 360);
+            DialogStyle.Apply(this, "مدیریت ایستگاهها", new System.Drawing.Size(460, 360), false);
 
             // The grid holds text; the numbers are read from it on OK.
             grid.Dock = DockStyle.Fill;
@@ -44,26 +37,9 @@ namespace CyroRio.Forms
             checkBox_table.AutoSize = true;
             checkBox_table.Dock = DockStyle.Left;
 
-            buttonOK.Text = "تأیید";
-            buttonOK.Dock = DockStyle.Right;
             buttonOK.Click += ButtonOK_Click;
-            buttonCancel.Text = "انصراف";
-            buttonCancel.Dock = DockStyle.Right;
-            buttonCancel.DialogResult = DialogResult.Cancel;
-
-            // The layout is mirrored (RightToLeftLayout), so the buttons show on the left.
-            Panel bottom = new Panel();
-            bottom.Dock = DockStyle.Bottom;
-            bottom.Height = 34;
-            bottom.Padding = new Padding(4);
-            bottom.Controls.Add(checkBox_table);
-            bottom.Controls.Add(buttonOK);
-            bottom.Controls.Add(buttonCancel);
-
             Controls.Add(grid);
-            Controls.Add(bottom);
-            AcceptButton = buttonOK;
-            CancelButton = buttonCancel;
+            Controls.Add(DialogStyle.ButtonStrip(this, buttonOK, buttonCancel, checkBox_table));
 
             PointsList = null;
         }
