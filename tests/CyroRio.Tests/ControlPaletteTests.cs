@@ -41,23 +41,6 @@ namespace CyroRio.Tests
         }
         static short LayerColor(Session s, string name) => ((LayerTableRecord)((LayerTable)s.Db.LayerTableId.GetObject(OpenMode.ForRead))[name].GetObject(OpenMode.ForRead)).Color.ColorIndex;
 
-        /// <summary>Answers the next file dialog with a path, as typed into its name box.</summary>
-        static void AnswerFileDialog(string path)
-        {
-            var timer = new Timer { Interval = 10 };
-            timer.Tick += (s, e) =>
-            {
-                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
-                if (form == null) return;
-                timer.Stop();
-                timer.Dispose();
-                var dialog = Get<FileDialog>(form, "owner");
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(dialog)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(dialog)).PerformClick();
-            };
-            timer.Start();
-        }
-
         [Fact]
         public void OpeningOffersLtscaleBuildsTheStartMenuAndReopensAfterClosing()
         {
@@ -206,10 +189,10 @@ namespace CyroRio.Tests
             var p = Open(s);
             Leaf(p, 0);
             string file = Path.Combine(Path.GetTempPath(), "hF-" + Guid.NewGuid().ToString("N") + ".fel");
-            AnswerFileDialog(file);
+            Session.AnswerFileDialog(file);
             Get<ToolStripButton>(p, "toolStripButton_exportlist").PerformClick();
             Leaf(p, 1);
-            AnswerFileDialog(file);
+            Session.AnswerFileDialog(file);
             Get<ToolStripButton>(p, "toolStripButton_importlist").PerformClick();
             Assert.Equal(new[] { 0, 0 }, Flags(p));
             Menu(p, 1, "toolStripMenuItem_fix");

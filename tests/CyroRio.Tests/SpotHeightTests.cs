@@ -21,29 +21,13 @@ namespace CyroRio.Tests
 
         static DBText[] On(Session s, string layer) => s.Entities<DBText>().Where(t => t.Layer == layer).ToArray();
 
-        /// <summary>Opens the file named in the open-file dialog, as the user types it and clicks Open.</summary>
-        static void AnswerOpenFile(string path)
-        {
-            var timer = new Timer { Interval = 10 };
-            timer.Tick += (s, e) =>
-            {
-                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
-                if (form == null) return;
-                timer.Dispose();
-                var dlg = (FileDialog)form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg)).Text = path;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dlg)).PerformClick();
-            };
-            timer.Start();
-        }
-
         [Fact]
         public void ImportDrawsAPointAndThreeLabelsForEachLineWithEnoughFields()
         {
             string file = Path.Combine(Path.GetTempPath(), "hB-spots.txt");
             File.WriteAllLines(file, new[] { "P1,10,20,1234.567", "P2 30 20 -5.2", "P3\t50\t20\t7", "P4,70", "P5,90,20,12.5" });
             var s = new Session();
-            AnswerOpenFile(file);
+            Session.AnswerFileDialog(file);
             Session.AnswerDialog<ImportHeightPoints>(form => form.AcceptButton.PerformClick());
             s.Run("NCCIMPORTHEIGHTPOINTS");
 

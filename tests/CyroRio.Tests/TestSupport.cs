@@ -74,6 +74,24 @@ namespace CyroRio.Tests
             }
         }
 
+        /// <summary>Answers the next file dialog (Mono's own form) with a path, as typed into its name box and confirmed.</summary>
+        public static void AnswerFileDialog(string path)
+        {
+            const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var timer = new Timer { Interval = 10 };
+            timer.Tick += (s, e) =>
+            {
+                var form = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
+                if (form == null) return;
+                timer.Stop();
+                timer.Dispose();
+                var dialog = (FileDialog)form.GetType().GetField("owner", any).GetValue(form);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", any).GetValue(dialog)).Text = path;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", any).GetValue(dialog)).PerformClick();
+            };
+            timer.Start();
+        }
+
         /// <summary>Answers the next dialog of type T that opens: fill it, then close it with the result.</summary>
         public static void AnswerDialog<T>(Action<T> fill, DialogResult result = DialogResult.OK) where T : Form
         {
