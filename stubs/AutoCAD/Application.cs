@@ -26,12 +26,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public string Name { get; set; }
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
         public DocumentLock LockDocument() => new DocumentLock();
-        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock();
-        public Hashtable UserData { get; } = new Hashtable();
-        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand) => Application.SendCommand?.Invoke(command);
     }
-
-    public enum DocumentLockMode { NotLocked = 0, Write = 4, ProtectedAutoWrite = 20, Read = 32, ExclusiveWrite = 64 }
 
     public class DocumentCollectionEventArgs : EventArgs
     {
@@ -103,8 +98,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>Where COM's SendCommand puts its text: the host's command line, run before the call
         /// returns, as the host's COM call is synchronous (SendStringToExecute only queues).</summary>
         public static Action<string> RunCommand { get; set; }
-        public static void ShowAlertDialog(string message) => Console.WriteLine(message);
-        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form form) => form.ShowDialog();
         public static string Version => "stand-in";
         /// <summary>The host's main window; the host sets its handle.</summary>
         public static Autodesk.AutoCAD.Windows.Window MainWindow { get; } = new Autodesk.AutoCAD.Windows.Window();
@@ -118,7 +111,6 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static DocumentCollection DocumentManager => Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager;
         public static object GetSystemVariable(string name) => Autodesk.AutoCAD.ApplicationServices.Application.GetSystemVariable(name);
         public static void SetSystemVariable(string name, object value) => Autodesk.AutoCAD.ApplicationServices.Application.SetSystemVariable(name, value);
-        public static void ShowAlertDialog(string message) => Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(message);
         public static Autodesk.AutoCAD.Windows.Window MainWindow => Autodesk.AutoCAD.ApplicationServices.Application.MainWindow;
     }
 }

@@ -30,8 +30,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Length => Pieces_().Sum(p => p.Length);
         /// <summary>A spline through the curve's vertices.</summary>
         public virtual Spline Spline => new Spline(Pieces.Densify(Pieces_()), Closed);
-        public virtual double Area => Closed || IsPlanarClosedShape ? Pieces.Area(Pieces_()) : Pieces.Area(Pieces_());
-        internal virtual bool IsPlanarClosedShape => false;
+        public virtual double Area => Pieces.Area(Pieces_());
         internal override NetTopologySuite.Geometries.Geometry Shape() => Pieces.ToLineString(Pieces_());
         internal override IEnumerable<Point3d> ExtentPoints() => Pieces.Densify(Pieces_());
         internal override IEnumerable<Point3d> StretchPoints() => Pieces_().Select(p => p.A).Concat(Closed ? new Point3d[0] : Pieces_().Skip(Pieces_().Count - 1).Select(p => p.B));
@@ -103,20 +102,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double GetParameterAtPoint(Point3d point) { var (i, t) = OnCurve(point); return Param(i, t); }
 
-        public Point3d GetPointAtParameter(double value)
-        {
-            if (value < StartParam - 1e-9 || value > EndParam + 1e-9) throw Invalid();
-            var (i, t) = Unparam(value);
-            return Pieces_()[i].At(t);
-        }
-
-        public double GetDistanceAtParameter(double value)
-        {
-            var (i, t) = Unparam(value);
-            var ps = Pieces_();
-            return ps.Take(i).Sum(p => p.Length) + ps[i].Length * t;
-        }
-
         (int, double) AtDist(double dist)
         {
             var ps = Pieces_();
@@ -132,7 +117,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public Point3d GetPointAtDist(double value) { var (i, t) = AtDist(value); return Pieces_()[i].At(t); }
-        public double GetParameterAtDistance(double dist) { var (i, t) = AtDist(dist); return Param(i, t); }
 
         /// <summary>The first derivative with respect to the parameter.</summary>
         public Vector3d GetFirstDerivative(double parameter)
@@ -233,9 +217,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Elevation { get; set; }
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public int NumberOfVertices => Vertices.Count;
-        public double ConstantWidth { get; set; }
         public bool Plinegen { get; set; }
-        public double Thickness { get; set; }
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
         {
@@ -246,10 +228,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d GetPoint3dAt(int index) => new Point3d(Vertices[index].X, Vertices[index].Y, Elevation);
         public void SetPointAt(int index, Point2d pt) => Vertices[index] = pt;
         public double GetBulgeAt(int index) => Bulges[index];
-        public void SetBulgeAt(int index, double bulge) => Bulges[index] = bulge;
-        public double GetStartWidthAt(int index) => Widths[index];
-        public void SetStartWidthAt(int index, double w) => Widths[index] = w;
-        public void SetEndWidthAt(int index, double w) { }
 
         internal override List<Piece> Pieces_()
         {
@@ -280,13 +258,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 }
             }
             else throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable);
-        }
-
-        public Polyline2d ConvertTo(bool transferId)
-        {
-            var p = new Polyline2d(Poly2dType.SimplePoly, new Point3dCollection(Vertices.Select(v => new Point3d(v.X, v.Y, 0)).ToArray()), Elevation, closed, 0, 0, new DoubleCollection());
-            p.CopyLook(this);
-            return p;
         }
 
         internal override void Transform(Matrix3d m)

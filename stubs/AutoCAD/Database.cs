@@ -76,7 +76,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             IsErased = erasing;
         }
         public void UpgradeOpen() { if (Db != null) Db.Snapshot(this); }
-        public void DowngradeOpen() { }
         public void Dispose() { }
 
         /// <summary>A copy that is not in any database.</summary>
@@ -157,13 +156,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database d) { db = d; }
         public Transaction TopTransaction => Open.Count == 0 ? null : Open[Open.Count - 1];
         public Transaction StartTransaction() { var t = new Transaction(this); Open.Add(t); return t; }
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
         public DBObject GetObject(ObjectId id, OpenMode mode) => db.Open(id, mode, false);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => db.Open(id, mode, openErased);
-        public void QueueForGraphicsFlush() { }
-        public void FlushGraphics() { }
-        public void EnableGraphicsFlush(bool enable) { }
 
         internal void Finish(Transaction t, bool commit)
         {
@@ -260,12 +255,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidKey, "no object with handle " + objHandle);
         }
 
-        public bool TryGetObjectId(Handle objHandle, out ObjectId id)
-        {
-            id = Objects.ContainsKey(objHandle.Value) ? new ObjectId(this, objHandle.Value) : ObjectId.Null;
-            return !id.IsNull;
-        }
-
         internal BlockTableRecord ModelSpace => (BlockTableRecord)ModelSpaceId.Object;
         internal LayerTable Layers => (LayerTable)LayerTableId.Object;
         internal LinetypeTable Linetypes => (LinetypeTable)LinetypeTableId.Object;
@@ -286,7 +275,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public Point3d Extmin => ModelExtents().MinPoint;
         public Point3d Extmax => ModelExtents().MaxPoint;
-        public void UpdateExt(bool bestFit) { }
 
         /// <summary>Reads the linetype's name and description from a .lin file (`*NAME,description`).</summary>
         public void LoadLineTypeFile(string ltypeName, string filename)
@@ -315,7 +303,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) => ReadDwgFile(fileName, FileShare.Read, allowCPConversion, password);
         public void SaveAs(string fileName, DwgVersion version) { DrawingFile.Write(this, fileName); Filename = fileName; }
-        public void CloseInput(bool closeFile) { }
 
         /// <summary>Copies the source drawing's model space into a new block definition, with the
         /// layers, linetypes and text styles it uses, as the host does.</summary>

@@ -47,11 +47,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public double Value { get; }
         internal PromptDoubleResult(PromptStatus s, double v, string str = "") : base(s, str) { Value = v; }
     }
-    public class PromptIntegerResult : PromptResult
-    {
-        public int Value { get; }
-        internal PromptIntegerResult(PromptStatus s, int v) : base(s) { Value = v; }
-    }
     public class PromptEntityResult : PromptResult
     {
         public ObjectId ObjectId { get; }
@@ -85,7 +80,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectedObject this[int index] => new SelectedObject(ids[index]);
         public IEnumerator<SelectedObject> GetEnumerator() => ids.Select(i => new SelectedObject(i)).GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
-        public static SelectionSet FromObjectIds(ObjectId[] ids) => new SelectionSet(ids.ToList());
     }
 
     public class Keyword
@@ -117,30 +111,18 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public string Message { get; set; } = "";
         public KeywordCollection Keywords { get; } = new KeywordCollection();
-        public bool AppendKeywordsToMessage { get; set; } = true;
         public bool AllowNone { get; set; }
         protected PromptOptions(string message) { Message = message ?? ""; }
-        public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
-        {
-            Message = messageAndKeywords;
-            foreach (var k in (globalKeywords ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) Keywords.Add(k);
-        }
     }
 
     public class PromptPointOptions : PromptOptions
     {
         public PromptPointOptions(string message) : base(message) { }
-        public PromptPointOptions(string message, string globalKeywords) : base(message) { SetMessageAndKeywords(message, globalKeywords); }
         public bool UseBasePoint { get; set; }
         public Point3d BasePoint { get; set; }
         public bool UseDashedLine { get; set; }
         public bool LimitsChecked { get; set; }
         public bool AllowArbitraryInput { get; set; }
-    }
-
-    public class PromptCornerOptions : PromptPointOptions
-    {
-        public PromptCornerOptions(string message, Point3d basePoint) : base(message) { BasePoint = basePoint; }
     }
 
     public abstract class PromptNumericalOptions : PromptOptions
@@ -157,12 +139,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public double DefaultValue { get; set; }
     }
 
-    public class PromptIntegerOptions : PromptNumericalOptions
-    {
-        public PromptIntegerOptions(string message) : base(message) { }
-        public int DefaultValue { get; set; }
-    }
-
     public class PromptStringOptions : PromptOptions
     {
         public PromptStringOptions(string message) : base(message) { }
@@ -174,7 +150,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptKeywordOptions : PromptOptions
     {
         public PromptKeywordOptions(string message) : base(message) { }
-        public PromptKeywordOptions(string message, string globalKeywords) : base(message) { SetMessageAndKeywords(message, globalKeywords); }
         public bool AllowArbitraryInput { get; set; }
     }
 
@@ -186,19 +161,15 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowObjectOnLockedLayer { get; set; }
         public void SetRejectMessage(string message) => Reject = message;
         public void AddAllowedClass(Type type, bool exactMatch) => Allowed.Add((type, exactMatch));
-        public void RemoveAllowedClass(Type type) => Allowed.RemoveAll(a => a.Item1 == type);
         internal bool Accepts(Entity e) => Allowed.Count == 0 || Allowed.Any(a => a.Item2 ? e.GetType() == a.Item1 : a.Item1.IsInstanceOfType(e));
     }
 
     public class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; } = "Select objects:";
-        public string MessageForRemoval { get; set; } = "Remove objects:";
         public bool AllowDuplicates { get; set; }
         public bool AllowSubSelections { get; set; }
         public bool SingleOnly { get; set; }
-        public bool SinglePickInSpace { get; set; }
-        public bool RejectObjectsOnLockedLayers { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
     }
 
@@ -352,7 +323,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 WriteMessage("\nInvalid point.");
             }
         }
-        public PromptPointResult GetCorner(PromptCornerOptions options) => GetPoint(options);
 
         public PromptDoubleResult GetDouble(string message) => GetDouble(new PromptDoubleOptions(message));
         public PromptDoubleResult GetDouble(PromptDoubleOptions options)
@@ -373,12 +343,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (k != null) return new PromptDoubleResult(PromptStatus.Keyword, 0, k);
                 WriteMessage("\nRequires numeric value.");
             }
-        }
-
-        public PromptIntegerResult GetInteger(PromptIntegerOptions options)
-        {
-            var r = GetDouble(new PromptDoubleOptions(options.Message) { AllowZero = options.AllowZero, AllowNegative = options.AllowNegative, UseDefaultValue = options.UseDefaultValue, DefaultValue = options.DefaultValue });
-            return new PromptIntegerResult(r.Status, (int)r.Value);
         }
 
         public PromptResult GetString(string message) => GetString(new PromptStringOptions(message));
@@ -508,12 +472,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon, SelectionFilter filter) => new PromptSelectionResult(Inside(PolygonOf(polygon), true, filter));
         public PromptSelectionResult SelectWindowPolygon(Point3dCollection polygon) => SelectWindowPolygon(polygon, null);
         public PromptSelectionResult SelectWindowPolygon(Point3dCollection polygon, SelectionFilter filter) => new PromptSelectionResult(Inside(PolygonOf(polygon), false, filter));
-        public PromptSelectionResult SelectFence(Point3dCollection fence) => SelectFence(fence, null);
-        public PromptSelectionResult SelectFence(Point3dCollection fence, SelectionFilter filter)
-        {
-            var line = Pieces.Factory.CreateLineString(fence.Cast<Point3d>().Select(p => new Coordinate(p.X, p.Y)).ToArray());
-            return new PromptSelectionResult(Inside(line, true, filter));
-        }
 
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions(), null);
         public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(new PromptSelectionOptions(), filter);
@@ -612,12 +570,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public UserInputControls UserInputControls { get; set; }
         public Point3d BasePoint { get; set; }
         public bool UseBasePoint { get; set; }
-        public bool Cursor { get; set; }
-        public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
-        {
-            Message = messageAndKeywords;
-            foreach (var k in (globalKeywords ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) Keywords.Add(k);
-        }
     }
 
     public class JigPrompts

@@ -77,7 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double LinetypeScale { get; set; } = 1;
         public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
         public bool Visible { get; set; } = true;
-        public ObjectId BlockId => OwnerId;
         public string BlockName => OwnerId.Object is BlockTableRecord b ? b.Name : "";
 
         static void Check(Database db, Func<Database, SymbolTable> table, string name)
@@ -118,12 +117,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Extents3d GeometricExtents => Bounds ?? throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.InvalidInput, "no extents");
 
         public void TransformBy(Matrix3d m) { Db?.Snapshot(this); Transform(m); }
-        public virtual Entity GetTransformedCopy(Matrix3d m) { var c = (Entity)Clone(); c.Transform(m); return c; }
         public virtual void Explode(DBObjectCollection entitySet) => throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable);
-        public void Highlight() { }
-        public void Unhighlight() { }
         public void Draw() { }
-        public void RecordGraphicsModified(bool setModified) { }
 
         public void GetStretchPoints(Point3dCollection points) { foreach (var p in StretchPoints()) points.Add(p); }
         internal virtual IEnumerable<Point3d> StretchPoints() => ExtentPoints();
@@ -211,13 +206,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get; set; } = 2.5;
         public double Rotation { get; set; }
         public double WidthFactor { get; set; } = 1;
-        public double Oblique { get; set; }
         public ObjectId TextStyleId { get; set; }
         public string TextStyleName => TextStyleId.Object is TextStyleTableRecord t ? t.Name : "Standard";
         public AttachmentPoint Justify { get; set; } = AttachmentPoint.BaseLeft;
         public Point3d AlignmentPoint { get; set; }
-        public TextHorizontalMode HorizontalMode { get; set; }
-        public TextVerticalMode VerticalMode { get; set; }
         public bool IsDefaultAlignment => Justify == AttachmentPoint.BaseLeft;
         double Width => Math.Max(TextString.Length, 1) * Height * TextBox.CharWidth * WidthFactor;
 
@@ -231,7 +223,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             set => position = value;
         }
-        public void AdjustAlignment(Database db) { }
         internal Point3d Anchor => IsDefaultAlignment ? position : AlignmentPoint;
         internal override NetTopologySuite.Geometries.Geometry Shape() => TextBox.Polygon(ExtentPoints().ToList());
         internal override IEnumerable<Point3d> ExtentPoints() => TextBox.Corners(Position, Width, Height, Rotation, AttachmentPoint.BaseLeft);
@@ -254,7 +245,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public AttachmentPoint Attachment { get; set; } = AttachmentPoint.TopLeft;
         public ObjectId TextStyleId { get; set; }
         public bool BackgroundFill { get; set; }
-        public bool UseBackgroundColor { get; set; }
         public Color BackgroundFillColor { get; set; }
         public double BackgroundScaleFactor { get; set; } = 1.5;
         public Vector3d Direction => new Vector3d(Math.Cos(Rotation), Math.Sin(Rotation), 0);
@@ -344,8 +334,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (Entity e in set) owner.AppendEntity(e);
         }
 
-        public AttributeCollection AttributeCollection { get; } = new AttributeCollection();
     }
 
-    public class AttributeCollection : List<ObjectId> { }
 }

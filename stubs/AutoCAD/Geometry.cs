@@ -13,7 +13,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetDistanceTo(Point2d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
         public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public bool IsEqualTo(Point2d p) => GetDistanceTo(p) < 1e-10;
-        public Point3d Convert3d(Plane plane) => new Point3d(X, Y, 0);
         public double[] ToArray() => new[] { X, Y };
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
@@ -79,11 +78,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public Vector3d TransformBy(Matrix3d m) => m.ApplyVector(this);
         public Vector3d Negate() => new Vector3d(-X, -Y, -Z);
-        public double GetAngleTo(Vector3d v)
-        {
-            double d = Length * v.Length;
-            return d == 0 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(v) / d)));
-        }
         /// <summary>The angle of the vector in the plane, counter-clockwise from the plane's x axis.</summary>
         public double AngleOnPlane(Plane plane)
         {
@@ -121,7 +115,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double EqualPoint { get; }
         public double EqualVector { get; }
         public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
-        public static Tolerance Global => new Tolerance(1e-10, 1e-10);
     }
 
     /// <summary>A 4×4 affine transformation, row-major.</summary>
@@ -150,12 +143,8 @@ namespace Autodesk.AutoCAD.Geometry
                     for (int k = 0; k < 4; k++) r[i * 4 + j] += a[i * 4 + k] * b[k * 4 + j];
             return new Matrix3d(r);
         }
-        /// <summary>The uniform scale factor of the transformation.</summary>
-        public double GetScale() => Math.Sqrt(M[0] * M[0] + M[4] * M[4] + M[8] * M[8]);
         internal static Matrix3d FromDiagonal(double x, double y, double z) => new Matrix3d(new double[] { x, 0, 0, 0, 0, y, 0, 0, 0, 0, z, 0, 0, 0, 0, 1 });
         public static Matrix3d Displacement(Vector3d v) => new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
-        public static Matrix3d Scaling(double s, Point3d c) =>
-            new Matrix3d(new double[] { s, 0, 0, c.X * (1 - s), 0, s, 0, c.Y * (1 - s), 0, 0, s, c.Z * (1 - s), 0, 0, 0, 1 });
         /// <summary>A rotation about an axis parallel to Z through the centre (the code turns in plan only).</summary>
         public static Matrix3d Rotation(double angle, Vector3d axis, Point3d c)
         {
@@ -163,8 +152,6 @@ namespace Autodesk.AutoCAD.Geometry
             if (axis.Z < 0) s = -s;
             return new Matrix3d(new double[] { co, -s, 0, c.X - co * c.X + s * c.Y, s, co, 0, c.Y - s * c.X - co * c.Y, 0, 0, 1, 0, 0, 0, 0, 1 });
         }
-        public static Matrix3d AlignCoordinateSystem(Point3d fromOrigin, Vector3d fromX, Vector3d fromY, Vector3d fromZ, Point3d toOrigin, Vector3d toX, Vector3d toY, Vector3d toZ)
-            => Displacement(toOrigin - fromOrigin);
     }
 
     public class Plane

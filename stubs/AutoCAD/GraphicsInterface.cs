@@ -35,7 +35,6 @@ namespace Autodesk.AutoCAD.Internal
     }
 }
 
-
 namespace Autodesk.AutoCAD.Filter
 {
     /// <summary>Present so that the namespace the code imports exists; the code uses none of it.</summary>

@@ -51,8 +51,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public HatchPatternType PatternType { get; private set; }
         public double PatternScale { get; set; } = 1;
         public double PatternAngle { get; set; }
-        public double PatternSpace { get; set; } = 1;
-        public bool PatternDouble { get; set; }
         public Point2d Origin { get; set; }
         public bool Associative { get; set; }
         public double Elevation { get; set; }

@@ -55,7 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal readonly List<long> Entities = new List<long>();
         public Point3d Origin { get; set; }
         public bool IsLayout => Name != null && Name.StartsWith("*");
-        public string Comments { get; set; } = "";
 
         internal IEnumerable<Entity> Live() =>
             Entities.Select(h => Db.Objects.TryGetValue(h, out var o) ? o : null).Where(o => o != null && !o.IsErased).Cast<Entity>().ToList();
@@ -90,28 +89,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
         public bool IsOff { get; set; }
         public bool IsFrozen { get; set; }
-        public bool IsLocked { get; set; }
-        public bool IsPlottable { get; set; } = true;
         public string Description { get; set; } = "";
-        internal string PendingLinetype;
     }
 
     public class LinetypeTableRecord : SymbolTableRecord
     {
         public string AsciiDescription { get; set; } = "";
-        public string Comments { get => AsciiDescription; set => AsciiDescription = value; }
         internal string Pattern = "";
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
     {
         public string FileName { get; set; } = "";
-        public string BigFontFileName { get; set; } = "";
         public double TextSize { get; set; }
         public double XScale { get; set; } = 1;
         public double ObliquingAngle { get; set; }
         public FontDescriptor Font { get; set; }
-        public bool IsShapeFile { get; set; }
     }
 
     public class ViewTableRecord : SymbolTableRecord
@@ -119,7 +112,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CenterPoint { get; set; }
         public double Height { get; set; }
         public double Width { get; set; }
-        public Point3d Target { get; set; }
-        public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
     }
 }
