@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -6,13 +8,25 @@ namespace CyroRio.Tests
     public class HostTests
     {
         [Fact]
-        public void HostRegistersThePluginAndRunsATypedCommand()
+        public void HostStartsRegistersThePluginAndRunsTypedCommands()
         {
-            var s = new Session("LAYER name=Watercourse color=5\nLINE layer=Watercourse start=0,0,0 end=10,0,0\n");
-            Assert.Contains("NCCDRAWTRENCH", s.Host.Commands.Keys);
-            Assert.Equal("NCCDRAWPROJECTBOUNDARY", s.Host.Commands["NCCDRAWPROJECTBOUNDARY"].Name);
-            s.Run("NCCDRAWCONTOURLABEL", "*cancel*");
-            Assert.Single(s.List());
+            string drawing = Path.Combine(Path.GetTempPath(), "cyrorio-host.dwg");
+            File.WriteAllText(drawing, "LAYER name=Watercourse color=5\nLINE layer=Watercourse start=0,0,0 end=10,0,0\n");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Host.exe") + "\" \"" + drawing + "\"")
+            {
+                UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
+            };
+            using (var host = Process.Start(start))
+            {
+                host.StandardInput.Write("NCCDRAWTRENCH\n*cancel*\nLIST\nQUIT\n");
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd() + host.StandardError.ReadToEnd();
+                Assert.True(host.WaitForExit(60000));
+                Assert.Contains("Duplicate command NCCDRAWPROJECTBOUNDARY: kept MyCommands.NCCDRAWPROJECTBOUNDARY", output);
+                Assert.StartsWith("Command:", output.Split('\n').First(l => l.StartsWith("Command:")));
+                Assert.DoesNotContain("Unknown command", output);
+                Assert.Single(output.Split('\n'), l => l.StartsWith("LINE ") && l.Contains("layer=Watercourse"));
+            }
         }
 
         [Fact]
