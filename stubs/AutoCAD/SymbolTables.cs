@@ -30,6 +30,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (string.IsNullOrEmpty(rec.Name) || Has(rec.Name)) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.DuplicateRecordName, rec.Name);
             Db.Snapshot(this);
+            // As in the host, a layer given no linetype is Continuous.
+            if (rec is LayerTableRecord layer && layer.LinetypeObjectId.IsNull && Db.Linetypes.Has("Continuous")) layer.LinetypeObjectId = Db.Linetypes["Continuous"];
             Db.Add(rec, ObjectId);
             Records.Add(rec.H);
             return rec.ObjectId;
