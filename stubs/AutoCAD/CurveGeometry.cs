@@ -192,16 +192,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return Factory.CreateLineString(pts.ToArray());
         }
 
+        /// <summary>The area the pieces close: the polygon of their ends plus, for each arc piece, the segment between its chord and the arc.</summary>
         public static double Area(IList<Piece> pieces)
         {
-            var pts = Densify(pieces);
             double a = 0;
-            for (int i = 0; i < pts.Count; i++)
+            foreach (var p in pieces)
             {
-                var p = pts[i]; var q = pts[(i + 1) % pts.Count];
-                a += p.X * q.Y - q.X * p.Y;
+                a += (p.A.X * p.B.Y - p.B.X * p.A.Y) / 2;
+                if (p.IsArc) a += Math.Sign(p.Sweep) * p.R * p.R * (Math.Abs(p.Sweep) - Math.Sin(Math.Abs(p.Sweep))) / 2;
             }
-            return Math.Abs(a) / 2;
+            if (pieces.Count > 0)
+            {
+                var first = pieces[0].A; var last = pieces[pieces.Count - 1].B;
+                a += (last.X * first.Y - first.X * last.Y) / 2;
+            }
+            return Math.Abs(a);
         }
     }
 }

@@ -106,11 +106,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsNull => Area_.IsEmpty;
         public Vector3d Normal => Vector3d.ZAxis;
 
-        /// <summary>One region for each face that the curves close.</summary>
+        /// <summary>One region for each closed curve, and one for each face that the open curves close together.</summary>
         public static DBObjectCollection CreateFromCurves(DBObjectCollection curveSegments)
         {
             var r = new DBObjectCollection();
-            foreach (var f in Areas.Faces(curveSegments.Cast<Entity>()))
+            var curves = curveSegments.Cast<Entity>().ToList();
+            bool Closed(Entity e) => e is Curve c && (c.Closed || c.StartPoint.DistanceTo(c.EndPoint) < 1e-9);
+            foreach (var c in curves.Where(Closed))
+                foreach (var f in Areas.Faces(new[] { c }))
+                    r.Add(new Region { Area_ = f });
+            foreach (var f in Areas.Faces(curves.Where(c => !Closed(c))))
                 r.Add(new Region { Area_ = f });
             return r;
         }

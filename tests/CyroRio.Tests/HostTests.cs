@@ -11,21 +11,21 @@ namespace CyroRio.Tests
         public void HostStartsRegistersThePluginAndRunsTypedCommands()
         {
             string drawing = Path.Combine(Path.GetTempPath(), "cyrorio-host.dwg");
-            File.WriteAllText(drawing, "LAYER name=Watercourse color=5\nLINE layer=Watercourse start=0,0,0 end=10,0,0\n");
+            File.WriteAllText(drawing, "LWPOLYLINE vertices=\"0,0;50,0\"\nLWPOLYLINE vertices=\"0,-10;50,-10\"\n");
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Host.exe") + "\" \"" + drawing + "\"")
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true
             };
             using (var host = Process.Start(start))
             {
-                host.StandardInput.Write("NCCDRAWTRENCH\n*cancel*\nLIST\nQUIT\n");
+                host.StandardInput.Write("NCCDRAWTRENCH\n20,0\n20,-10\nLIST\nQUIT\n");
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd() + host.StandardError.ReadToEnd();
                 Assert.True(host.WaitForExit(60000));
                 Assert.Contains("Duplicate command NCCDRAWPROJECTBOUNDARY: kept MyCommands.NCCDRAWPROJECTBOUNDARY", output);
                 Assert.StartsWith("Command:", output.Split('\n').First(l => l.StartsWith("Command:")));
                 Assert.DoesNotContain("Unknown command", output);
-                Assert.Single(output.Split('\n'), l => l.StartsWith("LINE ") && l.Contains("layer=Watercourse"));
+                Assert.Equal(50, output.Split('\n').Count(l => l.StartsWith("LINE ") && l.Contains("layer=Trench")));
             }
         }
 
