@@ -53,6 +53,7 @@ namespace CyroRio.Forms
             numericUpDown_minarea.Maximum = 100000000;
             numericUpDown_minarea.Value = 100;
             numericUpDown_minarea.Increment = 10;
+            numericUpDown_minarea.RightToLeft = RightToLeft.No;
 
             FlowLayoutPanel body = new FlowLayoutPanel();
             body.Dock = DockStyle.Fill;

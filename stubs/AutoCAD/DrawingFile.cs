@@ -32,10 +32,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     switch (kind)
                     {
                         case "LAYER":
-                            var l = new LayerTableRecord { Name = f["name"], Color = Color.FromColorIndex(ColorMethod.ByAci, (short)Int(f, "color", 7)) };
+                            // A layer the drawing already has (such as 0) takes the record's settings.
+                            var l = db.Layers.Has(f["name"]) ? (LayerTableRecord)db.Layers[f["name"]].Object : new LayerTableRecord { Name = f["name"] };
+                            l.Color = Color.FromColorIndex(ColorMethod.ByAci, (short)Int(f, "color", 7));
                             l.IsOff = Int(f, "off", 0) != 0; l.IsFrozen = Int(f, "frozen", 0) != 0;
                             l.LineWeight = (LineWeight)Int(f, "lineweight", -3);
-                            db.Layers.Add(l);
+                            if (l.ObjectId.IsNull) db.Layers.Add(l);
                             var lt = f.TryGetValue("linetype", out var ltn) ? ltn : "Continuous";
                             if (!db.Linetypes.Has(lt)) db.Linetypes.Add(new LinetypeTableRecord { Name = lt });
                             l.LinetypeObjectId = db.Linetypes[lt];

@@ -60,7 +60,12 @@ namespace Autodesk.AutoCAD.Windows
             // .NET's toolstrip overflow lends its owner's BindingContext to the controls it hosts;
             // Mono's has none, so a bound combo box that a narrow set moves there would stay empty.
             foreach (var strip in Strips(control))
-                foreach (var host in strip.Items.OfType<ToolStripControlHost>()) host.Control.BindingContext = Form.BindingContext;
+                foreach (var host in strip.Items.OfType<ToolStripControlHost>())
+                {
+                    host.Control.BindingContext = Form.BindingContext;
+                    // Mono lays a toolstrip text box out with no width; it gets at least .NET's default of 100.
+                    if (host is ToolStripTextBox box) box.TextBox.MinimumSize = new Size(Math.Max(box.Width, 100), 0);
+                }
             return control;
         }
         static System.Collections.Generic.IEnumerable<ToolStrip> Strips(Control c) =>
