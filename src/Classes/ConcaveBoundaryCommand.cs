@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using NetTopologySuite.Algorithm.Hull;
 using NetTopologySuite.Geometries;
 using NetTopologySuite.Simplify;
+using CyroRio.Classes;
 
 namespace ConcaveBoundaryExample
 {
@@ -28,18 +28,11 @@ namespace ConcaveBoundaryExample
             var hull = ConcaveHull.ConcaveHullByLength(factory.CreateMultiPointFromCoords(points.ToArray()), precision) as Polygon;
             if (hull == null || hull.IsEmpty || hull.Area <= 0) return ObjectId.Null;
 
-            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
-            Polyline pl = ToPolyline(hull.ExteriorRing.Coordinates, true);
-            pl.SetDatabaseDefaults();
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-            {
-                BlockTable bt = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead);
-                BlockTableRecord btr = (BlockTableRecord)tr.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite);
-                ObjectId id = btr.AppendEntity(pl);
-                tr.AddNewlyCreatedDBObject(pl, true);
-                tr.Commit();
-                return id;
-            }
+            // The ring repeats its first point at the end; the closed polyline takes it once.
+            Coordinate[] coords = hull.ExteriorRing.Coordinates;
+            Point2dCollection ring = new Point2dCollection(coords.Take(coords.Length - 1).Select(c => new Point2d(c.X, c.Y)));
+            string currentLayer = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CLAYER").ToString();
+            return new CAD_Additions().Draw2DPolyline(ring, currentLayer, 256, 0, true, true);
         }
 
         /// <summary>
@@ -72,15 +65,6 @@ namespace ConcaveBoundaryExample
             int count = best.Length - (pline.Closed ? 1 : 0);
             for (int i = 0; i < count; i++) copy.AddVertexAt(i, new Point2d(best[i].X, best[i].Y), 0, 0, 0);
             return copy;
-        }
-
-        static Polyline ToPolyline(Coordinate[] ring, bool closed)
-        {
-            Polyline pl = new Polyline();
-            int count = closed ? ring.Length - 1 : ring.Length;
-            for (int i = 0; i < count; i++) pl.AddVertexAt(i, new Point2d(ring[i].X, ring[i].Y), 0, 0, 0);
-            pl.Closed = closed;
-            return pl;
         }
     }
 }
