@@ -46,45 +46,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             bool open = !Closed;
             for (int i = 0; i < ps.Count; i++)
             {
-                bool es = extend && open && i == 0 && ExtendsAtEnds;
-                bool ee = extend && open && i == ps.Count - 1 && ExtendsAtEnds;
+                bool es = extend && open && i == 0;
+                bool ee = extend && open && i == ps.Count - 1;
                 double t = ps[i].Nearest(p, es, ee);
                 if (ps[i].IsArc && !es && !ee && (t < 0 || t > 1)) t = t < 0 ? 0 : 1;
                 var q = ps[i].At(t);
-                double d = Math.Sqrt((q.X - p.X) * (q.X - p.X) + (q.Y - p.Y) * (q.Y - p.Y) + (q.Z - p.Z) * (q.Z - p.Z));
+                double d = q.DistanceTo(p);
                 if (d < bd - 1e-12) { bd = d; best = i; bt = t; bp = q; }
             }
             return (best, bt, bp);
         }
-        internal virtual bool ExtendsAtEnds => true;
 
         public Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => Nearest(givenPoint, extend).Item3;
-        public Point3d GetClosestPointTo(Point3d givenPoint, Vector3d direction, bool extend)
-        {
-            // Projected along the direction: for plan views (Z) this is the nearest point in plan.
-            var flat = new Point3d(givenPoint.X, givenPoint.Y, 0);
-            var (i, t, _) = Nearest2d(flat, extend);
-            return Pieces_()[i].At(t);
-        }
-        (int, double, Point3d) Nearest2d(Point3d p, bool extend)
-        {
-            var ps = Pieces_().Select(x => Flat(x)).ToList();
-            int best = 0; double bt = 0, bd = double.MaxValue;
-            for (int i = 0; i < ps.Count; i++)
-            {
-                double t = ps[i].Nearest(p, extend && i == 0, extend && i == ps.Count - 1);
-                if (ps[i].IsArc && (t < 0 || t > 1)) t = t < 0 ? 0 : 1;
-                double d = ps[i].At(t).DistanceTo(p);
-                if (d < bd) { bd = d; best = i; bt = t; }
-            }
-            return (best, bt, ps[best].At(bt));
-        }
-        static Piece Flat(Piece x)
-        {
-            if (x.IsArc) { x.C = new Point3d(x.C.X, x.C.Y, 0); }
-            x.A = new Point3d(x.A.X, x.A.Y, 0); x.B = new Point3d(x.B.X, x.B.Y, 0);
-            return x;
-        }
 
         (int, double) OnCurve(Point3d p)
         {
@@ -239,7 +212,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return r;
         }
         public override double EndParam => Math.Max(0, Pieces_().Count);
-        internal override bool ExtendsAtEnds => true;
 
         /// <summary>Takes the vertices of a 2D polyline (its fit or spline curve as it is drawn).</summary>
         public void ConvertFrom(Entity entity, bool transferId)
