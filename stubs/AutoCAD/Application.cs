@@ -93,12 +93,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
         /// <summary>The COM application object, here the host's stand-in (see Interop).</summary>
         public static object AcadApplication { get; set; } = new Autodesk.AutoCAD.Interop.AcadApplication();
-        /// <summary>Where SendCommand puts its text: the host's command line.</summary>
-        public static Action<string> SendCommand { get; set; }
         /// <summary>Where COM's SendCommand puts its text: the host's command line, run before the call
-        /// returns, as the host's COM call is synchronous (SendStringToExecute only queues).</summary>
+        /// returns, as the host's COM call is synchronous.</summary>
         public static Action<string> RunCommand { get; set; }
-        public static string Version => "stand-in";
         /// <summary>The host's main window; the host sets its handle.</summary>
         public static Autodesk.AutoCAD.Windows.Window MainWindow { get; } = new Autodesk.AutoCAD.Windows.Window();
     }

@@ -25,7 +25,6 @@ namespace Host
         {
             string support = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Support") + Path.DirectorySeparatorChar;
             Application.SetSystemVariable("ACADPREFIX", support);
-            Application.SendCommand = text => InputQueue.Enqueue(text.TrimEnd('\n').Split('\n'));
             Application.RunCommand = text =>
             {
                 int rest = InputQueue.Count;
