@@ -467,7 +467,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectWindow(Point3d pt1, Point3d pt2, SelectionFilter filter) => new PromptSelectionResult(Inside(Box(pt1, pt2), false, filter));
         public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2) => SelectCrossingWindow(pt1, pt2, null);
         public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2, SelectionFilter filter) => new PromptSelectionResult(Inside(Box(pt1, pt2), true, filter));
-        public PromptSelectionResult SelectCrossingWindow(Point3d pt1, Point3d pt2, SelectionFilter filter, bool forceSubEntitySelection) => SelectCrossingWindow(pt1, pt2, filter);
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon) => SelectCrossingPolygon(polygon, null);
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon, SelectionFilter filter) => new PromptSelectionResult(Inside(PolygonOf(polygon), true, filter));
         public PromptSelectionResult SelectWindowPolygon(Point3dCollection polygon) => SelectWindowPolygon(polygon, null);
