@@ -481,7 +481,7 @@ namespace CyroRio.UI
                         // off layers only when skipOffLayers is set.
                         if (skipFrozenLayers == true && ltr.IsFrozen == true || skipOffLayers == true && ltr.IsOff == true) continue;
                         // Names are upper-cased before comparison, so the exemption ignores case.
-                        if (BlockRef.Name.ToUpper() == "TELBEVEX_TREE" || BlockRef.Name.ToUpper() == "TELBEVEX_DIRECTION" || BlockRef.Name.ToUpper() == "TELBEVEX_BASIC_STATION" || BlockRef.Name.ToUpper() == "TELBEVEX_MAIN_STATION" || BlockRef.Name.ToUpper() == "TELBEVEX_AXILARY_STATION") continue;
+                        if (BlockRef.Name.ToUpper() == "TELBEVEX_TREE" || BlockRef.Name.ToUpper() == "TELBEVEX_DIRECTION" || BlockRef.Name.ToUpper() == "TELBEVEX_BASIC_STATION" || BlockRef.Name.ToUpper() == "TELBEVEX_MAIN_STATION" || BlockRef.Name.ToUpper() == "TELBEVEX_AUXILARY_STATION") continue;
                         cadAdditions.ZoomToObject(BlockObjId, false, 0.5);
                         // Only the insertion point is searched, not the block's extent. A point
                         // elsewhere under the symbol does not count.

@@ -287,7 +287,7 @@ namespace CyroRio.UI
 
                     #region Invalid Features on Boundary_Limit Layer
                     // Uses the same filter shape as the Sheet pass, applied to Boundary_Limit, and
-                    // reports the same flag 58.
+                    // reports flag 65.
                     criteria = new TypedValue[12];
                     criteria[0] = new TypedValue(-4, "<or");
                     criteria[1] = new TypedValue(-4, "<not");
@@ -328,9 +328,9 @@ namespace CyroRio.UI
                             errorRow["featuretype"] = featureType[featureType.Length - 1];
                             errorRow["featurelayer"] = currentEntity.Layer;
                             errorRow["featurehandle"] = currentEntity.Handle.Value;
-                            errorRow["flagtype"] = MyFlagTypes.GetItemByValue(58).Name;
-                            errorRow["flagtypeid"] = 58;
-                            errorRow["flagcategory"] = MyFlagTypes.GetItemByValue(58).Category;
+                            errorRow["flagtype"] = MyFlagTypes.GetItemByValue(65).Name;
+                            errorRow["flagtypeid"] = 65;
+                            errorRow["flagcategory"] = MyFlagTypes.GetItemByValue(65).Category;
 
                             objList.Rows.Add(errorRow);
                             flagCount++;
