@@ -430,15 +430,6 @@ namespace CyroRio
 								pointCollection.Add(new Point2d(curCord.X, curCord.Y));
 							}
 							objIdColl.Add(CADAx.Draw2DPolyline(pointCollection, "0", 256, true));
-							// The single outline gets the standard layer, linetype and scale too.
-							foreach (ObjectId ID in objIdColl)
-							{
-								Entity ent = (Entity)transaction.GetObject(ID, OpenMode.ForWrite);
-								ent.Layer = objlayer;
-								ent.LinetypeId = sIDtype;
-								ent.ColorIndex = 256;
-								ent.LinetypeScale = Settings.Default.CurrentMapScale / 1000.0;
-							}
 							transaction.Commit();
 						}
 					}
@@ -491,18 +482,22 @@ namespace CyroRio
 									}
 								}
 							}
-							// The outline and every hole get the same standard layer, linetype and
-							// scale in one transaction.
-							foreach (ObjectId ID in objIdColl)
-							{
-								Entity ent = (Entity)transaction.GetObject(ID, OpenMode.ForWrite);
-								ent.Layer = objlayer;
-								ent.LinetypeId = sIDtype;
-								ent.ColorIndex = 256;
-								ent.LinetypeScale = Settings.Default.CurrentMapScale / 1000.0;
-							}
 							transaction.Commit();
 						}
+					}
+					// The outline and every hole get the same standard layer, linetype and
+					// scale in one transaction.
+					using (Transaction transaction = currDB.TransactionManager.StartTransaction())
+					{
+						foreach (ObjectId ID in objIdColl)
+						{
+							Entity ent = (Entity)transaction.GetObject(ID, OpenMode.ForWrite);
+							ent.Layer = objlayer;
+							ent.LinetypeId = sIDtype;
+							ent.ColorIndex = 256;
+							ent.LinetypeScale = Settings.Default.CurrentMapScale / 1000.0;
+						}
+						transaction.Commit();
 					}
 				}
 				catch (System.Exception ex)
