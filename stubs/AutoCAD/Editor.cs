@@ -174,7 +174,8 @@ namespace Autodesk.AutoCAD.EditorInput
     }
 
     /// <summary>A selection filter: DXF group codes tested on each entity's data, joined by the
-    /// `&lt;and`, `&lt;or`, `&lt;not` and `&lt;xor` operators (-4); the top level is an "and".</summary>
+    /// `&lt;and`, `&lt;or`, `&lt;not` and `&lt;xor` operators (-4); the top level is an "and". The
+    /// relational `&amp;` (-4) makes the next group 70 a bit test: the flags and it share a bit.</summary>
     public class SelectionFilter
     {
         readonly TypedValue[] values;
@@ -198,6 +199,7 @@ namespace Autodesk.AutoCAD.EditorInput
                     string s = (tv.Value ?? "").ToString().Trim().ToLowerInvariant();
                     if (s.StartsWith("<")) { results.Add(Group(e, ref i, s.Substring(1), s.Substring(1) + ">")); continue; }
                     if (s.EndsWith(">")) break;
+                    if (s == "&" && i < values.Length) { var mask = values[i++]; results.Add(mask.TypeCode == 70 && (DxfNames.Flags(e) & Convert.ToInt32(mask.Value, CultureInfo.InvariantCulture)) != 0); }
                     continue;
                 }
                 results.Add(Test(e, tv));
