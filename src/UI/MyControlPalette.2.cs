@@ -365,9 +365,8 @@ namespace CyroRio.UI
                         if (lt.Has(layername) == true)
                             {
                             // Selects LWPOLYLINE or POLYLINE entities on the layer. The <not>
-                            // compares the polyline flag for equality with 8, so it drops only
-                            // polylines whose flag value is exactly 8. Other flag combinations
-                            // still pass.
+                            // tests the polyline flag's bits 8, 16 and 64, so it drops 3D
+                            // polylines (open or closed) and meshes, which are no Polyline.
                             var BuildingFilter = new[] {
                         new TypedValue(-4, "<and"),
                         new TypedValue(-4, "<and"),
@@ -377,7 +376,8 @@ namespace CyroRio.UI
                         new TypedValue(-4, "or>"),                                    
                         new TypedValue(-4, "<and"),                    
                         new TypedValue(-4, "<not"),                    
-                        new TypedValue((int) DxfCode.PolylineFlag, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int) DxfCode.PolylineFlag, 88),
                         new TypedValue(-4, "not>"),
                         new TypedValue(-4, "and>"),                    
                         new TypedValue(-4, "and>"),                    

@@ -158,14 +158,13 @@ namespace CyroRio.UI
                     // the enclosed value list. A starting "<and" followed by a "<not" discards objects that 
                     // match the relevant value list and allows all other objects. An "and>" encountered ends the 
                     // current "and" operation.
-                    // ("<and",(-4 . "<or"),(0 . "LWPOLYLINE"),(0 . "POLYLINE"),(-4 . "or>"),(-4 . "<and"),(-4 . "<not"),(70 . 8),(-4 . "not>"),(-4 . "and>"),(-4 . "<and"),(8 . "Major_Contour_Line"),(-4 . "and>"))
+                    // ("<and",(-4 . "<or"),(0 . "LWPOLYLINE"),(0 . "POLYLINE"),(-4 . "or>"),(-4 . "<and"),(-4 . "<not"),(-4 . "&"),(70 . 88),(-4 . "not>"),(-4 . "and>"),(-4 . "<and"),(8 . "Major_Contour_Line"),(-4 . "and>"))
                     if (objList.Select("flagtypeid=43").Length == 0) 
                     {
                         // This filter passes objects on Major_Contour_Line that are not LWPOLYLINE
-                        // or POLYLINE, or whose group 70 equals 8. The top-level items are joined
-                        // by an implicit and. Group 70 is compared for equality with 8, not tested
-                        // as a bit, so a polyline whose group 70 is 9 does not pass. Every object
-                        // that passes is flagged 25.
+                        // or POLYLINE, or whose group 70 has bit 8, 16 or 64 set (a 3D polyline,
+                        // open or closed, or a mesh). The top-level items are joined by an
+                        // implicit and. Every object that passes is flagged 25.
                         var tvs = new[]
                         {
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue (-4, "<or"),
@@ -175,7 +174,8 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.Start, "POLYLINE"), // обычная
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),     // or pline
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "not>"),
-                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,8), // is closed
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "&"),
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,88), // 3D polyline or mesh
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<and"),
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.LayerName, "Major_Contour_Line"),
@@ -222,7 +222,7 @@ namespace CyroRio.UI
                         // match the relevant value list and allows all other objects. An "and>" encountered ends the 
                         // current "and" operation.
                         // This enables to filter entity types as well as properties.
-                        // (<and, (-4.<and), (-4.<or), (0.LWPOLYLINE), (0.POLYLINE), (-4.or>), (-4.<and), (-4.<not), (70.8), (-4.not>), (-4.and>), (-4.and>), (8.Major_Contour_Line), (-4.and>))
+                        // (<and, (-4.<and), (-4.<or), (0.LWPOLYLINE), (0.POLYLINE), (-4.or>), (-4.<and), (-4.<not), (-4.&), (70.88), (-4.not>), (-4.and>), (-4.and>), (8.Major_Contour_Line), (-4.and>))
                         tvs = new[]
                        {
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue (-4, "<and"),
@@ -233,7 +233,8 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<and"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<not"),
-                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,8), // is closed
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "&"),
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,88), // 3D polyline or mesh
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "not>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),
@@ -241,7 +242,7 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>")
                         };
                         // The second filter passes LWPOLYLINE and POLYLINE objects on
-                        // Major_Contour_Line whose group 70 is anything other than exactly 8. Only
+                        // Major_Contour_Line that are no 3D polyline or mesh. Only
                         // the case where none pass is recorded, as a single layer-level flag 47
                         // with no handle.
                         sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
@@ -276,7 +277,8 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.Start, "POLYLINE"), // обычная
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),     // or pline
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "not>"),
-                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,8), // is closed
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "&"),
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,88), // 3D polyline or mesh
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<and"),
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.LayerName, "Minor_Contour_Line"),
@@ -315,7 +317,7 @@ namespace CyroRio.UI
                         // match the relevant value list and allows all other objects. An "and>" encountered ends the 
                         // current "and" operation.
                         // This enables to filter entity types as well as properties
-                        // (<and, (-4.<and), (-4.<or), (0.LWPOLYLINE), (0.POLYLINE), (-4.or>), (-4.<and), (-4.<not), (70.8), (-4.not>), (-4.and>), (-4.and>), (8.Minor_Contour_Line), (-4.and>))
+                        // (<and, (-4.<and), (-4.<or), (0.LWPOLYLINE), (0.POLYLINE), (-4.or>), (-4.<and), (-4.<not), (-4.&), (70.88), (-4.not>), (-4.and>), (-4.and>), (8.Minor_Contour_Line), (-4.and>))
                         tvs = new[]
                        {
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue (-4, "<and"),
@@ -326,7 +328,8 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "or>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<and"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "<not"),
-                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,8), // is closed
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "&"),
+                            new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.PolylineFlag,88), // 3D polyline or mesh
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "not>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),

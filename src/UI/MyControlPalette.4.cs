@@ -171,11 +171,11 @@ namespace CyroRio.UI
 
                     #region Sheet Features on Sheet Bdy Layer
                     //Define an array for all the filter criteria
-                    TypedValue[] criteria = new TypedValue[12];
+                    TypedValue[] criteria = new TypedValue[13];
                     // Selects whatever on Sheet cannot be a frame. That is every entity that is
                     // neither LWPOLYLINE nor POLYLINE, plus any polyline whose group 70 flags
-                    // equal exactly 8, the DXF 3D-polyline bit alone. Top-level items are ANDed,
-                    // so the layer test applies to both branches.
+                    // have bit 8, 16 or 64 set (a 3D polyline, open or closed, or a mesh).
+                    // Top-level items are ANDed, so the layer test applies to both branches.
                     criteria[0] = new TypedValue(-4, "<or");
                     criteria[1] = new TypedValue(-4, "<not");
                     criteria[2] = new TypedValue(-4, "<or");
@@ -183,11 +183,12 @@ namespace CyroRio.UI
                     criteria[4] = new TypedValue(0, "POLYLINE");
                     criteria[5] = new TypedValue(-4, "or>");
                     criteria[6] = new TypedValue(-4, "not>");
-                    criteria[7] = new TypedValue(70, 8);          
-                    criteria[8] = new TypedValue(-4, "or>");
-                    criteria[9] = new TypedValue(-4, "<and");
-                    criteria[10] = new TypedValue(8, "Sheet");
-                    criteria[11] = new TypedValue(-4, "and>");
+                    criteria[7] = new TypedValue(-4, "&");
+                    criteria[8] = new TypedValue(70, 88);
+                    criteria[9] = new TypedValue(-4, "or>");
+                    criteria[10] = new TypedValue(-4, "<and");
+                    criteria[11] = new TypedValue(8, "Sheet");
+                    criteria[12] = new TypedValue(-4, "and>");
 
                     //Assign the filter criteria to a new filter object
                     SelectionFilter filter = new SelectionFilter(criteria);
@@ -288,7 +289,7 @@ namespace CyroRio.UI
                     #region Invalid Features on Boundary_Limit Layer
                     // Uses the same filter shape as the Sheet pass, applied to Boundary_Limit, and
                     // reports flag 65.
-                    criteria = new TypedValue[12];
+                    criteria = new TypedValue[13];
                     criteria[0] = new TypedValue(-4, "<or");
                     criteria[1] = new TypedValue(-4, "<not");
                     criteria[2] = new TypedValue(-4, "<or");
@@ -296,11 +297,12 @@ namespace CyroRio.UI
                     criteria[4] = new TypedValue(0, "POLYLINE");
                     criteria[5] = new TypedValue(-4, "or>");
                     criteria[6] = new TypedValue(-4, "not>");
-                    criteria[7] = new TypedValue(70, 8);
-                    criteria[8] = new TypedValue(-4, "or>");
-                    criteria[9] = new TypedValue(-4, "<and");
-                    criteria[10] = new TypedValue(8, "Boundary_Limit");
-                    criteria[11] = new TypedValue(-4, "and>");
+                    criteria[7] = new TypedValue(-4, "&");
+                    criteria[8] = new TypedValue(70, 88);
+                    criteria[9] = new TypedValue(-4, "or>");
+                    criteria[10] = new TypedValue(-4, "<and");
+                    criteria[11] = new TypedValue(8, "Boundary_Limit");
+                    criteria[12] = new TypedValue(-4, "and>");
 
                     //Assign the filter criteria to a new filter object
                     filter = new SelectionFilter(criteria);
@@ -340,10 +342,10 @@ namespace CyroRio.UI
 
                     #region Boundary_Limit layer not closed
                     //Define an array for all the filter criteria
-                    criteria = new TypedValue[14];
-                    // Picks every polyline on Boundary_Limit except those whose flags equal
-                    // exactly 8. Open and closed polylines both pass, because closure is tested
-                    // for each entity below.
+                    criteria = new TypedValue[15];
+                    // Picks every polyline on Boundary_Limit except 3D polylines and meshes
+                    // (flag bits 8, 16, 64). Open and closed polylines both pass, because closure
+                    // is tested for each entity below.
                     criteria[0] = new TypedValue(-4, "<and");
                     criteria[1] = new TypedValue(-4, "<and");
                     criteria[2] = new TypedValue(-4, "<or");
@@ -352,12 +354,13 @@ namespace CyroRio.UI
                     criteria[5] = new TypedValue(-4, "or>");
                     criteria[6] = new TypedValue(-4, "<and");
                     criteria[7] = new TypedValue(-4, "<not");
-                    criteria[8] = new TypedValue(70, 8);
-                    criteria[9] = new TypedValue(-4, "not>");
-                    criteria[10] = new TypedValue(-4, "and>");
+                    criteria[8] = new TypedValue(-4, "&");
+                    criteria[9] = new TypedValue(70, 88);
+                    criteria[10] = new TypedValue(-4, "not>");
                     criteria[11] = new TypedValue(-4, "and>");
-                    criteria[12] = new TypedValue(8, "Boundary_Limit");
-                    criteria[13] = new TypedValue(-4, "and>");
+                    criteria[12] = new TypedValue(-4, "and>");
+                    criteria[13] = new TypedValue(8, "Boundary_Limit");
+                    criteria[14] = new TypedValue(-4, "and>");
 
                     PromptSelectionResult psResult2 = ed.SelectAll(filter);
                     filter = new SelectionFilter(criteria);
@@ -417,7 +420,7 @@ namespace CyroRio.UI
 
                     #region Features on Sheet Bdy Layer
                     //Define an array for all the filter criteria
-                    criteria = new TypedValue[14];
+                    criteria = new TypedValue[15];
                     // Same selection as the closure pass, but on Sheet. Each polyline that
                     // survives is treated as a sheet frame.
                     criteria[0] = new TypedValue(-4, "<and");
@@ -428,12 +431,13 @@ namespace CyroRio.UI
                     criteria[5] = new TypedValue(-4, "or>");
                     criteria[6] = new TypedValue(-4, "<and");
                     criteria[7] = new TypedValue(-4, "<not");
-                    criteria[8] = new TypedValue(70, 8);
-                    criteria[9] = new TypedValue(-4, "not>");
-                    criteria[10] = new TypedValue(-4, "and>");
+                    criteria[8] = new TypedValue(-4, "&");
+                    criteria[9] = new TypedValue(70, 88);
+                    criteria[10] = new TypedValue(-4, "not>");
                     criteria[11] = new TypedValue(-4, "and>");
-                    criteria[12] = new TypedValue(8, "Sheet");
-                    criteria[13] = new TypedValue(-4, "and>");
+                    criteria[12] = new TypedValue(-4, "and>");
+                    criteria[13] = new TypedValue(8, "Sheet");
+                    criteria[14] = new TypedValue(-4, "and>");
 
                     //Define the filter criteria for the sheet labels
                     TypedValue[] textCriteria = new TypedValue[7];

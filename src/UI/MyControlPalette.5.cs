@@ -48,7 +48,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -61,7 +62,7 @@ namespace CyroRio.UI
 
 
                     // Keeps LWPOLYLINE or POLYLINE entities on the Major or Minor contour layers,
-                    // excluding those that match the LayerFlags value 8.
+                    // excluding 3D polylines and meshes (flag bits 8, 16, 64).
                     SelectionFilter filter = new SelectionFilter(flt);
 
                     PromptSelectionResult prSelRes = ed.SelectAll(filter);
@@ -168,7 +169,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -298,7 +300,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -319,7 +322,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),

@@ -46,10 +46,10 @@ namespace CyroRio.UI
                     foreach (string val in vals)
                     {
                         // Contour filter: LWPOLYLINE or POLYLINE, excluding those whose DXF group
-                        // 70 equals exactly 8 (the 3D polyline flag), on either contour layer. It
-                        // does not depend on val and is the same on every pass. The casts below
-                        // expect only Polyline and Polyline2d objects to get through.
-                        TypedValue[] acTypValAr1 = new TypedValue[17];
+                        // 70 has bit 8, 16 or 64 set (3D polylines and meshes), on either contour
+                        // layer. It does not depend on val and is the same on every pass. The
+                        // casts below expect only Polyline and Polyline2d objects to get through.
+                        TypedValue[] acTypValAr1 = new TypedValue[18];
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
@@ -58,22 +58,23 @@ namespace CyroRio.UI
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Int16, 8), 8);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "&"), 8);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Int16, 88), 9);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 10);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 12);
 
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 12);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Major_Contour_Line"), 13);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line"), 14);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 15);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 16);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 13);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Major_Contour_Line"), 14);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line"), 15);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 16);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 17);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr1);
 
                         // Same shape as the contour filter, but matching the layer named by val.
                         // Both layer slots hold val, so the <or> has one real choice.
-                        TypedValue[] acTypValAr2 = new TypedValue[17];
+                        TypedValue[] acTypValAr2 = new TypedValue[18];
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
@@ -82,15 +83,16 @@ namespace CyroRio.UI
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Int16, 8), 8);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "&"), 8);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Int16, 88), 9);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 10);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 12);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 13);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 12);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 13);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 14);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 15);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 16);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 15);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 16);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 17);
 
                         SelectionFilter acSelFtr2 = new SelectionFilter(acTypValAr2);
                         PromptSelectionResult selectionRes = ed.SelectAll(acSelFtr2);

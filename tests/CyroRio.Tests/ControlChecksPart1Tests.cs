@@ -97,7 +97,8 @@ namespace CyroRio.Tests
                 "LWPOLYLINE layer=Building closed=1 vertices=\"20,0;30,0;30,10;20,10\"\nPOINT layer=Spot_Height at=0,0,5\nPOINT layer=Spot_Height at=10,0,5\n" +
                 "POINT layer=Spot_Height at=10,10,5\nPOINT layer=Spot_Height at=20,0,5\nPOINT layer=Spot_Height at=30,0,5\nINSERT name=Telbevex_WELL layer=Well at=50,0\n" +
                 "POINT layer=Spot_Height at=50,0,5\nINSERT name=Telbevex_WELL layer=Well at=60,0\nINSERT name=Telbevex_TREE layer=Tree at=70,0\n" +
-                "BLOCK name=Telbevex_Auxilary_STATION base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nINSERT name=Telbevex_Auxilary_STATION layer=Auxilary_STATION at=80,0\n", 73);
+                "BLOCK name=Telbevex_Auxilary_STATION base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nINSERT name=Telbevex_Auxilary_STATION layer=Auxilary_STATION at=80,0\n" +
+                "POLYLINE3D layer=Building closed=1 vertices=\"40,0,0;50,0,0;50,10,0\"\n", 73);
             Assert.Equal(new[] { "73:" + E(1), "74:" + E(9) }, rows);
         }
 
@@ -129,8 +130,9 @@ namespace CyroRio.Tests
             rows = Check("LAYER name=Sheet color=4\nLAYER name=Sheet_T color=4\nLAYER name=Boundary_Limit color=1\nCIRCLE layer=Sheet center=-50,-50 radius=1\n" +
                 "LINE layer=Sheet_T start=-60,-60 end=-70,-70\nLINE layer=Boundary_Limit start=-80,-80 end=-90,-90\nLWPOLYLINE layer=Boundary_Limit vertices=\"-100,-100;-200,-100;-200,-200\"\n" +
                 "LWPOLYLINE layer=Boundary_Limit closed=1 vertices=\"-10,-10;3000,-10;3000,3000;-10,3000\"\n" + Sheet(0, 0, 800, "A1") + Sheet(1000, 0, 500, "A2") +
-                Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5"), 56);
-            Assert.Equal(new[] { "58:" + E(0), "59:" + E(1), "65:" + E(2), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13) }, rows);
+                Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5") +
+                "POLYLINE3D layer=Boundary_Limit closed=1 vertices=\"-300,0,0;-200,0,0;-200,100,0\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"-300,200,0;-200,200,0;-200,300,0\"\n", 56);
+            Assert.Equal(new[] { "58:" + E(0), "58:" + E(16), "59:" + E(1), "65:" + E(2), "65:" + E(15), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13) }, rows);
         }
 
         [Fact]

@@ -60,9 +60,9 @@ namespace CyroRio.Tests
         [Fact]
         public void ContoursFlagForeignEntitiesAndLabelsThatFaceOrReadWrong()
         {
-            var s = new Session(Contours + Labels);
+            var s = new Session(Contours + Labels + "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"300,300,0;310,300,0;310,310,0\"\n");
             Open(s);
-            Assert.Equal(new[] { "25:" + H<Line>(s, e => true), "34:" + H<Circle>(s, e => true),
+            Assert.Equal(new[] { "25:" + H<Line>(s, e => true), "25:" + H<Polyline3d>(s, e => true), "34:" + H<Circle>(s, e => true),
                 "29:" + H<MText>(s, t => t.Rotation != 0), "30:" + H<MText>(s, t => t.Contents == "110.00"), "30:" + H<MText>(s, t => t.Contents == "abc") }, Check(25));
         }
 
@@ -97,7 +97,8 @@ namespace CyroRio.Tests
         [Fact]
         public void CrossingContoursAreFlaggedWithARedCircleAtEachCrossing()
         {
-            var s = new Session(Contours + "LWPOLYLINE layer=Minor_Contour_Line elevation=102 vertices=\"50,-10;50,10\"\n");
+            var s = new Session(Contours + "LWPOLYLINE layer=Minor_Contour_Line elevation=102 vertices=\"50,-10;50,10\"\n" +
+                "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"150,-5,0;160,-5,0;160,5,0\"\n");
             Open(s);
             Assert.Equal(new[] { "54:" + H<Polyline>(s, c => c.Elevation == 100), "54:" + H<Polyline>(s, c => c.Elevation == 101) }, Check(54));
             Assert.Equal(new[] { "50,0", "50,4" }, s.Entities<Circle>().Where(c => c.ColorIndex == 1).Select(c => c.Center.X + "," + c.Center.Y).ToArray());
@@ -111,7 +112,9 @@ namespace CyroRio.Tests
             var s = new Session(Contours +
                 "LWPOLYLINE layer=Watercourse vertices=\"100,-10;110,2;120,-10\"\n" +
                 "LWPOLYLINE layer=Watercourse vertices=\"150,10;150,30\"\n" +
-                "LWPOLYLINE layer=Road vertices=\"170,10;170,30\"\n");
+                "LWPOLYLINE layer=Road vertices=\"170,10;170,30\"\n" +
+                "POLYLINE3D layer=Watercourse closed=1 vertices=\"300,-5,0;310,-5,0;310,5,0\"\nPOLYLINE3D layer=Road closed=1 vertices=\"300,20,0;310,20,0;310,30,0\"\n" +
+                "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"105,-8,0;115,-8,0;110,-5,0\"\nPOLYLINE3D layer=Minor_Contour_Line closed=1 vertices=\"165,12,0;175,12,0;170,15,0\"\n");
             Open(s);
             Assert.Equal(new[] { "75:" + H<Polyline>(s, c => c.StartPoint.X == 100), "76:" + H<Polyline>(s, c => c.Layer == "Road") }, Check(75));
             Assert.Equal(new[] { "108.333,0", "111.667,0", "170,20" }, s.Entities<Circle>().Select(c => FormattableString.Invariant($"{Math.Round(c.Center.X, 3)},{c.Center.Y}")).ToArray());
