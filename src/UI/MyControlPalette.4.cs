@@ -484,10 +484,11 @@ namespace CyroRio.UI
                             string[] featureType = currentEntity.GetType().ToString().Split(new char[] { '.' });
 
                             // Vertices 1 and 3 are opposite corners of a four-corner frame, so the
-                            // distance between them is the diagonal. The frame needs at least four
-                            // vertices for index 3 to exist.
+                            // distance between them is the diagonal. A polyline with fewer than
+                            // four vertices has no index 3, so vertex 1 stands in for it and the
+                            // zero diagonal is flagged 64 below.
                             Point2d p1 = thePoly.GetPoint2dAt(1);
-                            Point2d p2 = thePoly.GetPoint2dAt(3);
+                            Point2d p2 = thePoly.NumberOfVertices > 3 ? thePoly.GetPoint2dAt(3) : p1;
 
                             double polyWidth = Math.Sqrt(Math.Pow(p2.X - p1.X, 2) + Math.Pow(p2.Y - p1.Y, 2));
 

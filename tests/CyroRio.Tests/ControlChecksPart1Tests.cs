@@ -131,8 +131,10 @@ namespace CyroRio.Tests
                 "LINE layer=Sheet_T start=-60,-60 end=-70,-70\nLINE layer=Boundary_Limit start=-80,-80 end=-90,-90\nLWPOLYLINE layer=Boundary_Limit vertices=\"-100,-100;-200,-100;-200,-200\"\n" +
                 "LWPOLYLINE layer=Boundary_Limit closed=1 vertices=\"-10,-10;3000,-10;3000,3000;-10,3000\"\n" + Sheet(0, 0, 800, "A1") + Sheet(1000, 0, 500, "A2") +
                 Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5") +
-                "POLYLINE3D layer=Boundary_Limit closed=1 vertices=\"-300,0,0;-200,0,0;-200,100,0\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"-300,200,0;-200,200,0;-200,300,0\"\n", 56);
-            Assert.Equal(new[] { "58:" + E(0), "58:" + E(16), "59:" + E(1), "65:" + E(2), "65:" + E(15), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13) }, rows);
+                "POLYLINE3D layer=Boundary_Limit closed=1 vertices=\"-300,0,0;-200,0,0;-200,100,0\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"-300,200,0;-200,200,0;-200,300,0\"\n" +
+                "LWPOLYLINE layer=Sheet vertices=\"3000,0;3800,0\"\n", 56);
+            Assert.Equal(new[] { "58:" + E(0), "58:" + E(16), "59:" + E(1), "65:" + E(2), "65:" + E(15), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13),
+                "64:" + E(17), "67:" + E(17), "70:" + E(17) }, rows);
         }
 
         [Fact]
