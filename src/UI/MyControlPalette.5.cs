@@ -107,6 +107,10 @@ namespace CyroRio.UI
                             // ExtendNone reports only points where the drawn segments actually
                             // meet, not where their extensions would.
                             curvs[i].IntersectWith(curvs[j], Intersect.ExtendNone, pts, IntPtr.Zero, IntPtr.Zero);
+                            // Overlapping extents do not mean a crossing; a pair with no point
+                            // adds no row.
+                            if (pts.Count == 0)
+                                continue;
 
                             DataRow dr = objList.NewRow();
                             string[] typeArray = IntersectCurve.GetType().ToString().Split('.');

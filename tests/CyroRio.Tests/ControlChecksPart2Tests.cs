@@ -102,6 +102,10 @@ namespace CyroRio.Tests
             Open(s);
             Assert.Equal(new[] { "54:" + H<Polyline>(s, c => c.Elevation == 100), "54:" + H<Polyline>(s, c => c.Elevation == 101) }, Check(54));
             Assert.Equal(new[] { "50,0", "50,4" }, s.Entities<Circle>().Where(c => c.ColorIndex == 1).Select(c => c.Center.X + "," + c.Center.Y).ToArray());
+            // The older pairwise check adds no row for two contours whose extents overlap but which never cross.
+            Dispose();
+            Open(new Session("LWPOLYLINE layer=Minor_Contour_Line elevation=110 vertices=\"300,0;310,10;320,0\"\nLWPOLYLINE layer=Minor_Contour_Line elevation=111 vertices=\"300,5;310,15;320,5\"\n"));
+            Assert.Equal(0, (int)Call(palette, "CheckContoursIntersections_OLD"));
         }
 
         // One row a crossing pair, one circle a crossing; the default list names Road and Railway, and a
