@@ -401,11 +401,11 @@ namespace CyroRio.UI
                         //ولی این مورد در این مرحله باید بررسی شود
                         if (acLyrTblRec.Name == "0") continue;
 
-                        // The lookup name drops any trailing run of '_', 'T' and 'H' characters,
-                        // then every "_off" (case-sensitive). "Road_T", "Road_H" and "Road_off_T"
-                        // all become "Road". "Road_T_off" becomes "Road_T" because the trim runs
-                        // before the replace, and a name such as "PATH" becomes "PA".
-                        System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + acLyrTblRec.Name.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("_off", "").Replace("'", "''") + "'");
+                        // The lookup name drops one trailing "_T" or "_H", then every "_off"
+                        // (case-sensitive). "Road_T", "Road_H" and "Road_off_T" all become "Road".
+                        // "Road_T_off" becomes "Road_T" because the suffix is removed before the
+                        // replace, and a name such as "PATH" stays "PATH".
+                        System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(acLyrTblRec.Name, "_[TH]$", "").Replace("_off", "").Replace("'", "''") + "'");
 
                         if (row.Length == 0)
                         {
@@ -580,11 +580,11 @@ namespace CyroRio.UI
                         //برای هاشور و متن باید پسوند لایه مربوطه حذف شود
                         if (entity.GetType().Equals(typeof(Hatch)))
                         {
-                            layer = layer.TrimEnd('H').TrimEnd('_');
+                            layer = System.Text.RegularExpressions.Regex.Replace(layer, "_H$", "");
                         }
 
                         if (entity.GetType().Equals(typeof(DBText)))
-                            layer = layer.TrimEnd('T').TrimEnd('_');
+                            layer = System.Text.RegularExpressions.Regex.Replace(layer, "_T$", "");
 
                         System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + layer.Replace("'", "''") + "'");
 

@@ -58,7 +58,7 @@ namespace CyroRio.Tests
         public void LayersCheckListsForeignWrongColourAndWrongLinetypeLayersAndSkipsFrozenOnes()
         {
             var rows = Check("LAYER name=Foo color=3\nLAYER name=Road color=2\nLAYER name=Trench color=30\nLTYPE name=Telbevex_DashDot\n" +
-                "LAYER name=Watercourse color=5 linetype=Telbevex_DashDot\nLAYER name=Pond color=9 frozen=1\n", 0, () => Properties.Settings.Default.ControlFrozenLayers = false);
+                "LAYER name=Watercourse color=5 linetype=Telbevex_DashDot\nLAYER name=Pond color=9 frozen=1\nLTYPE name=Telbevex_Dash\nLAYER name=FOOTPATH color=1 linetype=Telbevex_Dash\n", 0, () => Properties.Settings.Default.ControlFrozenLayers = false);
             Assert.Equal(new[] { "77:" + L("Foo"), "0:" + L("Road"), "3:" + L("Trench") }, rows);
         }
 
@@ -67,8 +67,9 @@ namespace CyroRio.Tests
         {
             var rows = Check("LAYER name=Road color=1\nLTYPE name=Telbevex_Dash\nLINE layer=Road color=3 start=0,0 end=10,0\n" +
                 "LINE layer=Road linetype=Telbevex_Dash start=0,5 end=10,5\nLINE layer=Road start=0,10 end=10,10\nLWPOLYLINE layer=Road ltscale=2 vertices=\"0,20;10,20\"\n" +
-                "HATCH layer=Pond_H pattern=LINE scale=2 loops=\"0,30;10,30;10,40\"\nHATCH layer=Pond_H pattern=XYZ loops=\"20,30;30,30;30,40\"\nHATCH layer=Pond_H pattern=LINE loops=\"40,30;50,30;50,40\"\n", 1);
-            Assert.Equal(new[] { "4:" + E(0), "6:" + E(1), "16:" + E(3), "79:" + E(4), "80:" + E(5) }, rows);
+                "HATCH layer=Pond_H pattern=LINE scale=2 loops=\"0,30;10,30;10,40\"\nHATCH layer=Pond_H pattern=XYZ loops=\"20,30;30,30;30,40\"\nHATCH layer=Pond_H pattern=LINE loops=\"40,30;50,30;50,40\"\n" +
+                "HATCH layer=FOOTPATH color=3 pattern=LINE loops=\"60,30;70,30;70,40\"\n", 1);
+            Assert.Equal(new[] { "4:" + E(0), "6:" + E(1), "4:" + E(7), "16:" + E(3), "79:" + E(4), "80:" + E(5) }, rows);
         }
 
         [Fact]
