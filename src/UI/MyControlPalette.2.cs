@@ -400,7 +400,12 @@ namespace CyroRio.UI
                                     BuildingPolyLine.ConvertFrom(objBuilding, false);
                                     }
                                 else
+                                    {
+                                    // The unused in-memory polyline is disposed, as is the
+                                    // converted copy after the vertex loop.
+                                    BuildingPolyLine.Dispose();
                                     BuildingPolyLine = (Polyline)objBuilding;
+                                    }
                                 int verticesCount = BuildingPolyLine.NumberOfVertices;
                                 int verticesHasSpotHeightCount = 0;
                                 for (int i = 0; i < verticesCount; i++)
@@ -415,6 +420,7 @@ namespace CyroRio.UI
                                         verticesHasSpotHeightCount++;
                                         }
                                     }
+                                if (objBuilding is Polyline2d) BuildingPolyLine.Dispose();
                                 // The percentage uses integer arithmetic and is truncated. 3 of 4
                                 // vertices gives 75 and passes. 2 of 3 gives 66 and is flagged 73,
                                 // and 5 of 7 gives 71 and is also flagged.

@@ -196,7 +196,9 @@ namespace CyroRio.UI
                 }
                 else
                 {
-                    // No contour matched the filter, so there are no faults to report.
+                    // No contour matched the filter, so there are no faults to report. The
+                    // meter started above is stopped first.
+                    mm.Stop();
                     return 0;
                 }
 

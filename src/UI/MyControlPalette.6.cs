@@ -617,11 +617,10 @@ namespace CyroRio.UI
                         if (Convert.ToBoolean(flagTypes.Select("value=6")[0]["enabled"]) && row.Length > 0 && typ != "Hatch" && typ != "DBText")
                         {
                             // Check the linetype of the current layer against the standad dataset
-                            string linetype = row[0]["style_dwg"].ToString().ToLower();
-                            // "ByLayer" is matched case-sensitively, and style_dwg is compared
-                            // whole here, not split on commas as in CheckLayersWithStandard. With
-                            // a list such as "a,b", any explicit linetype is flagged.
-                            if (entity.Linetype != "ByLayer" && entity.Linetype.ToLower() != linetype)
+                            string[] linetype = row[0]["style_dwg"].ToString().ToLower().Split(',');
+                            // "ByLayer" is matched case-sensitively, and style_dwg is split on
+                            // commas as in CheckLayersWithStandard, so any listed linetype passes.
+                            if (entity.Linetype != "ByLayer" && !linetype.Contains(entity.Linetype.ToLower()))
                             {
                                 DataRow dr1 = objList.NewRow();
                                 dr1["featuretype"] = typ;

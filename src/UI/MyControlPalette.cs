@@ -451,6 +451,8 @@ namespace CyroRio.UI
             }
             catch (System.Exception ex)
             {
+                // A failed fill leaves the connection open; closing it releases the database file.
+                con.Close();
                 MessageBox.Show(ex.Message, "پیام سیستم", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, System.Windows.Forms.MessageBoxOptions.RtlReading);
             }
 
