@@ -365,9 +365,8 @@ namespace CyroRio.UI
                         if (lt.Has(layername) == true)
                             {
                             // Selects LWPOLYLINE or POLYLINE entities on the layer. The <not>
-                            // compares the polyline flag for equality with 8, so it drops only
-                            // polylines whose flag value is exactly 8. Other flag combinations
-                            // still pass.
+                            // tests the polyline flag's bits 8, 16 and 64, so it drops 3D
+                            // polylines (open or closed) and meshes, which are no Polyline.
                             var BuildingFilter = new[] {
                         new TypedValue(-4, "<and"),
                         new TypedValue(-4, "<and"),
@@ -377,7 +376,8 @@ namespace CyroRio.UI
                         new TypedValue(-4, "or>"),                                    
                         new TypedValue(-4, "<and"),                    
                         new TypedValue(-4, "<not"),                    
-                        new TypedValue((int) DxfCode.PolylineFlag, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int) DxfCode.PolylineFlag, 88),
                         new TypedValue(-4, "not>"),
                         new TypedValue(-4, "and>"),                    
                         new TypedValue(-4, "and>"),                    
@@ -400,7 +400,12 @@ namespace CyroRio.UI
                                     BuildingPolyLine.ConvertFrom(objBuilding, false);
                                     }
                                 else
+                                    {
+                                    // The unused in-memory polyline is disposed, as is the
+                                    // converted copy after the vertex loop.
+                                    BuildingPolyLine.Dispose();
                                     BuildingPolyLine = (Polyline)objBuilding;
+                                    }
                                 int verticesCount = BuildingPolyLine.NumberOfVertices;
                                 int verticesHasSpotHeightCount = 0;
                                 for (int i = 0; i < verticesCount; i++)
@@ -415,6 +420,7 @@ namespace CyroRio.UI
                                         verticesHasSpotHeightCount++;
                                         }
                                     }
+                                if (objBuilding is Polyline2d) BuildingPolyLine.Dispose();
                                 // The percentage uses integer arithmetic and is truncated. 3 of 4
                                 // vertices gives 75 and passes. 2 of 3 gives 66 and is flagged 73,
                                 // and 5 of 7 gives 71 and is also flagged.

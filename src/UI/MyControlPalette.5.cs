@@ -48,7 +48,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -61,7 +62,7 @@ namespace CyroRio.UI
 
 
                     // Keeps LWPOLYLINE or POLYLINE entities on the Major or Minor contour layers,
-                    // excluding those that match the LayerFlags value 8.
+                    // excluding 3D polylines and meshes (flag bits 8, 16, 64).
                     SelectionFilter filter = new SelectionFilter(flt);
 
                     PromptSelectionResult prSelRes = ed.SelectAll(filter);
@@ -106,6 +107,10 @@ namespace CyroRio.UI
                             // ExtendNone reports only points where the drawn segments actually
                             // meet, not where their extensions would.
                             curvs[i].IntersectWith(curvs[j], Intersect.ExtendNone, pts, IntPtr.Zero, IntPtr.Zero);
+                            // Overlapping extents do not mean a crossing; a pair with no point
+                            // adds no row.
+                            if (pts.Count == 0)
+                                continue;
 
                             DataRow dr = objList.NewRow();
                             string[] typeArray = IntersectCurve.GetType().ToString().Split('.');
@@ -168,7 +173,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -190,7 +196,9 @@ namespace CyroRio.UI
                 }
                 else
                 {
-                    // No contour matched the filter, so there are no faults to report.
+                    // No contour matched the filter, so there are no faults to report. The
+                    // meter started above is stopped first.
+                    mm.Stop();
                     return 0;
                 }
 
@@ -298,7 +306,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
@@ -319,7 +328,8 @@ namespace CyroRio.UI
                                 new TypedValue((int)DxfCode.Operator, "or>"),
                                 new TypedValue((int)DxfCode.Operator, "<and"),
                                 new TypedValue((int)DxfCode.Operator, "<not"),
-                                new TypedValue((int)DxfCode.LayerFlags, 8),
+                                new TypedValue((int)DxfCode.Operator, "&"),
+                                new TypedValue((int)DxfCode.LayerFlags, 88),
                                 new TypedValue((int)DxfCode.Operator, "not>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),
                                 new TypedValue((int)DxfCode.Operator, "and>"),

@@ -46,10 +46,10 @@ namespace CyroRio.UI
                     foreach (string val in vals)
                     {
                         // Contour filter: LWPOLYLINE or POLYLINE, excluding those whose DXF group
-                        // 70 equals exactly 8 (the 3D polyline flag), on either contour layer. It
-                        // does not depend on val and is the same on every pass. The casts below
-                        // expect only Polyline and Polyline2d objects to get through.
-                        TypedValue[] acTypValAr1 = new TypedValue[17];
+                        // 70 has bit 8, 16 or 64 set (3D polylines and meshes), on either contour
+                        // layer. It does not depend on val and is the same on every pass. The
+                        // casts below expect only Polyline and Polyline2d objects to get through.
+                        TypedValue[] acTypValAr1 = new TypedValue[18];
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
@@ -58,22 +58,23 @@ namespace CyroRio.UI
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Int16, 8), 8);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "&"), 8);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Int16, 88), 9);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 10);
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 12);
 
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 12);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Major_Contour_Line"), 13);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line"), 14);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 15);
-                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 16);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 13);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Major_Contour_Line"), 14);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line"), 15);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 16);
+                        acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 17);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr1);
 
                         // Same shape as the contour filter, but matching the layer named by val.
                         // Both layer slots hold val, so the <or> has one real choice.
-                        TypedValue[] acTypValAr2 = new TypedValue[17];
+                        TypedValue[] acTypValAr2 = new TypedValue[18];
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
@@ -82,15 +83,16 @@ namespace CyroRio.UI
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Int16, 8), 8);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "&"), 8);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Int16, 88), 9);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 10);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 12);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 13);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 12);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 13);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 14);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 15);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 16);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 15);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 16);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 17);
 
                         SelectionFilter acSelFtr2 = new SelectionFilter(acTypValAr2);
                         PromptSelectionResult selectionRes = ed.SelectAll(acSelFtr2);
@@ -399,11 +401,11 @@ namespace CyroRio.UI
                         //ولی این مورد در این مرحله باید بررسی شود
                         if (acLyrTblRec.Name == "0") continue;
 
-                        // The lookup name drops any trailing run of '_', 'T' and 'H' characters,
-                        // then every "_off" (case-sensitive). "Road_T", "Road_H" and "Road_off_T"
-                        // all become "Road". "Road_T_off" becomes "Road_T" because the trim runs
-                        // before the replace, and a name such as "PATH" becomes "PA".
-                        System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + acLyrTblRec.Name.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("_off", "").Replace("'", "''") + "'");
+                        // The lookup name drops one trailing "_T" or "_H", then every "_off"
+                        // (case-sensitive). "Road_T", "Road_H" and "Road_off_T" all become "Road".
+                        // "Road_T_off" becomes "Road_T" because the suffix is removed before the
+                        // replace, and a name such as "PATH" stays "PATH".
+                        System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(acLyrTblRec.Name, "_[TH]$", "").Replace("_off", "").Replace("'", "''") + "'");
 
                         if (row.Length == 0)
                         {
@@ -578,11 +580,11 @@ namespace CyroRio.UI
                         //برای هاشور و متن باید پسوند لایه مربوطه حذف شود
                         if (entity.GetType().Equals(typeof(Hatch)))
                         {
-                            layer = layer.TrimEnd('H').TrimEnd('_');
+                            layer = System.Text.RegularExpressions.Regex.Replace(layer, "_H$", "");
                         }
 
                         if (entity.GetType().Equals(typeof(DBText)))
-                            layer = layer.TrimEnd('T').TrimEnd('_');
+                            layer = System.Text.RegularExpressions.Regex.Replace(layer, "_T$", "");
 
                         System.Data.DataRow[] row = dataSet_standard.Tables["standard"].Select("Layer_DWG='" + layer.Replace("'", "''") + "'");
 
@@ -615,11 +617,10 @@ namespace CyroRio.UI
                         if (Convert.ToBoolean(flagTypes.Select("value=6")[0]["enabled"]) && row.Length > 0 && typ != "Hatch" && typ != "DBText")
                         {
                             // Check the linetype of the current layer against the standad dataset
-                            string linetype = row[0]["style_dwg"].ToString().ToLower();
-                            // "ByLayer" is matched case-sensitively, and style_dwg is compared
-                            // whole here, not split on commas as in CheckLayersWithStandard. With
-                            // a list such as "a,b", any explicit linetype is flagged.
-                            if (entity.Linetype != "ByLayer" && entity.Linetype.ToLower() != linetype)
+                            string[] linetype = row[0]["style_dwg"].ToString().ToLower().Split(',');
+                            // "ByLayer" is matched case-sensitively, and style_dwg is split on
+                            // commas as in CheckLayersWithStandard, so any listed linetype passes.
+                            if (entity.Linetype != "ByLayer" && !linetype.Contains(entity.Linetype.ToLower()))
                             {
                                 DataRow dr1 = objList.NewRow();
                                 dr1["featuretype"] = typ;

@@ -58,7 +58,7 @@ namespace CyroRio.Tests
         public void LayersCheckListsForeignWrongColourAndWrongLinetypeLayersAndSkipsFrozenOnes()
         {
             var rows = Check("LAYER name=Foo color=3\nLAYER name=Road color=2\nLAYER name=Trench color=30\nLTYPE name=Telbevex_DashDot\n" +
-                "LAYER name=Watercourse color=5 linetype=Telbevex_DashDot\nLAYER name=Pond color=9 frozen=1\n", 0, () => Properties.Settings.Default.ControlFrozenLayers = false);
+                "LAYER name=Watercourse color=5 linetype=Telbevex_DashDot\nLAYER name=Pond color=9 frozen=1\nLTYPE name=Telbevex_Dash\nLAYER name=FOOTPATH color=1 linetype=Telbevex_Dash\n", 0, () => Properties.Settings.Default.ControlFrozenLayers = false);
             Assert.Equal(new[] { "77:" + L("Foo"), "0:" + L("Road"), "3:" + L("Trench") }, rows);
         }
 
@@ -67,8 +67,9 @@ namespace CyroRio.Tests
         {
             var rows = Check("LAYER name=Road color=1\nLTYPE name=Telbevex_Dash\nLINE layer=Road color=3 start=0,0 end=10,0\n" +
                 "LINE layer=Road linetype=Telbevex_Dash start=0,5 end=10,5\nLINE layer=Road start=0,10 end=10,10\nLWPOLYLINE layer=Road ltscale=2 vertices=\"0,20;10,20\"\n" +
-                "HATCH layer=Pond_H pattern=LINE scale=2 loops=\"0,30;10,30;10,40\"\nHATCH layer=Pond_H pattern=XYZ loops=\"20,30;30,30;30,40\"\nHATCH layer=Pond_H pattern=LINE loops=\"40,30;50,30;50,40\"\n", 1);
-            Assert.Equal(new[] { "4:" + E(0), "6:" + E(1), "16:" + E(3), "79:" + E(4), "80:" + E(5) }, rows);
+                "HATCH layer=Pond_H pattern=LINE scale=2 loops=\"0,30;10,30;10,40\"\nHATCH layer=Pond_H pattern=XYZ loops=\"20,30;30,30;30,40\"\nHATCH layer=Pond_H pattern=LINE loops=\"40,30;50,30;50,40\"\n" +
+                "HATCH layer=FOOTPATH color=3 pattern=LINE loops=\"60,30;70,30;70,40\"\n", 1);
+            Assert.Equal(new[] { "4:" + E(0), "6:" + E(1), "4:" + E(7), "16:" + E(3), "79:" + E(4), "80:" + E(5) }, rows);
         }
 
         [Fact]
@@ -97,7 +98,8 @@ namespace CyroRio.Tests
                 "LWPOLYLINE layer=Building closed=1 vertices=\"20,0;30,0;30,10;20,10\"\nPOINT layer=Spot_Height at=0,0,5\nPOINT layer=Spot_Height at=10,0,5\n" +
                 "POINT layer=Spot_Height at=10,10,5\nPOINT layer=Spot_Height at=20,0,5\nPOINT layer=Spot_Height at=30,0,5\nINSERT name=Telbevex_WELL layer=Well at=50,0\n" +
                 "POINT layer=Spot_Height at=50,0,5\nINSERT name=Telbevex_WELL layer=Well at=60,0\nINSERT name=Telbevex_TREE layer=Tree at=70,0\n" +
-                "BLOCK name=Telbevex_Auxilary_STATION base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nINSERT name=Telbevex_Auxilary_STATION layer=Auxilary_STATION at=80,0\n", 73);
+                "BLOCK name=Telbevex_Auxilary_STATION base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nINSERT name=Telbevex_Auxilary_STATION layer=Auxilary_STATION at=80,0\n" +
+                "POLYLINE3D layer=Building closed=1 vertices=\"40,0,0;50,0,0;50,10,0\"\n", 73);
             Assert.Equal(new[] { "73:" + E(1), "74:" + E(9) }, rows);
         }
 
@@ -129,8 +131,11 @@ namespace CyroRio.Tests
             rows = Check("LAYER name=Sheet color=4\nLAYER name=Sheet_T color=4\nLAYER name=Boundary_Limit color=1\nCIRCLE layer=Sheet center=-50,-50 radius=1\n" +
                 "LINE layer=Sheet_T start=-60,-60 end=-70,-70\nLINE layer=Boundary_Limit start=-80,-80 end=-90,-90\nLWPOLYLINE layer=Boundary_Limit vertices=\"-100,-100;-200,-100;-200,-200\"\n" +
                 "LWPOLYLINE layer=Boundary_Limit closed=1 vertices=\"-10,-10;3000,-10;3000,3000;-10,3000\"\n" + Sheet(0, 0, 800, "A1") + Sheet(1000, 0, 500, "A2") +
-                Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5"), 56);
-            Assert.Equal(new[] { "58:" + E(0), "59:" + E(1), "65:" + E(2), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13) }, rows);
+                Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5") +
+                "POLYLINE3D layer=Boundary_Limit closed=1 vertices=\"-300,0,0;-200,0,0;-200,100,0\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"-300,200,0;-200,200,0;-200,300,0\"\n" +
+                "LWPOLYLINE layer=Sheet vertices=\"3000,0;3800,0\"\n", 56);
+            Assert.Equal(new[] { "58:" + E(0), "58:" + E(16), "59:" + E(1), "65:" + E(2), "65:" + E(15), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13),
+                "64:" + E(17), "67:" + E(17), "70:" + E(17) }, rows);
         }
 
         [Fact]
