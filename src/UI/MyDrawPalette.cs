@@ -811,10 +811,13 @@ namespace CyroRio.UI
                 if (toolStripButton_text.Checked)
                 {
                     AcadApplication acAppl = (AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
-                    // SendCommand runs these commands at once, while the feature's layer is current.
-                    // Each "\n" answers one -STYLE prompt.
+                    // SendCommand queues these commands; the host runs them after this handler
+                    // returns. Each "\n" answers one -STYLE prompt.
                     acAppl.ActiveDocument.SendCommand("-style\nTELBEVEX_NaskhC\nNASKHEC.SHX\n\n\n\ny\nn\n");
                     acAppl.ActiveDocument.SendCommand("KATEB\n");
+                    // The queued KATEB writes on the current layer, so the feature's layer stays
+                    // current instead of the one current before drawing.
+                    ocurrentid = currDB.Clayer;
                 }
                 using (cadDoc.LockDocument())
                 {
@@ -832,7 +835,7 @@ namespace CyroRio.UI
             finally
             {
                 // The layer that was current before drawing is put back on every path, including
-                // errors.
+                // errors, except after a text command was queued.
                 using (cadDoc.LockDocument())
                 {
                     currDB.Clayer = ocurrentid;

@@ -198,7 +198,8 @@ namespace CyroRio.Tests
             Assert.Equal("NASKHEC.SHX", ((TextStyleTableRecord)text.TextStyleId.GetObject(OpenMode.ForRead)).FileName);
             Assert.Equal("Spot_Text_T", text.Layer);
             Assert.Equal(7, Layer(s, "Spot_Text_T").Color.ColorIndex);
-            Assert.Equal("0", Clayer(s));
+            // The host runs the commands SendCommand queues after the handler returns: the text layer must still be current then.
+            Assert.Equal("Spot_Text_T", Clayer(s));
         }
         [Fact]
         public void ConvertMovesTheSelectionToTheFeatureLayerAndStandard()
