@@ -1074,7 +1074,8 @@ namespace CyroRio.UI
 
         private void dataGridView_featlist_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            if (dataGridView_featlist.Columns[e.ColumnIndex].DataPropertyName != "favorite")
+            // A header click gives -1 for the row or the column.
+            if (e.RowIndex < 0 || e.ColumnIndex < 0 || dataGridView_featlist.Columns[e.ColumnIndex].DataPropertyName != "favorite")
                 return;
             string apppath = _acadApp.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
             DataRowView drv = (DataRowView)dataGridView_featlist.Rows[e.RowIndex].DataBoundItem;
@@ -2718,8 +2719,8 @@ namespace CyroRio.UI
 
         private void dataGridView_search_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            // Only the select button in column 0 jumps to the feature.
-            if (e.ColumnIndex != 0)
+            // Only the select button in column 0 jumps to the feature; a header click has row -1.
+            if (e.ColumnIndex != 0 || e.RowIndex < 0)
                 return;
             DataRowView drv = (DataRowView)dataGridView_search.Rows[e.RowIndex].DataBoundItem;
             for (int i = 0; i < toolStripComboBox_category.Items.Count; i++)
@@ -2751,7 +2752,7 @@ namespace CyroRio.UI
 
         private void dataGridView_search_CellMouseDoubleClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            if (e.ColumnIndex == 0)
+            if (e.ColumnIndex == 0 || e.RowIndex < 0)
                 return;
             DataRowView drv = (DataRowView)dataGridView_search.Rows[e.RowIndex].DataBoundItem;
             for (int i = 0; i < toolStripComboBox_category.Items.Count; i++)

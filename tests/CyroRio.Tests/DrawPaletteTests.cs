@@ -105,6 +105,8 @@ namespace CyroRio.Tests
             {
                 var p = Open(new Session());
                 Call(p, "dataGridView_featlist_CellMouseClick", Cell(1, 1));
+                Call(p, "dataGridView_featlist_CellMouseClick", Cell(0, -1));
+                Call(p, "dataGridView_featlist_CellMouseClick", Cell(-1, 1));
                 Assert.Equal("0", saved());
                 Call(p, "dataGridView_featlist_CellMouseClick", Cell(0, 1));
                 Assert.Equal("1", saved());
@@ -123,6 +125,8 @@ namespace CyroRio.Tests
             box.Text = "contour";
             Assert.Equal(new[] { "Major Contour Line", "Minor Contour Line" }, Shown(p, "search"));
             Assert.Equal(100, Get<TableLayoutPanel>(p, "tableLayoutPanel2").RowStyles[3].Height);
+            Call(p, "dataGridView_search_CellMouseClick", Cell(0, -1));
+            Call(p, "dataGridView_search_CellMouseDoubleClick", Cell(1, -1));
             box.Text = "آبراهه";
             Call(p, "dataGridView_search_CellMouseClick", Cell(0, 0));
             Assert.Equal("Watercourse", Selected(p));
