@@ -1539,22 +1539,28 @@ namespace CyroRio.UI
             Thread.Sleep(1);
             System.Windows.Forms.Application.DoEvents();
             // Menu Tags 0, 1 and 2 pick drawing from a file, point-to-text conversion and density
-            // reduction.
-            switch (Convert.ToInt16(e.ClickedItem.Tag))
+            // reduction. The panel is enabled again even when the action throws.
+            try
             {
-                case 0:
-                    OpenFileDialog ofd = new OpenFileDialog();
-                    ofd.Filter="Delimited Text Files (*.txt)|*.txt";
+                switch (Convert.ToInt16(e.ClickedItem.Tag))
+                {
+                    case 0:
+                        OpenFileDialog ofd = new OpenFileDialog();
+                        ofd.Filter="Delimited Text Files (*.txt)|*.txt";
 
-                    DialogResult dlg = ofd.ShowDialog();
-                    if (dlg != System.Windows.Forms.DialogResult.OK) break;
-                    DrawSpotHeightFromFile(ofd.FileName);
-                    break;
-                case 1: ConvertSpotHeightToSpotText(); break;
-                case 2: DecreaseHeightPoints(); break;
+                        DialogResult dlg = ofd.ShowDialog();
+                        if (dlg != System.Windows.Forms.DialogResult.OK) break;
+                        DrawSpotHeightFromFile(ofd.FileName);
+                        break;
+                    case 1: ConvertSpotHeightToSpotText(); break;
+                    case 2: DecreaseHeightPoints(); break;
+                }
             }
-            tableLayoutPanel2.Enabled = true;
-            System.Windows.Forms.Application.DoEvents();
+            finally
+            {
+                tableLayoutPanel2.Enabled = true;
+                System.Windows.Forms.Application.DoEvents();
+            }
         }
         
         /// <summary>
@@ -1847,10 +1853,8 @@ namespace CyroRio.UI
                         string a = items1[0].Substring(4, 2);
                         if (z < 0)
                         {
-                            // Negative heights take their integer part from Floor(z)+1, padded to
-                            // six characters. For example, -123.4 gives "  -123", then "23", and
-                            // the label becomes "-23.40".
-                            a = (Math.Floor(z) + 1).ToString().PadLeft(6).Substring(4, 2);
+                            // Negative heights keep the digits of |z| and take a minus sign. For
+                            // example, -123.4 gives "23", and the label becomes "-23.40".
                             a = "-" + a;
                         }
                         string b = items1[1];

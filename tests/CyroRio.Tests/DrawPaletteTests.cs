@@ -231,6 +231,23 @@ namespace CyroRio.Tests
         }
 
         [Fact]
+        public void SpotHeightsFromAFileGetSignedLabelsAndABadLineLeavesThePaletteEnabled()
+        {
+            var s = new Session();
+            var p = Open(s);
+            string file = Path.Combine(Path.GetTempPath(), "draw-spots.txt");
+            var item = new ToolStripItemClickedEventArgs(Get<ToolStripMenuItem>(p, "toolStripMenuItem_spotheightfromfile"));
+            File.WriteAllLines(file, new[] { "P1,10,20,-5.2,c", "P2,30,20,-26,c", "P3,50,20,1234.567,c" });
+            Session.AnswerFileDialog(file);
+            Call(p, "toolStripDropDownButton_spotheight_DropDownItemClicked", item);
+            Assert.Equal(new[] { "-05.20", "-26.00", "34.57" }, s.Entities<DBText>().Select(t => t.TextString));
+            File.WriteAllLines(file, new[] { "P4,x,20,5,c" });
+            Session.AnswerFileDialog(file);
+            Assert.Throws<TargetInvocationException>(() => Call(p, "toolStripDropDownButton_spotheight_DropDownItemClicked", item));
+            Assert.True(Get<TableLayoutPanel>(p, "tableLayoutPanel2").Enabled);
+        }
+
+        [Fact]
         public void InfoNamesTheFeatureOfAPickedEntityByItsLayerWithoutTheSuffix()
         {
             var s = new Session("LAYER name=Spot_Text color=7\nLAYER name=Rock_H color=8\nLAYER name=Misc\nTEXT layer=Spot_Text at=0,0,0 height=2.5 text=\"34.57\"\n"
