@@ -1243,7 +1243,10 @@ namespace CyroRio.UI
                         }
                         catch (System.Exception)
                         {
+                            // Without the linetype the layer cannot be set up, so nothing is
+                            // converted.
                             ed.WriteMessage("\nخطا در فراخوانی فایل نوع خط!");
+                            return;
                         }
                     }
 

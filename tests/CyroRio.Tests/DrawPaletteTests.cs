@@ -228,6 +228,16 @@ namespace CyroRio.Tests
             Choose(p, "text", "Spot Text");
             Press(p, "convert", "W 49,49 60,55", "");
             Assert.Equal("Spot_Text_T", s.Entities<DBText>().Single().Layer);
+            string lin = Path.Combine(Support, "TELBEVEX.lin");
+            byte[] shipped = File.ReadAllBytes(lin);
+            File.Delete(lin);
+            try
+            {
+                Choose(p, "line", "Railway");
+                Press(p, "convert", "5,0", "");
+                Assert.Equal("Road", s.Entities<Polyline>().Single().Layer);
+            }
+            finally { File.WriteAllBytes(lin, shipped); }
         }
 
         [Fact]
