@@ -2160,8 +2160,9 @@ namespace CyroRio.UI
                 using (Transaction aTrans = currDB.TransactionManager.StartTransaction())
                 {
                     Entity ent = (Entity)aTrans.GetObject(per.ObjectId, OpenMode.ForRead);
+                    // A copy outside the drawing, still readable after this transaction ends.
                     if (ent is Polyline)
-                        pol = (Polyline)ent;
+                        pol = (Polyline)ent.Clone();
                     if (ent is Polyline2d)
                     {
                         Polyline2d ent2 = (Polyline2d)ent;
@@ -2172,8 +2173,8 @@ namespace CyroRio.UI
                 
                 
                 // Polygon selection only sees what is in view, so the drawing is zoomed to the
-                // boundary first.
-                ac.ZoomToObject(pol.ObjectId, false, 0.5);
+                // boundary first, by the picked id: pol is not in the drawing.
+                ac.ZoomToObject(per.ObjectId, false, 0.5);
                 
                 int color = Convert.ToInt16(drv[0]["color_dwg"]);
                 string layername = drv[0]["layer_dwg"].ToString();
