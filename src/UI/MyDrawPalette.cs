@@ -1910,8 +1910,8 @@ namespace CyroRio.UI
                 using (Transaction aTrans = currDB.TransactionManager.StartTransaction())
                 {
                     // Keeps lightweight and old-style polylines on the contour layer. Group-70
-                    // flags equal to exactly 8, the 3D-polyline flag, are left out, so every match
-                    // has a single elevation.
+                    // flags sharing a bit with 88 (3D polyline 8, 3D mesh 16, polyface mesh 64)
+                    // are left out, so every match has a single elevation.
                     TypedValue[] tv = new TypedValue[] { 
                         new TypedValue((int)DxfCode.Operator, "<and"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
@@ -1921,7 +1921,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2023,7 +2024,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2131,7 +2133,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2189,7 +2192,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2376,7 +2380,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2427,7 +2432,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),

@@ -258,6 +258,22 @@ namespace CyroRio.Tests
         }
 
         [Fact]
+        public void ContourLabelAndSheetIndexLeaveOutAClosed3DPolyline()
+        {
+            var s = new Session("LWPOLYLINE layer=Major_Contour_Line elevation=100 vertices=\"0,0;100,0\"\nLWPOLYLINE layer=Minor_Contour_Line elevation=105 vertices=\"0,10;100,10\"\n"
+                + "POLYLINE3D layer=Minor_Contour_Line closed=1 vertices=\"40,-5,95;60,-5,95;50,-8,95\"\n");
+            var p = Open(s);
+            InputQueue.Enqueue("50,-2", "50,2");
+            Call(p, "toolStripButton_majorcontourlabel_Click");
+            Assert.Equal(("100.00", "Major_Contour_Line_T"), s.Entities<MText>().Select(t => (t.Contents, t.Layer)).Single());
+            s = new Session("LWPOLYLINE layer=Boundary_Limit closed=1 vertices=\"0,0;1000,0;1000,700;0,700\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"900,650,0;1100,650,0;1100,750,0\"\n");
+            p = Open(s);
+            InputQueue.Enqueue("500,0");
+            Call(p, "toolStripButton_index_Click");
+            Assert.Equal(new[] { "A001", "A002", "A003", "A004" }, s.Entities<DBText>().Select(t => t.TextString));
+        }
+
+        [Fact]
         public void InfoNamesTheFeatureOfAPickedEntityByItsLayerWithoutTheSuffix()
         {
             var s = new Session("LAYER name=Spot_Text color=7\nLAYER name=Rock_H color=8\nLAYER name=Misc\nTEXT layer=Spot_Text at=0,0,0 height=2.5 text=\"34.57\"\n"
