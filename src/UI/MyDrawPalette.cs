@@ -765,6 +765,7 @@ namespace CyroRio.UI
                         ppo.AllowArbitraryInput = true;
 
                         PromptPointResult ppr = ed.GetPoint(ppo);
+                        if (ppr.Status != PromptStatus.OK) break;
 
                         // TraceBoundary builds a new boundary curve around the picked point. Only
                         // the first curve is used as the hatch boundary.
@@ -2535,6 +2536,7 @@ namespace CyroRio.UI
             // Only the smallest cells found (lowest diag among non-root rows) are used, and all
             // cells of that size are taken.
             DataRow[] firstLayerChildRows=ac.childsDT.Select("not parrentid=0", "diag asc");
+            if (firstLayerChildRows.Length == 0) return;
             short firstLayerDiag = Convert.ToInt16(firstLayerChildRows[0]["diag"]);
             firstLayerChildRows = ac.childsDT.Select("diag=" + firstLayerDiag.ToString());
 
