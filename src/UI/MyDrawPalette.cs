@@ -765,6 +765,7 @@ namespace CyroRio.UI
                         ppo.AllowArbitraryInput = true;
 
                         PromptPointResult ppr = ed.GetPoint(ppo);
+                        if (ppr.Status != PromptStatus.OK) break;
 
                         // TraceBoundary builds a new boundary curve around the picked point. Only
                         // the first curve is used as the hatch boundary.
@@ -811,10 +812,13 @@ namespace CyroRio.UI
                 if (toolStripButton_text.Checked)
                 {
                     AcadApplication acAppl = (AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
-                    // SendCommand runs these commands at once, while the feature's layer is current.
-                    // Each "\n" answers one -STYLE prompt.
+                    // SendCommand queues these commands; the host runs them after this handler
+                    // returns. Each "\n" answers one -STYLE prompt.
                     acAppl.ActiveDocument.SendCommand("-style\nTELBEVEX_NaskhC\nNASKHEC.SHX\n\n\n\ny\nn\n");
                     acAppl.ActiveDocument.SendCommand("KATEB\n");
+                    // The queued KATEB writes on the current layer, so the feature's layer stays
+                    // current instead of the one current before drawing.
+                    ocurrentid = currDB.Clayer;
                 }
                 using (cadDoc.LockDocument())
                 {
@@ -832,7 +836,7 @@ namespace CyroRio.UI
             finally
             {
                 // The layer that was current before drawing is put back on every path, including
-                // errors.
+                // errors, except after a text command was queued.
                 using (cadDoc.LockDocument())
                 {
                     currDB.Clayer = ocurrentid;
@@ -1071,7 +1075,8 @@ namespace CyroRio.UI
 
         private void dataGridView_featlist_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            if (dataGridView_featlist.Columns[e.ColumnIndex].DataPropertyName != "favorite")
+            // A header click gives -1 for the row or the column.
+            if (e.RowIndex < 0 || e.ColumnIndex < 0 || dataGridView_featlist.Columns[e.ColumnIndex].DataPropertyName != "favorite")
                 return;
             string apppath = _acadApp.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
             DataRowView drv = (DataRowView)dataGridView_featlist.Rows[e.RowIndex].DataBoundItem;
@@ -1239,7 +1244,10 @@ namespace CyroRio.UI
                         }
                         catch (System.Exception)
                         {
+                            // Without the linetype the layer cannot be set up, so nothing is
+                            // converted.
                             ed.WriteMessage("\nخطا در فراخوانی فایل نوع خط!");
+                            return;
                         }
                     }
 
@@ -1535,22 +1543,28 @@ namespace CyroRio.UI
             Thread.Sleep(1);
             System.Windows.Forms.Application.DoEvents();
             // Menu Tags 0, 1 and 2 pick drawing from a file, point-to-text conversion and density
-            // reduction.
-            switch (Convert.ToInt16(e.ClickedItem.Tag))
+            // reduction. The panel is enabled again even when the action throws.
+            try
             {
-                case 0:
-                    OpenFileDialog ofd = new OpenFileDialog();
-                    ofd.Filter="Delimited Text Files (*.txt)|*.txt";
+                switch (Convert.ToInt16(e.ClickedItem.Tag))
+                {
+                    case 0:
+                        OpenFileDialog ofd = new OpenFileDialog();
+                        ofd.Filter="Delimited Text Files (*.txt)|*.txt";
 
-                    DialogResult dlg = ofd.ShowDialog();
-                    if (dlg != System.Windows.Forms.DialogResult.OK) break;
-                    DrawSpotHeightFromFile(ofd.FileName);
-                    break;
-                case 1: ConvertSpotHeightToSpotText(); break;
-                case 2: DecreaseHeightPoints(); break;
+                        DialogResult dlg = ofd.ShowDialog();
+                        if (dlg != System.Windows.Forms.DialogResult.OK) break;
+                        DrawSpotHeightFromFile(ofd.FileName);
+                        break;
+                    case 1: ConvertSpotHeightToSpotText(); break;
+                    case 2: DecreaseHeightPoints(); break;
+                }
             }
-            tableLayoutPanel2.Enabled = true;
-            System.Windows.Forms.Application.DoEvents();
+            finally
+            {
+                tableLayoutPanel2.Enabled = true;
+                System.Windows.Forms.Application.DoEvents();
+            }
         }
         
         /// <summary>
@@ -1843,10 +1857,8 @@ namespace CyroRio.UI
                         string a = items1[0].Substring(4, 2);
                         if (z < 0)
                         {
-                            // Negative heights take their integer part from Floor(z)+1, padded to
-                            // six characters. For example, -123.4 gives "  -123", then "23", and
-                            // the label becomes "-23.40".
-                            a = (Math.Floor(z) + 1).ToString().PadLeft(6).Substring(4, 2);
+                            // Negative heights keep the digits of |z| and take a minus sign. For
+                            // example, -123.4 gives "23", and the label becomes "-23.40".
                             a = "-" + a;
                         }
                         string b = items1[1];
@@ -1899,8 +1911,8 @@ namespace CyroRio.UI
                 using (Transaction aTrans = currDB.TransactionManager.StartTransaction())
                 {
                     // Keeps lightweight and old-style polylines on the contour layer. Group-70
-                    // flags equal to exactly 8, the 3D-polyline flag, are left out, so every match
-                    // has a single elevation.
+                    // flags sharing a bit with 88 (3D polyline 8, 3D mesh 16, polyface mesh 64)
+                    // are left out, so every match has a single elevation.
                     TypedValue[] tv = new TypedValue[] { 
                         new TypedValue((int)DxfCode.Operator, "<and"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
@@ -1910,7 +1922,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2012,7 +2025,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2120,7 +2134,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2149,8 +2164,9 @@ namespace CyroRio.UI
                 using (Transaction aTrans = currDB.TransactionManager.StartTransaction())
                 {
                     Entity ent = (Entity)aTrans.GetObject(per.ObjectId, OpenMode.ForRead);
+                    // A copy outside the drawing, still readable after this transaction ends.
                     if (ent is Polyline)
-                        pol = (Polyline)ent;
+                        pol = (Polyline)ent.Clone();
                     if (ent is Polyline2d)
                     {
                         Polyline2d ent2 = (Polyline2d)ent;
@@ -2161,8 +2177,8 @@ namespace CyroRio.UI
                 
                 
                 // Polygon selection only sees what is in view, so the drawing is zoomed to the
-                // boundary first.
-                ac.ZoomToObject(pol.ObjectId, false, 0.5);
+                // boundary first, by the picked id: pol is not in the drawing.
+                ac.ZoomToObject(per.ObjectId, false, 0.5);
                 
                 int color = Convert.ToInt16(drv[0]["color_dwg"]);
                 string layername = drv[0]["layer_dwg"].ToString();
@@ -2177,7 +2193,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2364,7 +2381,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2415,7 +2433,8 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2517,6 +2536,7 @@ namespace CyroRio.UI
             // Only the smallest cells found (lowest diag among non-root rows) are used, and all
             // cells of that size are taken.
             DataRow[] firstLayerChildRows=ac.childsDT.Select("not parrentid=0", "diag asc");
+            if (firstLayerChildRows.Length == 0) return;
             short firstLayerDiag = Convert.ToInt16(firstLayerChildRows[0]["diag"]);
             firstLayerChildRows = ac.childsDT.Select("diag=" + firstLayerDiag.ToString());
 
@@ -2715,8 +2735,8 @@ namespace CyroRio.UI
 
         private void dataGridView_search_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            // Only the select button in column 0 jumps to the feature.
-            if (e.ColumnIndex != 0)
+            // Only the select button in column 0 jumps to the feature; a header click has row -1.
+            if (e.ColumnIndex != 0 || e.RowIndex < 0)
                 return;
             DataRowView drv = (DataRowView)dataGridView_search.Rows[e.RowIndex].DataBoundItem;
             for (int i = 0; i < toolStripComboBox_category.Items.Count; i++)
@@ -2748,7 +2768,7 @@ namespace CyroRio.UI
 
         private void dataGridView_search_CellMouseDoubleClick(object sender, DataGridViewCellMouseEventArgs e)
         {
-            if (e.ColumnIndex == 0)
+            if (e.ColumnIndex == 0 || e.RowIndex < 0)
                 return;
             DataRowView drv = (DataRowView)dataGridView_search.Rows[e.RowIndex].DataBoundItem;
             for (int i = 0; i < toolStripComboBox_category.Items.Count; i++)

@@ -105,6 +105,8 @@ namespace CyroRio.Tests
             {
                 var p = Open(new Session());
                 Call(p, "dataGridView_featlist_CellMouseClick", Cell(1, 1));
+                Call(p, "dataGridView_featlist_CellMouseClick", Cell(0, -1));
+                Call(p, "dataGridView_featlist_CellMouseClick", Cell(-1, 1));
                 Assert.Equal("0", saved());
                 Call(p, "dataGridView_featlist_CellMouseClick", Cell(0, 1));
                 Assert.Equal("1", saved());
@@ -123,6 +125,8 @@ namespace CyroRio.Tests
             box.Text = "contour";
             Assert.Equal(new[] { "Major Contour Line", "Minor Contour Line" }, Shown(p, "search"));
             Assert.Equal(100, Get<TableLayoutPanel>(p, "tableLayoutPanel2").RowStyles[3].Height);
+            Call(p, "dataGridView_search_CellMouseClick", Cell(0, -1));
+            Call(p, "dataGridView_search_CellMouseDoubleClick", Cell(1, -1));
             box.Text = "آبراهه";
             Call(p, "dataGridView_search_CellMouseClick", Cell(0, 0));
             Assert.Equal("Watercourse", Selected(p));
@@ -198,7 +202,8 @@ namespace CyroRio.Tests
             Assert.Equal("NASKHEC.SHX", ((TextStyleTableRecord)text.TextStyleId.GetObject(OpenMode.ForRead)).FileName);
             Assert.Equal("Spot_Text_T", text.Layer);
             Assert.Equal(7, Layer(s, "Spot_Text_T").Color.ColorIndex);
-            Assert.Equal("0", Clayer(s));
+            // The host runs the commands SendCommand queues after the handler returns: the text layer must still be current then.
+            Assert.Equal("Spot_Text_T", Clayer(s));
         }
         [Fact]
         public void ConvertMovesTheSelectionToTheFeatureLayerAndStandard()
@@ -223,6 +228,49 @@ namespace CyroRio.Tests
             Choose(p, "text", "Spot Text");
             Press(p, "convert", "W 49,49 60,55", "");
             Assert.Equal("Spot_Text_T", s.Entities<DBText>().Single().Layer);
+            string lin = Path.Combine(Support, "TELBEVEX.lin");
+            byte[] shipped = File.ReadAllBytes(lin);
+            File.Delete(lin);
+            try
+            {
+                Choose(p, "line", "Railway");
+                Press(p, "convert", "5,0", "");
+                Assert.Equal("Road", s.Entities<Polyline>().Single().Layer);
+            }
+            finally { File.WriteAllBytes(lin, shipped); }
+        }
+
+        [Fact]
+        public void SpotHeightsFromAFileGetSignedLabelsAndABadLineLeavesThePaletteEnabled()
+        {
+            var s = new Session();
+            var p = Open(s);
+            string file = Path.Combine(Path.GetTempPath(), "draw-spots.txt");
+            var item = new ToolStripItemClickedEventArgs(Get<ToolStripMenuItem>(p, "toolStripMenuItem_spotheightfromfile"));
+            File.WriteAllLines(file, new[] { "P1,10,20,-5.2,c", "P2,30,20,-26,c", "P3,50,20,1234.567,c" });
+            Session.AnswerFileDialog(file);
+            Call(p, "toolStripDropDownButton_spotheight_DropDownItemClicked", item);
+            Assert.Equal(new[] { "-05.20", "-26.00", "34.57" }, s.Entities<DBText>().Select(t => t.TextString));
+            File.WriteAllLines(file, new[] { "P4,x,20,5,c" });
+            Session.AnswerFileDialog(file);
+            Assert.Throws<TargetInvocationException>(() => Call(p, "toolStripDropDownButton_spotheight_DropDownItemClicked", item));
+            Assert.True(Get<TableLayoutPanel>(p, "tableLayoutPanel2").Enabled);
+        }
+
+        [Fact]
+        public void ContourLabelAndSheetIndexLeaveOutAClosed3DPolyline()
+        {
+            var s = new Session("LWPOLYLINE layer=Major_Contour_Line elevation=100 vertices=\"0,0;100,0\"\nLWPOLYLINE layer=Minor_Contour_Line elevation=105 vertices=\"0,10;100,10\"\n"
+                + "POLYLINE3D layer=Minor_Contour_Line closed=1 vertices=\"40,-5,95;60,-5,95;50,-8,95\"\n");
+            var p = Open(s);
+            InputQueue.Enqueue("50,-2", "50,2");
+            Call(p, "toolStripButton_majorcontourlabel_Click");
+            Assert.Equal(("100.00", "Major_Contour_Line_T"), s.Entities<MText>().Select(t => (t.Contents, t.Layer)).Single());
+            s = new Session("LWPOLYLINE layer=Boundary_Limit closed=1 vertices=\"0,0;1000,0;1000,700;0,700\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"900,650,0;1100,650,0;1100,750,0\"\n");
+            p = Open(s);
+            InputQueue.Enqueue("500,0");
+            Call(p, "toolStripButton_index_Click");
+            Assert.Equal(new[] { "A001", "A002", "A003", "A004" }, s.Entities<DBText>().Select(t => t.TextString));
         }
 
         [Fact]
