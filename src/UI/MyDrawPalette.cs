@@ -1857,8 +1857,11 @@ namespace CyroRio.UI
                         string a = items1[0].Substring(4, 2);
                         if (z < 0)
                         {
-                            // Negative heights keep the digits of |z| and take a minus sign. For
-                            // example, -123.4 gives "23", and the label becomes "-23.40".
+                            // Negative heights take their integer part from -Ceiling(z), the
+                            // whole metres of |z|, padded with zeros to six characters. For
+                            // example, -123.4 gives "000123", then "23", and the label becomes
+                            // "-23.40"; -5.2 gives "-05.20".
+                            a = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
                             a = "-" + a;
                         }
                         string b = items1[1];
