@@ -224,8 +224,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set => position = value;
         }
         internal Point3d Anchor => IsDefaultAlignment ? position : AlignmentPoint;
-        internal override NetTopologySuite.Geometries.Geometry Shape() => TextBox.Polygon(ExtentPoints().ToList());
-        internal override IEnumerable<Point3d> ExtentPoints() => TextBox.Corners(Position, Width, Height, Rotation, AttachmentPoint.BaseLeft);
+        /// <summary>An empty text has no extents in the host (Bounds null), so it has no shape to select either.</summary>
+        internal override NetTopologySuite.Geometries.Geometry Shape() => TextString.Length == 0 ? null : TextBox.Polygon(ExtentPoints().ToList());
+        internal override IEnumerable<Point3d> ExtentPoints() => TextString.Length == 0 ? new Point3d[0] : TextBox.Corners(Position, Width, Height, Rotation, AttachmentPoint.BaseLeft);
         internal override IEnumerable<Point3d> StretchPoints() { yield return Anchor; }
         internal override void Transform(Matrix3d m)
         {
