@@ -42,8 +42,9 @@ namespace CyroRio.UI
             };
                 SelectionFilter filter = new SelectionFilter(filList);
                 PromptSelectionResult res = ed.SelectAll(filter);
-                // A cancelled or empty selection returns 0 before any transaction starts.
-                if (res.Status != PromptStatus.OK) return 0;
+                // A cancelled or empty selection stops the meter and returns 0 before any
+                // transaction starts.
+                if (res.Status != PromptStatus.OK) { pm.Stop(); return 0; }
 
                 pm.SetLimit(res.Value.Count);
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
@@ -157,7 +158,7 @@ namespace CyroRio.UI
             };
                 SelectionFilter filter = new SelectionFilter(filList);
                 PromptSelectionResult res = ed.SelectAll(filter);
-                if (res.Status != PromptStatus.OK) return 0;
+                if (res.Status != PromptStatus.OK) { pm.Stop(); return 0; }
 
                 pm.SetLimit(res.Value.Count);
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
@@ -342,6 +343,9 @@ namespace CyroRio.UI
                         foreach (ObjectId obj in resText.Value.GetObjectIds())
                         {
                             Entity ent = (Entity)tr.GetObject(obj, OpenMode.ForRead);
+                            // An empty text has no bounds and gets no point, so it counts as no
+                            // identifier.
+                            if (ent.Bounds == null) continue;
                             // The centre is the midpoint of the text's bounding box, with Z forced
                             // to 0. Bounds from (10,20) to (14,22) give (12,21,0).
                             Point3d point = new Point3d(
@@ -362,50 +366,52 @@ namespace CyroRio.UI
             {
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
-                    foreach (ObjectId obj in res.Value.GetObjectIds())
+                    try
                     {
-                        Entity ent = (Entity)tr.GetObject(obj, OpenMode.ForRead);
-
-                        // The short type name is the last segment of the full name;
-                        // "Autodesk.AutoCAD.DatabaseServices.Polyline2d" gives "Polyline2d".
-                        string[] entTypePart = ent.GetType().ToString().Split('.');
-                        string entType = entTypePart[entTypePart.Length - 1];
-
-                        #region Closed entity test
-                        // Each check reads its enabled switch from flagTypes by value. A missing
-                        // row for that value throws IndexOutOfRangeException at the [0] index.
-                        if (Convert.ToBoolean(flagTypes.Select("value=8")[0]["enabled"]))
+                        foreach (ObjectId obj in res.Value.GetObjectIds())
                         {
-                            // Any type whose name lacks "polyline" is flagged and skipped.
-                            // Polyline3d passes here but matches neither of the closed tests
-                            // below.
-                            if (!entType.ToLower().Contains("polyline"))
+                            Entity ent = (Entity)tr.GetObject(obj, OpenMode.ForRead);
+
+                            // The short type name is the last segment of the full name;
+                            // "Autodesk.AutoCAD.DatabaseServices.Polyline2d" gives "Polyline2d".
+                            string[] entTypePart = ent.GetType().ToString().Split('.');
+                            string entType = entTypePart[entTypePart.Length - 1];
+
+                            #region Closed entity test
+                            // Each check reads its enabled switch from flagTypes by value. A missing
+                            // row for that value throws IndexOutOfRangeException at the [0] index.
+                            if (Convert.ToBoolean(flagTypes.Select("value=8")[0]["enabled"]))
                             {
-                                #region Add landbase flag
-                                DataRow rowTmp = objList.NewRow();
-                                rowTmp["featuretype"] = entType;
-                                rowTmp["featurelayer"] = ent.Layer;
-                                rowTmp["featurehandle"] = ent.Handle.Value;
-                                rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(8).Name;
-                                rowTmp["flagtypeid"] = 8;
-                                rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(8).Category;
-                                objList.Rows.Add(rowTmp);
-                                #endregion
-                                flagCounter++;
-                                continue;
+                                // Any type whose name lacks "polyline" is flagged and skipped.
+                                // Polyline3d passes here and is outlined with the 2D polylines
+                                // below.
+                                if (!entType.ToLower().Contains("polyline"))
+                                {
+                                    #region Add landbase flag
+                                    DataRow rowTmp = objList.NewRow();
+                                    rowTmp["featuretype"] = entType;
+                                    rowTmp["featurelayer"] = ent.Layer;
+                                    rowTmp["featurehandle"] = ent.Handle.Value;
+                                    rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(8).Name;
+                                    rowTmp["flagtypeid"] = 8;
+                                    rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(8).Category;
+                                    objList.Rows.Add(rowTmp);
+                                    #endregion
+                                    flagCounter++;
+                                    continue;
+                                }
                             }
-                        }
-                        #endregion
+                            #endregion
 
-                        Point3dCollection polVert = new Point3dCollection();
+                            Point3dCollection polVert = new Point3dCollection();
 
-                        #region Polyline entity Opened/Closed test
-                        if (Convert.ToBoolean(flagTypes.Select("value=9")[0]["enabled"]))
-                        {
+                            #region Polyline entity Opened/Closed test
+                            // The vertex list is filled whether or not the flag-9 closed test is
+                            // enabled; with it disabled an open polyline is outlined as if closed.
                             if (entType.ToLower().Equals("polyline"))
                             {
                                 Polyline pl = (Polyline)tr.GetObject(obj, OpenMode.ForRead);
-                                if (!pl.Closed)
+                                if (!pl.Closed && Convert.ToBoolean(flagTypes.Select("value=9")[0]["enabled"]))
                                 {
                                     #region Add landbase flag
                                     DataRow rowTmp = objList.NewRow();
@@ -435,18 +441,14 @@ namespace CyroRio.UI
                                     polVert.Add(pl.StartPoint);
                                 }
                             }
-                        }
-                        #endregion
+                            #endregion
 
-                        #region Polyline2d entity Opened/Closed test
-                        if (Convert.ToBoolean(flagTypes.Select("value=9")[0]["enabled"]))
-                        {
-                            if (entType.ToLower().Equals("polyline2d"))
+                            #region Polyline2d entity Opened/Closed test
+                            if (entType.ToLower().Equals("polyline2d") || entType.ToLower().Equals("polyline3d"))
                             {
 
                                 Curve plCurve = (Curve)tr.GetObject(obj, OpenMode.ForRead);
-                                Polyline2d pl = (Polyline2d)tr.GetObject(obj, OpenMode.ForRead);
-                                if (!pl.Closed)
+                                if (!plCurve.Closed && Convert.ToBoolean(flagTypes.Select("value=9")[0]["enabled"]))
                                 {
                                     #region Add landbase flag
                                     DataRow rowTmp = objList.NewRow();
@@ -463,217 +465,223 @@ namespace CyroRio.UI
                                 }
                                 else
                                 {
-                                    // A 2D polyline is outlined by the control points of its
+                                    // A 2D or 3D polyline is outlined by the control points of its
                                     // spline, then closed with its start point. Unlike the
                                     // lightweight case, duplicate points are kept.
-                                    for (int i = 0; i < ((Polyline2d)plCurve).Spline.NumControlPoints; i++)
+                                    for (int i = 0; i < plCurve.Spline.NumControlPoints; i++)
                                     {
-                                        polVert.Add(((Polyline2d)plCurve).Spline.GetControlPointAt(i));
+                                        polVert.Add(plCurve.Spline.GetControlPointAt(i));
                                     }
                                     polVert.Add(plCurve.StartPoint);
                                 }
                             }
-                        }
-                        #endregion
+                            #endregion
 
-                        #region Search for DbPoint that have Identify_Code Text
-                        filList = new TypedValue[4] {
-                         new TypedValue((int)DxfCode.Operator, "<and"),
-                         new TypedValue((int)DxfCode.Start, "POINT"),
-                         new TypedValue((int)DxfCode.LayerName, "Identify_Code"),
-                         new TypedValue((int)DxfCode.Operator, "and>"),
-                        };
-                        SelectionFilter filter1 = new SelectionFilter(filList);
-                        #endregion
+                            #region Search for DbPoint that have Identify_Code Text
+                            filList = new TypedValue[4] {
+                             new TypedValue((int)DxfCode.Operator, "<and"),
+                             new TypedValue((int)DxfCode.Start, "POINT"),
+                             new TypedValue((int)DxfCode.LayerName, "Identify_Code"),
+                             new TypedValue((int)DxfCode.Operator, "and>"),
+                            };
+                            SelectionFilter filter1 = new SelectionFilter(filList);
+                            #endregion
 
-                        #region Search for Text that have Identify_Code Layer
-                        filList = new TypedValue[4] {
-                         new TypedValue((int)DxfCode.Operator, "<and"),
-                         new TypedValue((int)DxfCode.Start, "TEXT"),
-                         new TypedValue((int)DxfCode.LayerName, "Identify_Code"),
-                         new TypedValue((int)DxfCode.Operator, "and>"),
-                        };
-                        SelectionFilter filter2 = new SelectionFilter(filList);
-                        #endregion
+                            #region Search for Text that have Identify_Code Layer
+                            filList = new TypedValue[4] {
+                             new TypedValue((int)DxfCode.Operator, "<and"),
+                             new TypedValue((int)DxfCode.Start, "TEXT"),
+                             new TypedValue((int)DxfCode.LayerName, "Identify_Code"),
+                             new TypedValue((int)DxfCode.Operator, "and>"),
+                            };
+                            SelectionFilter filter2 = new SelectionFilter(filList);
+                            #endregion
 
-                        #region Select Identifier Point
-                        // The polygon is the vertex list filled by the flag-9 branches above,
-                        // closed by repeating the start point. Those branches are the only place
-                        // the list is filled.
-                        PromptSelectionResult res1 = ed.SelectCrossingPolygon(polVert, filter1);
+                            #region Select Identifier Point
+                            // The polygon is the vertex list filled by the polyline branches above,
+                            // closed by repeating the start point. Those branches are the only place
+                            // the list is filled.
+                            PromptSelectionResult res1 = ed.SelectCrossingPolygon(polVert, filter1);
 
-                        // A failed selection and an empty one are both reported as flag 10, and
-                        // either ends the checks for this boundary.
-                        if (Convert.ToBoolean(flagTypes.Select("value=10")[0]["enabled"]))
-                        {
-                            if (res1.Status != PromptStatus.OK)
+                            // A failed selection and an empty one are both reported as flag 10, and
+                            // either ends the checks for this boundary.
+                            if (Convert.ToBoolean(flagTypes.Select("value=10")[0]["enabled"]))
                             {
-                                #region Add landbase flag
-                                DataRow rowTmp = objList.NewRow();
-                                rowTmp["featuretype"] = entType;
-                                rowTmp["featurelayer"] = ent.Layer;
-                                rowTmp["featurehandle"] = ent.Handle.Value;
-                                rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
-                                rowTmp["flagtypeid"] = 10;
-                                rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
-                                objList.Rows.Add(rowTmp);
-                                #endregion
-                                flagCounter++;
-                                continue;
-                            }
-                            else if (res1.Value.Count == 0)
-                            {
-                                #region Add landbase flag
-                                DataRow rowTmp = objList.NewRow();
-                                rowTmp["featuretype"] = entType;
-                                rowTmp["featurelayer"] = ent.Layer;
-                                rowTmp["featurehandle"] = ent.Handle.Value;
-                                rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
-                                rowTmp["flagtypeid"] = 10;
-                                rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
-                                objList.Rows.Add(rowTmp);
-                                #endregion
-                                flagCounter++;
-                                continue;
-                            }
-                        }
-
-                        // More than one identifier point inside a boundary is flag 11. Label
-                        // checks then stop for that boundary.
-                        if (Convert.ToBoolean(flagTypes.Select("value=11")[0]["enabled"]))
-                        {
-                            if (res1.Value.Count > 1)
-                            {
-                                #region Add landbase flag
-                                DataRow rowTmp = objList.NewRow();
-                                rowTmp["featuretype"] = entType;
-                                rowTmp["featurelayer"] = ent.Layer;
-                                rowTmp["featurehandle"] = ent.Handle.Value;
-                                rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(11).Name;
-                                rowTmp["flagtypeid"] = 11;
-                                rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(11).Category;
-                                objList.Rows.Add(rowTmp);
-                                #endregion
-                                flagCounter++;
-                                continue;
-                            }
-                        }
-                        #endregion
-
-                        #region Select association Text near Identifier Point
-                        if (res1.Value.Count == 1)
-                        {
-                            DBPoint dbp = (DBPoint)tr.GetObject(res1.Value.GetObjectIds()[0], OpenMode.ForRead);
-                            // res is reused here. The foreach above iterates the array
-                            // GetObjectIds returned before the loop began, so reassigning res does
-                            // not change which boundaries are visited. The 1.5 radius is in
-                            // drawing units around the identifier point.
-                            res = additions.SelectObjectsByRadius(dbp.Position, 1.5, filter2);
-
-                            // When no text lies within the radius of the identifier point, the
-                            // boundary gets the same flag 10 as a missing point.
-                            if (res.Status == PromptStatus.OK)
-                            {
-                                // Only the first text found within the radius is checked; any
-                                // other text near the same point is not examined.
-                                DBText text = (DBText)tr.GetObject(res.Value.GetObjectIds()[0], OpenMode.ForRead);
-                                // Each failed text check moves on to the next boundary. A label
-                                // therefore reports at most one of flags 12, 13 and 14, tested in
-                                // that order.
-                                if (Convert.ToBoolean(flagTypes.Select("value=12")[0]["enabled"]))
+                                if (res1.Status != PromptStatus.OK)
                                 {
-                                    // A valid identifier is 15 characters after trimming: 6 read
-                                    // by the first number, 7 by the second, and a 2-character
-                                    // suffix checked by flag 13.
-                                    if (text.TextString.Trim().Length != 15)
-                                    {
-                                        #region Add landbase flag
-                                        DataRow rowTmp = objList.NewRow();
-                                        rowTmp["featuretype"] = "Text";
-                                        rowTmp["featurelayer"] = text.Layer;
-                                        rowTmp["featurehandle"] = text.Handle.Value;
-                                        rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(12).Name;
-                                        rowTmp["flagtypeid"] = 12;
-                                        rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(12).Category;
-                                        objList.Rows.Add(rowTmp);
-                                        #endregion
-                                        flagCounter++;
-                                        continue;
-                                    }
+                                    #region Add landbase flag
+                                    DataRow rowTmp = objList.NewRow();
+                                    rowTmp["featuretype"] = entType;
+                                    rowTmp["featurelayer"] = ent.Layer;
+                                    rowTmp["featurehandle"] = ent.Handle.Value;
+                                    rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
+                                    rowTmp["flagtypeid"] = 10;
+                                    rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
+                                    objList.Rows.Add(rowTmp);
+                                    #endregion
+                                    flagCounter++;
+                                    continue;
                                 }
-
-                                if (Convert.ToBoolean(flagTypes.Select("value=13")[0]["enabled"]))
+                                else if (res1.Value.Count == 0)
                                 {
-                                    if (!text.TextString.EndsWith("38") && !text.TextString.EndsWith("39") && !text.TextString.EndsWith("40") && !text.TextString.EndsWith("41"))
-                                    {
-                                        #region Add landbase flag
-                                        DataRow rowTmp = objList.NewRow();
-                                        rowTmp["featuretype"] = "Text";
-                                        rowTmp["featurelayer"] = text.Layer;
-                                        rowTmp["featurehandle"] = text.Handle.Value;
-                                        rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(13).Name;
-                                        rowTmp["flagtypeid"] = 13;
-                                        rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(13).Category;
-                                        objList.Rows.Add(rowTmp);
-                                        #endregion
-                                        flagCounter++;
-                                        continue;
-                                    }
-                                }
-
-                                if (Convert.ToBoolean(flagTypes.Select("value=14")[0]["enabled"]))
-                                {
-                                    try
-                                    {
-                                        double lat = Convert.ToDouble(text.TextString.Substring(0, 6));
-                                        double lon = Convert.ToDouble(text.TextString.Substring(6, 7));
-                                    }
-                                    catch
-                                    {
-                                        #region Add landbase flag
-                                        DataRow rowTmp = objList.NewRow();
-                                        rowTmp["featuretype"] = "Text";
-                                        rowTmp["featurelayer"] = text.Layer;
-                                        rowTmp["featurehandle"] = text.Handle.Value;
-                                        rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(14).Name;
-                                        rowTmp["flagtypeid"] = 14;
-                                        rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(14).Category;
-                                        objList.Rows.Add(rowTmp);
-                                        #endregion
-                                        flagCounter++;
-                                    }
+                                    #region Add landbase flag
+                                    DataRow rowTmp = objList.NewRow();
+                                    rowTmp["featuretype"] = entType;
+                                    rowTmp["featurelayer"] = ent.Layer;
+                                    rowTmp["featurehandle"] = ent.Handle.Value;
+                                    rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
+                                    rowTmp["flagtypeid"] = 10;
+                                    rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
+                                    objList.Rows.Add(rowTmp);
+                                    #endregion
+                                    flagCounter++;
+                                    continue;
                                 }
                             }
-                            else
+
+                            // More than one identifier point inside a boundary is flag 11. Label
+                            // checks then stop for that boundary. With flag 10 disabled a failed
+                            // selection has no value and ends the checks for this boundary here and
+                            // below.
+                            if (Convert.ToBoolean(flagTypes.Select("value=11")[0]["enabled"]))
                             {
-                                #region Add landbase flag
-                                DataRow rowTmp = objList.NewRow();
-                                rowTmp["featuretype"] = entType;
-                                rowTmp["featurelayer"] = ent.Layer;
-                                rowTmp["featurehandle"] = ent.Handle.Value;
-                                rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
-                                rowTmp["flagtypeid"] = 10;
-                                rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
-                                objList.Rows.Add(rowTmp);
-                                #endregion
-                                flagCounter++;
+                                if (res1.Status == PromptStatus.OK && res1.Value.Count > 1)
+                                {
+                                    #region Add landbase flag
+                                    DataRow rowTmp = objList.NewRow();
+                                    rowTmp["featuretype"] = entType;
+                                    rowTmp["featurelayer"] = ent.Layer;
+                                    rowTmp["featurehandle"] = ent.Handle.Value;
+                                    rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(11).Name;
+                                    rowTmp["flagtypeid"] = 11;
+                                    rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(11).Category;
+                                    objList.Rows.Add(rowTmp);
+                                    #endregion
+                                    flagCounter++;
+                                    continue;
+                                }
                             }
+                            #endregion
+
+                            #region Select association Text near Identifier Point
+                            if (res1.Status == PromptStatus.OK && res1.Value.Count == 1)
+                            {
+                                DBPoint dbp = (DBPoint)tr.GetObject(res1.Value.GetObjectIds()[0], OpenMode.ForRead);
+                                // res is reused here. The foreach above iterates the array
+                                // GetObjectIds returned before the loop began, so reassigning res does
+                                // not change which boundaries are visited. The 1.5 radius is in
+                                // drawing units around the identifier point.
+                                res = additions.SelectObjectsByRadius(dbp.Position, 1.5, filter2);
+
+                                // When no text lies within the radius of the identifier point, the
+                                // boundary gets the same flag 10 as a missing point.
+                                if (res.Status == PromptStatus.OK)
+                                {
+                                    // Only the first text found within the radius is checked; any
+                                    // other text near the same point is not examined.
+                                    DBText text = (DBText)tr.GetObject(res.Value.GetObjectIds()[0], OpenMode.ForRead);
+                                    // Each failed text check moves on to the next boundary. A label
+                                    // therefore reports at most one of flags 12, 13 and 14, tested in
+                                    // that order.
+                                    if (Convert.ToBoolean(flagTypes.Select("value=12")[0]["enabled"]))
+                                    {
+                                        // A valid identifier is 15 characters after trimming: 6 read
+                                        // by the first number, 7 by the second, and a 2-character
+                                        // suffix checked by flag 13.
+                                        if (text.TextString.Trim().Length != 15)
+                                        {
+                                            #region Add landbase flag
+                                            DataRow rowTmp = objList.NewRow();
+                                            rowTmp["featuretype"] = "Text";
+                                            rowTmp["featurelayer"] = text.Layer;
+                                            rowTmp["featurehandle"] = text.Handle.Value;
+                                            rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(12).Name;
+                                            rowTmp["flagtypeid"] = 12;
+                                            rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(12).Category;
+                                            objList.Rows.Add(rowTmp);
+                                            #endregion
+                                            flagCounter++;
+                                            continue;
+                                        }
+                                    }
+
+                                    if (Convert.ToBoolean(flagTypes.Select("value=13")[0]["enabled"]))
+                                    {
+                                        if (!text.TextString.EndsWith("38") && !text.TextString.EndsWith("39") && !text.TextString.EndsWith("40") && !text.TextString.EndsWith("41"))
+                                        {
+                                            #region Add landbase flag
+                                            DataRow rowTmp = objList.NewRow();
+                                            rowTmp["featuretype"] = "Text";
+                                            rowTmp["featurelayer"] = text.Layer;
+                                            rowTmp["featurehandle"] = text.Handle.Value;
+                                            rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(13).Name;
+                                            rowTmp["flagtypeid"] = 13;
+                                            rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(13).Category;
+                                            objList.Rows.Add(rowTmp);
+                                            #endregion
+                                            flagCounter++;
+                                            continue;
+                                        }
+                                    }
+
+                                    if (Convert.ToBoolean(flagTypes.Select("value=14")[0]["enabled"]))
+                                    {
+                                        try
+                                        {
+                                            double lat = Convert.ToDouble(text.TextString.Substring(0, 6));
+                                            double lon = Convert.ToDouble(text.TextString.Substring(6, 7));
+                                        }
+                                        catch
+                                        {
+                                            #region Add landbase flag
+                                            DataRow rowTmp = objList.NewRow();
+                                            rowTmp["featuretype"] = "Text";
+                                            rowTmp["featurelayer"] = text.Layer;
+                                            rowTmp["featurehandle"] = text.Handle.Value;
+                                            rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(14).Name;
+                                            rowTmp["flagtypeid"] = 14;
+                                            rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(14).Category;
+                                            objList.Rows.Add(rowTmp);
+                                            #endregion
+                                            flagCounter++;
+                                        }
+                                    }
+                                }
+                                else
+                                {
+                                    #region Add landbase flag
+                                    DataRow rowTmp = objList.NewRow();
+                                    rowTmp["featuretype"] = entType;
+                                    rowTmp["featurelayer"] = ent.Layer;
+                                    rowTmp["featurehandle"] = ent.Handle.Value;
+                                    rowTmp["flagtype"] = Classes.MyFlagTypes.GetItemByValue(10).Name;
+                                    rowTmp["flagtypeid"] = 10;
+                                    rowTmp["flagcategory"] = Classes.MyFlagTypes.GetItemByValue(10).Category;
+                                    objList.Rows.Add(rowTmp);
+                                    #endregion
+                                    flagCounter++;
+                                }
+                            }
+                            else { continue; }
+                            #endregion
                         }
-                        else { continue; }
-                        #endregion
                     }
-                    #region Erase 3DPoin on label center text
-                    // The helper points are erased in the same transaction as the boundary checks.
-                    // This happens only after every boundary has been tested, because each
-                    // boundary's selection needs all of them present.
-                    foreach (ObjectId id in idsToErase)
+                    finally
                     {
-                        Entity ent = (Entity)tr.GetObject(id, OpenMode.ForWrite);
-                        ent.Erase();
-                    }
-                    #endregion
+                        #region Erase 3DPoin on label center text
+                        // The helper points are erased in the same transaction as the boundary
+                        // checks. This happens only after every boundary has been tested, because
+                        // each boundary's selection needs all of them present, and in finally, so
+                        // that a check that throws still takes them out of the drawing.
+                        foreach (ObjectId id in idsToErase)
+                        {
+                            Entity ent = (Entity)tr.GetObject(id, OpenMode.ForWrite);
+                            ent.Erase();
+                        }
+                        #endregion
 
-                    tr.Commit();
+                        tr.Commit();
+                    }
                 }
             }
             #endregion

@@ -18,15 +18,15 @@ namespace CyroRio.Tests
         Session s;
         MyControlPalette palette;
 
-        /// <summary>Opens the control palette on the drawing and runs one start-menu leaf through
-        /// RunProperControlCommand; the rows come back as "flag:handle" ("-" where there is none).</summary>
+        /// <summary>Opens the control palette on the drawing, applies the settings and runs one start-menu leaf
+        /// through RunProperControlCommand; the rows come back as "flag:handle" ("-" where there is none).</summary>
         string[] Check(string drawing, int id, Action settings = null)
         {
             Dispose();
             s = new Session(drawing);
-            settings?.Invoke();
             s.Run("TELBEVEXControlPalette");
             palette = System.Windows.Forms.Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<MyControlPalette>()).Last();
+            settings?.Invoke();
             int n = (int)typeof(MyControlPalette).GetMethod("RunProperControlCommand", Any).Invoke(palette, new object[] { id });
             var rows = palette.objList.Rows.Cast<DataRow>().Select(r => r["flagtypeid"] + ":" + (r["featurehandle"] is DBNull ? "-" : Convert.ToInt64(r["featurehandle"]).ToString("X"))).ToArray();
             Assert.Equal(rows.Length, n);
@@ -106,15 +106,22 @@ namespace CyroRio.Tests
         {
             Assert.Equal(new[] { "7:-", "78:-" }, Check("LINE layer=Road start=0,0 end=1,1\n", 7));
 
+            // A closed 3D polyline is outlined as a parcel (its code is right); an empty code text is no code.
+            const string Layers = "LAYER name=Ownership_Boundary color=2\nLAYER name=Identify_Code color=2\n";
             string Parcel(int x, params string[] codes) => "LWPOLYLINE layer=Ownership_Boundary closed=1 vertices=\"" + x + ",0;" + (x + 10) + ",0;" + (x + 10) + ",10;" + x + ",10\"\n" +
                 string.Concat(codes.Select((c, i) => "TEXT layer=Identify_Code at=" + (x + 1) + "," + (2 + 5 * i) + " height=0.5 text=" + c + "\n"));
-            var rows = Check("LAYER name=Ownership_Boundary color=2\nLAYER name=Identify_Code color=2\nLINE layer=Ownership_Boundary start=0,-10 end=10,-10\n" +
+            var rows = Check(Layers + "LINE layer=Ownership_Boundary start=0,-10 end=10,-10\n" +
                 "LWPOLYLINE layer=Ownership_Boundary vertices=\"0,-20;10,-20;10,-30\"\n" + Parcel(0) + Parcel(20, "123456123456738", "123456123456738") +
                 Parcel(40, "12345") + Parcel(60, "123456123456799") + Parcel(80, "12345a123456738") + Parcel(100, "123456123456738") +
                 "POLYLINE2D layer=Ownership_Boundary closed=1 vertices=\"120,0;130,0;130,10;120,10\"\nTEXT layer=Identify_Code at=121,2 height=0.5 text=123456123456741\n" +
-                "CIRCLE layer=Identify_Code center=200,200 radius=1\n", 7);
+                "CIRCLE layer=Identify_Code center=200,200 radius=1\nPOLYLINE3D layer=Ownership_Boundary closed=1 vertices=\"140,0,5;150,0,5;150,10,5;140,10,5\"\n" +
+                "TEXT layer=Identify_Code at=141,2 height=0.5 text=123456123456738\nTEXT layer=Identify_Code at=200,220 height=0.5 text=\"\"\n", 7);
             Assert.Equal(new[] { "8:" + E(0), "9:" + E(1), "10:" + E(2), "11:" + E(3), "12:" + E(7), "13:" + E(9), "14:" + E(11), "15:" + E(16) }, rows);
             Assert.Empty(s.Entities<DBPoint>());
+
+            // With the closed test (9) off a parcel is still outlined; with the code test (10) off one without a code is passed over.
+            Assert.Empty(Check(Layers + Parcel(0, "123456123456738"), 7, () => palette.flagTypes.Select("value=9")[0]["enabled"] = false));
+            Assert.Empty(Check(Layers + Parcel(0), 7, () => palette.flagTypes.Select("value=10")[0]["enabled"] = false));
         }
 
         [Fact]
