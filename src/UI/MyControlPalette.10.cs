@@ -47,9 +47,9 @@ namespace CyroRio.UI
                     };
 
                     // Matches LWPOLYLINE or POLYLINE on either contour layer, but excludes any
-                    // entity whose group-70 flag is exactly 8. On a POLYLINE that value is the
-                    // 3D-polyline flag on its own.
-                    TypedValue[] tvs_feature = new TypedValue[17] { 
+                    // entity whose group-70 flags share a bit with 88 (8 | 16 | 64): 3D
+                    // polylines, open or closed, 3D meshes and polyface meshes.
+                    TypedValue[] tvs_feature = new TypedValue[18] { 
                         new TypedValue((int)DxfCode.Operator, "<and"), 
                         new TypedValue((int)DxfCode.Operator, "<and"), 
                         new TypedValue((int)DxfCode.Operator, "<or"),
@@ -58,7 +58,8 @@ namespace CyroRio.UI
                         new TypedValue((int)DxfCode.Operator, "or>"),
                         new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                         new TypedValue((int)DxfCode.Operator, "and>"),
                         new TypedValue((int)DxfCode.Operator, "and>"),
@@ -147,7 +148,8 @@ namespace CyroRio.UI
                                         // Only lightweight polylines and 2D polylines are expected
                                         // here. A 2D polyline is copied into a temporary Polyline,
                                         // which is never added to the database, so that its
-                                        // closest point and elevation can be read.
+                                        // closest point and elevation can be read; it is disposed
+                                        // once they are.
                                         if (ent1 is Polyline)
                                         {
                                             Polyline pline = (Polyline)ent1;
@@ -164,6 +166,7 @@ namespace CyroRio.UI
                                             pline1.ConvertFrom(pline2, false);
                                             dr["dist"] = cAD_Additions.ReturnDistanceBetween(ent.Position, pline1.GetClosestPointTo(ent.Position, false), false);
                                             dr["elev"] = pline1.Elevation;
+                                            pline1.Dispose();
                                         }
                                         dt1.Rows.Add(dr);
                                     }
@@ -317,11 +320,11 @@ namespace CyroRio.UI
                     if (dResult == DialogResult.Yes)
                     {
                         linename = drv.Row["featurelayer"].ToString();
-                        // The standard lookup trims any trailing run of '_', 'T' and 'H'
-                        // characters, so "Road_T" and "Road_H" both look up "Road". Single quotes
-                        // are doubled because DataTable.Select expressions use them as string
-                        // delimiters.
-                        DataRow[] rr = dataSet_standard.Tables["standard"].Select("layer_dwg='" + linename.TrimEnd('_', 'T', 'H').Replace("'", "''") + "'");
+                        // The standard lookup strips one trailing "_T" or "_H" suffix, so
+                        // "Road_T" and "Road_H" both look up "Road" while "PATH" stays "PATH".
+                        // Single quotes are doubled because DataTable.Select expressions use them
+                        // as string delimiters.
+                        DataRow[] rr = dataSet_standard.Tables["standard"].Select("layer_dwg='" + System.Text.RegularExpressions.Regex.Replace(linename, "_[TH]$", "").Replace("'", "''") + "'");
 
                         if (rr.Length == 0)
                         {

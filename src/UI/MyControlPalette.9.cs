@@ -86,12 +86,12 @@ namespace CyroRio.UI
                     var filter = new SelectionFilter(filList);
 
                     PromptSelectionResult acSSPrompt2 = ed.SelectAll(filter);
-                    // When the drawing has no station texts, the method returns 0 at once. Neither
-                    // the per-text checks nor the reverse check over pointsList then run.
-                    if (acSSPrompt2.Status != PromptStatus.OK) return 0;
-                    pm.SetLimit(acSSPrompt2.Value.Count);
+                    // When the drawing has no station texts, the per-text loop has nothing to
+                    // visit, but the reverse check over pointsList still runs.
+                    ObjectId[] stationTexts = acSSPrompt2.Status == PromptStatus.OK ? acSSPrompt2.Value.GetObjectIds() : new ObjectId[0];
+                    pm.SetLimit(stationTexts.Length);
 
-                    foreach (ObjectId oid in acSSPrompt2.Value.GetObjectIds())
+                    foreach (ObjectId oid in stationTexts)
                     {
                         pm.MeterProgress();
                         // DoEvents lets the panel repaint the progress meter during long loops.
@@ -118,11 +118,12 @@ namespace CyroRio.UI
 
                         try
                         {
-                            // A text whose first character parses as a digit is taken as an
-                            // elevation label, not a station name, and is skipped. A station name
-                            // that begins with a digit is therefore never looked up. An empty text
-                            // makes Substring throw, so it falls through to the lookup by name.
-                            Convert.ToInt16(txtS.TextString.Trim().Substring(0, 1));
+                            // A text whose first character, after any minus sign, parses as a
+                            // digit is taken as an elevation label ("-2 . 000" below sea level),
+                            // not a station name, and is skipped. A station name that begins with
+                            // a digit is therefore never looked up. An empty text makes Substring
+                            // throw, so it falls through to the lookup by name.
+                            Convert.ToInt16(txtS.TextString.Trim().TrimStart('-').Substring(0, 1));
                             continue;
                         }
                         catch { }
@@ -245,14 +246,15 @@ namespace CyroRio.UI
 
                                 // The elevation label is searched in a ±0.25 * sc square around
                                 // the listed point, wider than the ±0.05 * sc used for the symbol.
-                                // Only the first text found is read. When no text is found,
+                                // Only one text is read: the station's own name text may lie in
+                                // the square too, so it is taken last. When no text is found,
                                 // nothing is flagged. Flags from here are filed against the block,
                                 // not the text.
                                 acSSPrompt = ed.SelectCrossingWindow(new Point3d(stPoint.X - 0.25 * sc, stPoint.Y - 0.25 * sc, stPoint.Z), new Point3d(stPoint.X + 0.25 * sc, stPoint.Y + 0.25 * sc, stPoint.Z), filter);
                                 if (acSSPrompt.Status == PromptStatus.OK)
                                 {
                                     DBText txt;
-                                    txt = (DBText)tr.GetObject(acSSPrompt.Value.GetObjectIds()[0], OpenMode.ForRead);
+                                    txt = (DBText)tr.GetObject(acSSPrompt.Value.GetObjectIds().OrderBy(id => id == oid).First(), OpenMode.ForRead);
 
                                     try
                                     {
@@ -377,7 +379,7 @@ namespace CyroRio.UI
                     var filter = new SelectionFilter(filList);
 
                     PromptSelectionResult acSSPrompt2 = ed.SelectAll(filter);
-                    if (acSSPrompt2.Status != PromptStatus.OK) return 0;
+                    if (acSSPrompt2.Status != PromptStatus.OK) { pm.Stop(); return 0; }
                     pm.SetLimit(acSSPrompt2.Value.Count);
 
                     foreach (ObjectId oid in acSSPrompt2.Value.GetObjectIds())
@@ -455,9 +457,10 @@ namespace CyroRio.UI
                         filter = new SelectionFilter(filList);
 
                         PromptSelectionResult acSSPrompt;
-                        // With sc = 2 this looks ±1 drawing unit around the insertion point. Only
-                        // the first text found is parsed, and any text on the station layers
-                        // counts.
+                        // With sc = 2 this looks ±1 drawing unit around the insertion point. Any
+                        // text on the station layers counts, but only one is parsed: the station's
+                        // name may lie in the window too, so a text that reads as a number is
+                        // taken first.
                         acSSPrompt = ed.SelectCrossingWindow(new Point3d(X - 0.5 * sc, Y - 0.5 * sc, Z), new Point3d(X + 0.5 * sc, Y + 0.5 * sc, Z), filter);
                         if (acSSPrompt.Status != PromptStatus.OK)
                         {//متن ایستگاه نیامده است
@@ -474,7 +477,8 @@ namespace CyroRio.UI
                         else
                         {//متن ایستگاه پیدا شده است
                             DBText txt;
-                            txt = (DBText)tr.GetObject(acSSPrompt.Value.GetObjectIds()[0], OpenMode.ForRead);
+                            txt = (DBText)tr.GetObject(acSSPrompt.Value.GetObjectIds().OrderBy(id => !double.TryParse(
+                                ((DBText)tr.GetObject(id, OpenMode.ForRead)).TextString.Trim().Replace(" ", "").Replace(".", decP).Replace("/", decP), out _)).First(), OpenMode.ForRead);
                             string z = txt.TextString;
 
                             ltr = (LayerTableRecord)tr.GetObject(txt.LayerId, OpenMode.ForRead);

@@ -135,7 +135,8 @@ namespace CyroRio.Tests
         // S1 is clean (its block 0.0004 higher than listed), S2 is off by 0.5 (36), S3 is missing (55; a
         // line lies near it), S4's block and label are 0.5 low (40, 42), S5's block is 5 away (39), X9 is
         // not listed (38); the stations the plug-in draws sit on their insertion points, Odd_STATION does
-        // not (37), and Plain_STATION has no label (41).
+        // not (37), and Plain_STATION has no label (41). S6 lies below sea level ("-2 . 000" is its label,
+        // not a name) and S7's name lies beside its label: both are clean.
         [Fact]
         public void StationsAreCheckedAgainstTheListEnteredInStationManagerAndOnTheMap()
         {
@@ -143,12 +144,13 @@ namespace CyroRio.Tests
                 "BLOCK name=Odd_STATION base=0,0,0\nCIRCLE center=1,0,0 radius=1\nENDBLOCK\nBLOCK name=Plain_STATION base=0,0,0\nCIRCLE center=0,0,0 radius=1\nENDBLOCK\n" +
                 "INSERT layer=Main_STATION name=Odd_STATION at=20,80,0\nTEXT layer=Main_STATION at=20,80,0 height=2.5 text=\"12.5\"\n" +
                 "INSERT layer=Main_STATION name=Plain_STATION at=20,60,0\n" +
-                "TEXT layer=Main_STATION at=20,40,0 height=2.5 text=\"X9\"\nLINE start=295,300,0 end=305,300,0\n");
-            DrawStations(s, "NCCDRAWMAINSTN", Points("S1", 100, 10, 100.5004, "S2", 150, 10, 101, "S4", 60, 10, 103, "S5", 180, 10, 104));
+                "TEXT layer=Main_STATION at=20,40,0 height=2.5 text=\"X9\"\nLINE start=295,300,0 end=305,300,0\n" +
+                "INSERT layer=Main_STATION name=Plain_STATION at=20,100,7\nTEXT layer=Main_STATION at=20.2,99.9,7 text=\"S7\"\nTEXT layer=Main_STATION at=17,99,7 text=\"7.000\"\n");
+            DrawStations(s, "NCCDRAWMAINSTN", Points("S1", 100, 10, 100.5004, "S2", 150, 10, 101, "S4", 60, 10, 103, "S5", 180, 10, 104, "S6", 120, 10, -2));
             DrawStations(s, "NCCDRAWBASICSTN", Points("B1", 240, 10, 106));
             Open(s);
             Session.AnswerDialog<StationManager>(f => f.PointsList = Points("S1", 100, 10, 100.5, "S2", 150.5, 10, 101, "S3", 300, 300, 7,
-                "S4", 60, 10, 103.5, "S5", 180, 15, 104, "B1", 240, 10, 106));
+                "S4", 60, 10, 103.5, "S5", 180, 15, 104, "B1", 240, 10, 106, "S6", 120, 10, -2, "S7", 20, 100, 7));
             Func<double, double, string> block = (x, y) => H<BlockReference>(s, b => b.Position.X == x && b.Position.Y == y);
             var rows = Check(35);
             Assert.Equal(new[] { "36:" + block(150, 10), "37:" + block(20, 80), "38:" + H<DBText>(s, t => t.TextString == "X9"),
@@ -160,7 +162,8 @@ namespace CyroRio.Tests
         [Fact]
         public void StationsFarFromAContourOrOffItsHeightAreFlagged()
         {
-            var s = new Session(Contours);
+            // A closed 3D polyline on a contour layer near T3 is no contour.
+            var s = new Session(Contours + "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"95,310,200;105,310,200;105,315,200\"\n");
             DrawStations(s, "NCCDRAWMAINSTN", Points("T1", 30, 4, 101, "T2", 60, 20, 103, "T3", 100, 300, 200));
             Open(s);
             Func<double, string> block = x => H<BlockReference>(s, b => b.Position.X == x);
