@@ -77,8 +77,8 @@ namespace CyroRio.UI
             {
                 DataRowView drv = (DataRowView)dataGridView_featlist.Rows[e.RowIndex].DataBoundItem;
 
-                // The unboxing cast needs flagtypeid to hold a boxed Int32; a value of any other
-                // type, such as a string or a long, throws InvalidCastException here.
+                // The unboxing cast needs flagtypeid to hold a boxed Int32, which the checks and
+                // the import both give it.
                 int rowflag = (int)drv["flagtypeid"];
                 MyFlagTypes cft = MyFlagTypes.GetItemByValue(rowflag);
                 // Each menu action is enabled from the flag type of the clicked row, so actions
@@ -162,17 +162,25 @@ namespace CyroRio.UI
 
             try
             {
+                // The file is read into empty copies of both tables, so a list saved with or
+                // without its schema gets the same typed columns (flagtypeid an int, fixed a
+                // bool); any schema in the file is ignored.
                 DataSet ds = new DataSet("tempDS");
-                ds.ReadXml(ofd.FileName);
-                // Only the first table in the file is restored into objList. The drawing
-                // properties written as the second table on export are not read back. Copy
-                // detaches the table from the temporary DataSet so it can be bound on its own.
+                ds.Tables.Add(objList.Clone());
+                ds.Tables.Add(dwgProps.Clone());
+                ds.ReadXml(ofd.FileName, XmlReadMode.IgnoreSchema);
+                // Both tables written on export are restored. Copy detaches each table from the
+                // temporary DataSet so it can be bound on its own.
                 objList = ds.Tables[0].Copy();
+                dwgProps = ds.Tables[1].Copy();
 
                 // A new view is built because objList is now a different table and the old featDV
-                // still views the previous one.
+                // still views the previous one. The filter dropdown and view filter are then
+                // rebuilt from the restored rows.
                 featDV = new DataView(objList);
                 dataGridView_featlist.DataSource = featDV;
+                UpdateFilterDropdownItems();
+                UpdateDataviewFilter();
             }
             catch (System.Exception ex)
             {
@@ -242,12 +250,13 @@ namespace CyroRio.UI
                         MessageBoxIcon.Warning,
                         MessageBoxDefaultButton.Button1,
                         MessageBoxOptions.RtlReading);
-                        // Any answer but Yes ends the run. The errors found so far are rebound and
-                        // the panel is re-enabled, but the filter dropdown and view filter are not
-                        // refreshed on this path.
+                        // Any answer but Yes ends the run. The errors found so far are rebound, the
+                        // filter dropdown and view filter are refreshed and the panel is re-enabled.
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -286,6 +295,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -321,6 +332,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -355,6 +368,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -389,6 +404,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -423,6 +440,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -456,6 +475,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -487,6 +508,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -518,6 +541,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -553,6 +578,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -580,6 +607,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -611,6 +640,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -643,6 +674,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -679,6 +712,8 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
+                            UpdateFilterDropdownItems();
+                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();

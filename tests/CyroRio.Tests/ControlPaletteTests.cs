@@ -197,6 +197,16 @@ namespace CyroRio.Tests
             Assert.Equal(new[] { 0, 0 }, Flags(p));
             Menu(p, 1, "toolStripMenuItem_fix");
             Assert.Equal(5, LayerColor(s, "Pond"));
+
+            // A list saved without its schema reads back into the same typed columns.
+            var plain = new DataSet("tempDS");
+            plain.Tables.Add(p.objList.Copy());
+            plain.WriteXml(file);
+            Leaf(p, 1);
+            Session.AnswerFileDialog(file);
+            Get<ToolStripButton>(p, "toolStripButton_importlist").PerformClick();
+            Menu(p, 0, "toolStripMenuItem_fix");
+            Assert.Equal(6, LayerColor(s, "Building"));
         }
 
         [Fact]
