@@ -150,7 +150,7 @@ namespace CyroRio.UI
             else
             {
                 DialogResult tmpres = MessageBox.Show(" کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                                    Classes.MyFlagTypes.GetItemByValue(25).Category,
+                                                    Classes.MyFlagTypes.GetItemByValue(54).Category,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading); //در صورت راست چین بودن باید این پارامتر ارسال گردد
             }
@@ -379,8 +379,9 @@ namespace CyroRio.UI
             settings.ControlsList = controlsList;
             DialogResult res = settings.ShowDialog();
             // Any result other than OK leaves controlsList and the map scale unchanged and runs
-            // nothing.
-            if (res != DialogResult.OK) return;
+            // nothing. A modal dialog is not disposed when it closes, so it is disposed here and
+            // after its values are read below.
+            if (res != DialogResult.OK) { settings.Dispose(); return; }
             // The dialog's edited list replaces the stored one only after OK, so the checked
             // states carry over to the next run.
             controlsList = settings.ControlsList;
@@ -397,6 +398,7 @@ namespace CyroRio.UI
 
             // The scale chosen in the dialog is stored before any check runs.
             CurrentMapScale = settings.CurrentMapScale;
+            settings.Dispose();
             dataGridView_featlist.DataSource = null;
             int totalErrorsCount = 0;
             bool controlsStopped = false;
