@@ -250,13 +250,12 @@ namespace CyroRio.UI
                         MessageBoxIcon.Warning,
                         MessageBoxDefaultButton.Button1,
                         MessageBoxOptions.RtlReading);
-                        // Any answer but Yes ends the run. The errors found so far are rebound, the
-                        // filter dropdown and view filter are refreshed and the panel is re-enabled.
+                        // Any answer but Yes ends the run. The errors found so far are rebound and
+                        // the panel is re-enabled, but the filter dropdown and view filter are not
+                        // refreshed on this path.
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -295,8 +294,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -332,8 +329,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -368,8 +363,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -404,8 +397,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -440,8 +431,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -475,8 +464,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -508,8 +495,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -541,8 +526,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -578,8 +561,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -607,8 +588,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -640,8 +619,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -674,8 +651,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
@@ -712,8 +687,6 @@ namespace CyroRio.UI
                         if (dr1 != System.Windows.Forms.DialogResult.Yes)
                         {
                             dataGridView_featlist.DataSource = featDV;
-                            UpdateFilterDropdownItems();
-                            UpdateDataviewFilter();
                             this.Enabled = true;
                             System.Threading.Thread.Sleep(1);
                             System.Windows.Forms.Application.DoEvents();
