@@ -261,7 +261,7 @@ namespace CyroRio.UI
 
                     PromptSelectionResult selectionRes = ed.SelectAll(acSelFtr);
 
-                    if (selectionRes.Status != PromptStatus.OK) return 0;
+                    if (selectionRes.Status != PromptStatus.OK) { pm.Stop(); return 0; }
 
                     pm.SetLimit(selectionRes.Value.Count);
 
@@ -546,7 +546,7 @@ namespace CyroRio.UI
             using (cadDoc.LockDocument())
             {
                 PromptSelectionResult selectionRes = ed.SelectAll(acSelFtr);
-                if(selectionRes.Status != PromptStatus.OK) return 0;
+                if(selectionRes.Status != PromptStatus.OK) { pm.Stop(); return 0; }
                 pm.SetLimit(selectionRes.Value.Count);
 
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
