@@ -196,9 +196,11 @@ namespace CyroRio.Classes
                 return null;
 
             var polys = new List<Polygon>();
+            // Each piece counts by its outline. The polygonizer also gives every hole as a piece of
+            // its own, which becomes a hole of the piece around it below.
             for (int i = 0; i < coll.NumGeometries; i++)
                 if (coll.GetGeometryN(i) is Polygon p)
-                    polys.Add(p);
+                    polys.Add(p.Factory.CreatePolygon(p.Shell));
 
             if (polys.Count == 0)
                 return null;

@@ -87,6 +87,24 @@ namespace CyroRio.Tests
             Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(-60, -60), vertices);
         }
 
+        /// <summary>The 0..100 grid less its nine points inside 30..70: the outline and, with the
+        /// holes option, the hole (its corners cut by kept triangles), whichever engine call.</summary>
+        [Fact]
+        public void AlphaShapeOutlinesTheGridAndDrawsItsHole()
+        {
+            var grid = Enumerable.Range(0, 11).SelectMany(i => Enumerable.Range(0, 11).Select(j => new Coordinate(10 * i, 10 * j)))
+                .Where(c => c.X <= 30 || c.X >= 70 || c.Y <= 30 || c.Y >= 70).ToList();
+            var shape = Assert.IsType<NetTopologySuite.Geometries.Polygon>(Classes.AlphaShapeEngine.CreateAlphaShape(grid, 10));
+            Assert.Equal((10000.0, 1), (shape.Shell.Envelope.Area, shape.NumInteriorRings));
+            Assert.Equal(8600, shape.Area, 6);
+            var s = Drawing(grid);
+            Session.AnswerDialog<AutoBoundary>(f => { Fill(f, 10); f.checkBox_holes.Checked = true; });
+            s.Run("NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD");
+            var drawn = s.Entities<Polyline>().Where(p => p.Layer == "Boundary_Limit").Select(p => p.GeometricExtents)
+                .Select(e => new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y }).ToList();
+            Assert.Equal(new[] { new[] { 0.0, 0, 100, 100 }, new[] { 30.0, 30, 70, 70 } }, drawn);
+        }
+
         /// <summary>Each check box adds its own objects only: contours are not plain polylines and
         /// plain polylines are not contours. The largest precision makes the hull convex.</summary>
         [Theory]
