@@ -196,9 +196,10 @@ namespace CyroRio.Classes
 
 
                                         // The label is accepted when the two directions differ by
-                                        // under 150 degrees. For example, 90 and 30 differ by 60
+                                        // under 150 degrees, the short way round. For example, 90
+                                        // and 30 differ by 60 and pass, 350 and 10 differ by 20
                                         // and pass, while 90 and 270 differ by 180 and fail.
-                                        retVal = Math.Abs(azimVector12 - sourceAzim) < 150.0;
+                                        retVal = Math.Abs(Math.IEEERemainder(azimVector12 - sourceAzim, 360)) < 150.0;
 
                                         // Only the first radius that yields two elevations decides
                                         // the result. The transaction is never committed, so

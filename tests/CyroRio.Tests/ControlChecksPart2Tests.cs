@@ -60,10 +60,11 @@ namespace CyroRio.Tests
         [Fact]
         public void ContoursFlagForeignEntitiesAndLabelsThatFaceOrReadWrong()
         {
-            var s = new Session(Contours + Labels);
+            // A label turned 10° faces 350°, 10° off uphill (0°) the short way round: not flagged.
+            var s = new Session(Contours + Labels + "MTEXT layer=Major_Contour_Line_T at=100,0,0 height=2 rotation=10 attach=MiddleCenter text=\"100.00\"\n");
             Open(s);
             Assert.Equal(new[] { "25:" + H<Line>(s, e => true), "34:" + H<Circle>(s, e => true),
-                "29:" + H<MText>(s, t => t.Rotation != 0), "30:" + H<MText>(s, t => t.Contents == "110.00"), "30:" + H<MText>(s, t => t.Contents == "abc") }, Check(25));
+                "29:" + H<MText>(s, t => t.Rotation > 3), "30:" + H<MText>(s, t => t.Contents == "110.00"), "30:" + H<MText>(s, t => t.Contents == "abc") }, Check(25));
         }
 
         // A layer that is off (31) or missing (44, 45) is flagged, and a missing layer skips the checks that need it.
