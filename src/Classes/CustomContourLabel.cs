@@ -85,7 +85,8 @@ namespace CyroRio.Classes
             Point3d pntForCheck = new Autodesk.AutoCAD.Geometry.Point3d((TargetLabel.GeometricExtents.MinPoint.X + TargetLabel.GeometricExtents.MaxPoint.X) / 2, (TargetLabel.GeometricExtents.MinPoint.Y + TargetLabel.GeometricExtents.MaxPoint.Y) / 2, TargetLabel.GeometricExtents.MaxPoint.Z);
 
             // Matches LWPOLYLINE or POLYLINE entities on layer Major_Contour_Line or
-            // Minor_Contour_Line whose group 70 value is not exactly 8. The loop below casts
+            // Minor_Contour_Line whose group 70 flags share no bit with 88 (3D polyline 8, 3D mesh
+            // 16, polyface mesh 64), so no 3D polyline or mesh passes. The loop below casts
             // everything that is not a Polyline2d to Polyline, so any other type let through here
             // throws InvalidCastException.
             TypedValue[] typedValues = new TypedValue[] { new TypedValue((int)DxfCode.Operator, "<and"),
@@ -96,7 +97,8 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue((int)DxfCode.Int16, 8),
+                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
                                                             new TypedValue((int)DxfCode.Operator, "and>"),
@@ -240,7 +242,8 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue((int)DxfCode.Int16, 8),
+                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
                                                             new TypedValue((int)DxfCode.Operator, "and>"),
@@ -385,7 +388,8 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue((int)DxfCode.Int16, 8),
+                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
                                                             new TypedValue((int)DxfCode.Operator, "and>"),
@@ -492,7 +496,8 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue((int)DxfCode.Int16, 8),
+                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
                                                             new TypedValue((int)DxfCode.Operator, "and>"),

@@ -67,6 +67,16 @@ namespace CyroRio.Tests
                 "29:" + H<MText>(s, t => t.Rotation > 3), "30:" + H<MText>(s, t => t.Contents == "110.00"), "30:" + H<MText>(s, t => t.Contents == "abc") }, Check(25));
         }
 
+        /// <summary>A closed 3D polyline on the contour layer beside a label is no contour: the label checks and fixes pass it by.</summary>
+        [Fact]
+        public void TheLabelChecksPassOverAClosed3DPolylineOnTheContourLayer()
+        {
+            var s = new Session(Contours + "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"51,0.5,100;53,0.5,100;52,1.5,100\"\n" +
+                "MTEXT layer=Major_Contour_Line_T at=50,0,0 height=2 rotation=0 attach=MiddleCenter text=\"100.00\"\n");
+            var label = new Classes.CustomContourLabel(s.Entities<MText>().Single().ObjectId);
+            Assert.Equal(new[] { true, true, true, true }, new[] { label.CheckLabelOrientation(), label.FixLabelOrientation(), label.CheckLabelElevationValue(), label.FixLabelElevationValue() });
+        }
+
         // A layer that is off (31) or missing (44, 45) is flagged, and a missing layer skips the checks that need it.
         [Fact]
         public void ContourLayersThatAreOffOrMissingAreFlaggedAndSkipTheirChecks()
