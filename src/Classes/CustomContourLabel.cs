@@ -23,8 +23,8 @@ namespace CyroRio.Classes
 
         private Entity _txtObj;
         /// <summary>
-        /// Holds the entity opened in the constructor. The methods below branch only on DBText and
-        /// MText.
+        /// Holds the entity opened in the constructor; each method below opens it again in its own
+        /// transaction before reading it. The methods branch only on DBText and MText.
         /// </summary>
         public Entity TargetLabel
         {
@@ -80,10 +80,6 @@ namespace CyroRio.Classes
             CAD_Additions additions = new CAD_Additions();
             Boolean retVal = false;
 
-            // The probe point is the centre of the label's extents, at the extents' top Z. For
-            // example, extents (10,20)-(30,24) give (20,22).
-            Point3d pntForCheck = new Autodesk.AutoCAD.Geometry.Point3d((TargetLabel.GeometricExtents.MinPoint.X + TargetLabel.GeometricExtents.MaxPoint.X) / 2, (TargetLabel.GeometricExtents.MinPoint.Y + TargetLabel.GeometricExtents.MaxPoint.Y) / 2, TargetLabel.GeometricExtents.MaxPoint.Z);
-
             // Matches LWPOLYLINE or POLYLINE entities on layer Major_Contour_Line or
             // Minor_Contour_Line whose group 70 flags share no bit with 88 (3D polyline 8, 3D mesh
             // 16, polyface mesh 64), so no 3D polyline or mesh passes. The loop below casts
@@ -113,6 +109,12 @@ namespace CyroRio.Classes
             {
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
+                    // The label is read in this transaction, since the constructor's has ended.
+                    TargetLabel = (Entity)tr.GetObject(TargetLabel.ObjectId, OpenMode.ForRead);
+                    // The probe point is the centre of the label's extents, at the extents' top
+                    // Z. For example, extents (10,20)-(30,24) give (20,22).
+                    Point3d pntForCheck = new Autodesk.AutoCAD.Geometry.Point3d((TargetLabel.GeometricExtents.MinPoint.X + TargetLabel.GeometricExtents.MaxPoint.X) / 2, (TargetLabel.GeometricExtents.MinPoint.Y + TargetLabel.GeometricExtents.MaxPoint.Y) / 2, TargetLabel.GeometricExtents.MaxPoint.Z);
+
                     // The search radius grows by 1, from 1 to 99, until one selection holds
                     // contours of two different elevations. At most 99 selections are made.
                     Double rad = 1;
@@ -232,8 +234,6 @@ namespace CyroRio.Classes
             CAD_Additions additions = new CAD_Additions();
             Boolean retVal = false;
 
-            Point3d pntForCheck = new Autodesk.AutoCAD.Geometry.Point3d((TargetLabel.GeometricExtents.MinPoint.X + TargetLabel.GeometricExtents.MaxPoint.X) / 2, (TargetLabel.GeometricExtents.MinPoint.Y + TargetLabel.GeometricExtents.MaxPoint.Y) / 2, TargetLabel.GeometricExtents.MaxPoint.Z);
-
             TypedValue[] typedValues = new TypedValue[] { new TypedValue((int)DxfCode.Operator, "<and"),
                                                             new TypedValue((int)DxfCode.Operator, "<and"),
                                                                 new TypedValue((int)DxfCode.Operator, "<or"),
@@ -258,6 +258,9 @@ namespace CyroRio.Classes
             {
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
+                    TargetLabel = (Entity)tr.GetObject(TargetLabel.ObjectId, OpenMode.ForRead);
+                    Point3d pntForCheck = new Autodesk.AutoCAD.Geometry.Point3d((TargetLabel.GeometricExtents.MinPoint.X + TargetLabel.GeometricExtents.MaxPoint.X) / 2, (TargetLabel.GeometricExtents.MinPoint.Y + TargetLabel.GeometricExtents.MaxPoint.Y) / 2, TargetLabel.GeometricExtents.MaxPoint.Z);
+
                     Double rad = 1;
 
                     while (rad < 100)
@@ -407,6 +410,7 @@ namespace CyroRio.Classes
             {
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
+                    TargetLabel = (Entity)tr.GetObject(TargetLabel.ObjectId, OpenMode.ForRead);
                     string txtValue = "";
 
                     if (TargetLabel is DBText)
@@ -515,6 +519,7 @@ namespace CyroRio.Classes
             {
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
+                    TargetLabel = (Entity)tr.GetObject(TargetLabel.ObjectId, OpenMode.ForRead);
                     string txtValue = "";
 
                     if (TargetLabel is DBText)
