@@ -112,10 +112,10 @@ namespace CyroRio.Classes
         {
             bool retVal = false;
 
-            // TrimEnd drops any trailing mix of '_', 'T' and 'H', one character at a time, so
-            // "TREE_TH" and "TREE_HT" both become "TREE". Single quotes are doubled to keep the
-            // Select literal intact, so O'X becomes 'O''X'.
-            System.Data.DataRow[] rowsWithCurrentBlockName = standard.Select("Block_Name='" + TargetBlock.Name.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("'", "''") + "'");
+            // Only one trailing "_T" or "_H" is dropped, so "TREE_T" becomes "TREE" while a name
+            // ending in T or H of its own, such as "PATH", stays whole. Single quotes are doubled
+            // to keep the Select literal intact, so O'X becomes 'O''X'.
+            System.Data.DataRow[] rowsWithCurrentBlockName = standard.Select("Block_Name='" + System.Text.RegularExpressions.Regex.Replace(TargetBlock.Name, "_[TH]$", "").Replace("'", "''") + "'");
 
             // No matching row means false, with no layer added and nothing changed.
             if (rowsWithCurrentBlockName.Length == 0)

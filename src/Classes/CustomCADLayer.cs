@@ -97,10 +97,11 @@ namespace CyroRio.Classes
         {
             bool result = false;
 
-            // TrimEnd strips any trailing run of the characters _, T and H, not a fixed suffix.
-            // For example, "ROAD_T" and "ROAD_TH" both look up "ROAD". The trim is case-sensitive.
-            // Doubling quotes keeps a name with an apostrophe from breaking the Select filter.
-            DataRow[] lyrRow = standard.Select("Layer_DWG='" + this.LayerName.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("'", "''") + "'");
+            // Only one trailing "_T" or "_H" is stripped, so "ROAD_T" looks up "ROAD" while a name
+            // ending in T or H of its own, such as "PATH", stays whole. The match is
+            // case-sensitive. Doubling quotes keeps a name with an apostrophe from breaking the
+            // Select filter.
+            DataRow[] lyrRow = standard.Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(this.LayerName, "_[TH]$", "").Replace("'", "''") + "'");
 
             // With no matching row, the layer is not opened and stays as it is. With several rows,
             // only the first is used.
@@ -151,7 +152,7 @@ namespace CyroRio.Classes
         {
             bool result = false;
 
-            DataRow[] lyrRow = standard.Select("Layer_DWG='" + this.LayerName.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("'", "''") + "'");
+            DataRow[] lyrRow = standard.Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(this.LayerName, "_[TH]$", "").Replace("'", "''") + "'");
 
             if (lyrRow.Length == 0) return false;
 

@@ -147,6 +147,17 @@ namespace CyroRio.Tests
             Assert.Equal(0, Grid(p).Rows.Count);
         }
 
+        /// <summary>A layer named in capitals, FOOTPATH, is Footpath's: only a "_T" or "_H" suffix is stripped.</summary>
+        [Fact]
+        public void LayerFixesFindTheStandardRowOfANameEndingInH()
+        {
+            var s = new Session("LAYER name=FOOTPATH color=3\n");
+            var layer = new Classes.CustomCADLayer("FOOTPATH");
+            var standard = Get<DataSet>(Open(s), "dataSet_standard").Tables["standard"];
+            Assert.True(layer.MatchColorWithStandard(standard, false) && layer.MatchLinetypeWithStandard(standard, false));
+            Assert.Equal(1, LayerColor(s, "FOOTPATH"));
+        }
+
         [Fact]
         public void IgnoreHidesTheRowAndLeavesTheDrawing()
         {
