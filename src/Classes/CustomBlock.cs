@@ -114,8 +114,11 @@ namespace CyroRio.Classes
 
             // Only one trailing "_T" or "_H" is dropped, so "TREE_T" becomes "TREE" while a name
             // ending in T or H of its own, such as "PATH", stays whole. Single quotes are doubled
-            // to keep the Select literal intact, so O'X becomes 'O''X'.
-            System.Data.DataRow[] rowsWithCurrentBlockName = standard.Select("Block_Name='" + System.Text.RegularExpressions.Regex.Replace(TargetBlock.Name, "_[TH]$", "").Replace("'", "''") + "'");
+            // to keep the Select literal intact, so O'X becomes 'O''X'. The block is read in a
+            // transaction of its own, since the constructor's has ended.
+            System.Data.DataRow[] rowsWithCurrentBlockName;
+            using (Transaction tr = currDB.TransactionManager.StartTransaction())
+                rowsWithCurrentBlockName = standard.Select("Block_Name='" + System.Text.RegularExpressions.Regex.Replace(((BlockReference)tr.GetObject(TargetBlock.Id, OpenMode.ForRead)).Name, "_[TH]$", "").Replace("'", "''") + "'");
 
             // No matching row means false, with no layer added and nothing changed.
             if (rowsWithCurrentBlockName.Length == 0)
