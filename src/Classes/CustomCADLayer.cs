@@ -140,7 +140,7 @@ namespace CyroRio.Classes
                         if (dlgResult != DialogResult.Yes) return false;
                     }
 
-                    lyrTblRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, Convert.ToInt16(clrIndx));
+                    lyrTblRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, Convert.ToInt16(clrIndx));
                     Tx.Commit();
                     result = true;
                 }
