@@ -194,7 +194,8 @@ namespace CyroRio.Classes
                     }
 
                     // The line type is loaded from the file only when the drawing lacks it. A load
-                    // failure is reported on the command line and not rethrown.
+                    // failure is reported on the command line and returns false, with the layer
+                    // left as it was.
                     if (!ltpType.Has(ltpTypeName))
                     {
                         try
@@ -204,6 +205,7 @@ namespace CyroRio.Classes
                         catch (Exception)
                         {
                             ed.WriteMessage("\nخطا در فراخوانی فایل نوع خط!");
+                            return false;
                         }
                     }
 
