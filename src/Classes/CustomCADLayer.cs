@@ -76,8 +76,9 @@ namespace CyroRio.Classes
                     if (!lyrTable.Has(this.LayerName)) return false;
 
                     LayerTableRecord lyrTblRec = (LayerTableRecord)Tx.GetObject(lyrTable[this.LayerName], OpenMode.ForWrite);
-                    // The layer is frozen as well as switched off, the mirror of TurnLayerOn.
-                    lyrTblRec.IsFrozen = true;
+                    // The layer is frozen as well as switched off, the mirror of TurnLayerOn. The
+                    // current layer cannot be frozen, so it is only switched off.
+                    if (lyrTblRec.ObjectId != currDB.Clayer) lyrTblRec.IsFrozen = true;
                     lyrTblRec.IsOff = true;
                     Tx.Commit();
                     result = true;
