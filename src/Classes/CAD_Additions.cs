@@ -454,7 +454,7 @@ namespace CyroRio.Classes
                     // The pattern origin is placed at the center of the boundary's bounding box,
                     // so the pattern is anchored to the shape rather than to the drawing origin.
                     hth.Origin = new Autodesk.AutoCAD.Geometry.Point2d((ent.Bounds.Value.MinPoint.X + ent.Bounds.Value.MaxPoint.X) / 2, (ent.Bounds.Value.MinPoint.Y + ent.Bounds.Value.MaxPoint.Y) / 2);
-                    hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.UserDefined, patternName);
+                    hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.PreDefined, patternName);
                     hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { id2 }));
                     // Non-associative, so the hatch keeps its own loop geometry and does not
                     // depend on the boundary erased below.

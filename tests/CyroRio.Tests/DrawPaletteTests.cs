@@ -178,7 +178,7 @@ namespace CyroRio.Tests
             Choose(p, "hatch", "Rock");
             Press(p, "draw", "5,5", "No");
             var hatch = s.Entities<Hatch>().Single();
-            Assert.Equal("EARTH", hatch.PatternName);
+            Assert.Equal(("EARTH", HatchPatternType.PreDefined), (hatch.PatternName, hatch.PatternType));
             Assert.Equal(Math.PI / 4, hatch.PatternAngle, 9);
             Assert.Equal(100, hatch.Area, 6);
             Assert.Equal("Rock_H", hatch.Layer);
