@@ -327,6 +327,7 @@ namespace CyroRio.Classes
                 if (!bt.Has(blockname))
                 {
                     MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                 }
                 Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                 Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -367,6 +368,7 @@ namespace CyroRio.Classes
                     if (!bt.Has(blockname))
                     {
                         MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                     }
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -408,6 +410,7 @@ namespace CyroRio.Classes
                     if (!bt.Has(blockname))
                     {
                         MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                     }
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -488,6 +491,7 @@ namespace CyroRio.Classes
                 if (!bt.Has(blockname))
                 {
                     MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                 }
                 Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                 // Only the Z of P0 is replaced; X and Y are kept.
