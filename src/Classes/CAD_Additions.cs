@@ -556,7 +556,9 @@ namespace CyroRio.Classes
             {
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = curdb.TransactionManager.StartTransaction())
                 {
-                    Autodesk.AutoCAD.DatabaseServices.TextStyleTable tst = (Autodesk.AutoCAD.DatabaseServices.TextStyleTable)tr.GetObject(curdb.TextStyleTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+                    // The table is opened for read and upgraded only when the style is new; an
+                    // upgrade of a table already open for write fails.
+                    Autodesk.AutoCAD.DatabaseServices.TextStyleTable tst = (Autodesk.AutoCAD.DatabaseServices.TextStyleTable)tr.GetObject(curdb.TextStyleTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                     if (tst.Has(name))
                     {
                         return tst[name];
