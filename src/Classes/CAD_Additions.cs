@@ -2638,7 +2638,7 @@ namespace CyroRio.Classes
                 // here.
                 Autodesk.AutoCAD.Geometry.Point3d pnt2 = PL.GetPointAtDist(sta + 0.1);
                 double azimuth = this.ReturnAzimuthInDegrees(pnt1, pnt2);
-                Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, azimuth + (18 * Math.PI / 180));
+                Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, (azimuth + 18) * Math.PI / 180);
                 double d3a = this.ReturnDistanceBetween(pnt, pnt2, false);
                 double d2a = this.ReturnDistanceBetween(pnt, pnt3, false);
                 if (d3a < d2a)
