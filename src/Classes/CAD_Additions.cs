@@ -1623,7 +1623,7 @@ namespace CyroRio.Classes
             InvDist[0] = PL.GetDistAtPoint(Pnt);
             double rot = this.GetPolylineTangentRotationAtPoint(PL, Pnt);
             Pnt2 = GetPolarPoint(Pnt, 1, rot - (20 * Math.PI / 180));
-            Pnt3 = GetPolarPoint(Pnt, 1, rot - (20 * Math.PI / 180));
+            Pnt3 = GetPolarPoint(Pnt, 1, rot + (20 * Math.PI / 180));
             L = ReturnDistanceBetween(Pnt, Pnt3, false);
             Side = ReturnDistanceBetween(Pnt, Pnt2, false);
             // With extend true, the closest point may fall on the polyline's prolongation past an
