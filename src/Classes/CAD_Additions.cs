@@ -3055,7 +3055,7 @@ namespace CyroRio.Classes
                             // is refreshed, so the subdivision shows while it runs.
                             this.Draw2DPolyline(P2DC, "0", 2, 0, true);
                             curdoc.Editor.UpdateScreen();
-                            int nextId = parrentCode * 10 + ((i + 1) * (j + 1));
+                            int nextId = parrentCode * 10 + (i * 2 + j + 1);
                             idsList.Add(nextId);
                             GetExtents(nextId, ext, minChildDiag, idsList, out idsList);
                         }
@@ -3104,7 +3104,7 @@ namespace CyroRio.Classes
                             {
                                 break;
                             }
-                            int nextId = parrentCode * 10 + ((i + 1) * (j + 1));
+                            int nextId = parrentCode * 10 + (i * 2 + j + 1);
                             // One row is added per non-empty quadrant, linked to its parent by
                             // parrentid, with its corners in x1, y1, x2 and y2.
                             DataRow dr = childsDT.NewRow();
