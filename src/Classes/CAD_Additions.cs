@@ -2839,8 +2839,10 @@ namespace CyroRio.Classes
                 }
                 catch (Exception ex)
                 {
+                    // A failure clears the selection and, like the returns above, leaves the view.
                     curdoc.Editor.SetImpliedSelection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { });
                     curdoc.Editor.SelectImplied();
+                    return;
                 }
             }
             Autodesk.AutoCAD.DatabaseServices.ViewTableRecord view = new Autodesk.AutoCAD.DatabaseServices.ViewTableRecord()
