@@ -119,9 +119,8 @@ namespace CyroRio.Classes
                 // Store intersection points
                 var found = new List<Tuple<Coordinate, ObjectId, ObjectId>>();
 
-                // Each pair of lines is visited once from each side, as (a, b) and as (b, a).
-                // Every crossing is therefore recorded twice, and the count and the drawn points
-                // reflect that.
+                // Each pair of lines is visited once, from the line with the lower handle, so
+                // every crossing is recorded once.
                 foreach (var a in indexed)
                 {
                     // The query returns only lines whose bounding boxes overlap this one, so the
@@ -131,8 +130,9 @@ namespace CyroRio.Classes
                     foreach (var b in candidates)
                     {
                         // Every selected line is in the tree, so each query also returns the line
-                        // itself. That self-pair must be skipped.
-                        if (a.Id == b.Id) continue;
+                        // itself and, for a pair, each line the other. The self-pair and the second
+                        // visit of a pair are skipped.
+                        if (a.Id.Handle.Value >= b.Id.Handle.Value) continue;
 
                         if (!a.Line.EnvelopeInternal.Intersects(b.Line.EnvelopeInternal))
                             continue;
@@ -263,7 +263,7 @@ namespace CyroRio.Classes
 
                     foreach (var b in candidates)
                     {
-                        if (a.Id == b.Id) continue;
+                        if (a.Id.Handle.Value >= b.Id.Handle.Value) continue;
 
                         if (!a.Line.EnvelopeInternal.Intersects(b.Line.EnvelopeInternal))
                             continue;
