@@ -87,8 +87,9 @@ namespace CyroRio.Tests
             Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(-60, -60), vertices);
         }
 
-        /// <summary>The 0..100 grid less its nine points inside 30..70: the outline and, with the
-        /// holes option, the hole (its corners cut by kept triangles), whichever engine call.</summary>
+        /// <summary>The 0..100 grid less its nine points inside 30..70: CreateAlphaShape gives the
+        /// outline with one hole, and the command with the holes option draws both (the hole's
+        /// corners cut by kept triangles).</summary>
         [Fact]
         public void AlphaShapeOutlinesTheGridAndDrawsItsHole()
         {
