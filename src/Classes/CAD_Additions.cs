@@ -327,6 +327,7 @@ namespace CyroRio.Classes
                 if (!bt.Has(blockname))
                 {
                     MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                 }
                 Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                 Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -367,6 +368,7 @@ namespace CyroRio.Classes
                     if (!bt.Has(blockname))
                     {
                         MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                     }
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -408,6 +410,7 @@ namespace CyroRio.Classes
                     if (!bt.Has(blockname))
                     {
                         MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                     }
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     Autodesk.AutoCAD.DatabaseServices.BlockReference br = new Autodesk.AutoCAD.DatabaseServices.BlockReference(P0, bt[blockname]);
@@ -454,7 +457,7 @@ namespace CyroRio.Classes
                     // The pattern origin is placed at the center of the boundary's bounding box,
                     // so the pattern is anchored to the shape rather than to the drawing origin.
                     hth.Origin = new Autodesk.AutoCAD.Geometry.Point2d((ent.Bounds.Value.MinPoint.X + ent.Bounds.Value.MaxPoint.X) / 2, (ent.Bounds.Value.MinPoint.Y + ent.Bounds.Value.MaxPoint.Y) / 2);
-                    hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.UserDefined, patternName);
+                    hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.PreDefined, patternName);
                     hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { id2 }));
                     // Non-associative, so the hatch keeps its own loop geometry and does not
                     // depend on the boundary erased below.
@@ -488,6 +491,7 @@ namespace CyroRio.Classes
                 if (!bt.Has(blockname))
                 {
                     MessageBox.Show("Undefined block: " + blockname, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return Autodesk.AutoCAD.DatabaseServices.ObjectId.Null;
                 }
                 Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                 // Only the Z of P0 is replaced; X and Y are kept.
@@ -552,7 +556,9 @@ namespace CyroRio.Classes
             {
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = curdb.TransactionManager.StartTransaction())
                 {
-                    Autodesk.AutoCAD.DatabaseServices.TextStyleTable tst = (Autodesk.AutoCAD.DatabaseServices.TextStyleTable)tr.GetObject(curdb.TextStyleTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+                    // The table is opened for read and upgraded only when the style is new; an
+                    // upgrade of a table already open for write fails.
+                    Autodesk.AutoCAD.DatabaseServices.TextStyleTable tst = (Autodesk.AutoCAD.DatabaseServices.TextStyleTable)tr.GetObject(curdb.TextStyleTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
                     if (tst.Has(name))
                     {
                         return tst[name];
@@ -1617,7 +1623,7 @@ namespace CyroRio.Classes
             InvDist[0] = PL.GetDistAtPoint(Pnt);
             double rot = this.GetPolylineTangentRotationAtPoint(PL, Pnt);
             Pnt2 = GetPolarPoint(Pnt, 1, rot - (20 * Math.PI / 180));
-            Pnt3 = GetPolarPoint(Pnt, 1, rot - (20 * Math.PI / 180));
+            Pnt3 = GetPolarPoint(Pnt, 1, rot + (20 * Math.PI / 180));
             L = ReturnDistanceBetween(Pnt, Pnt3, false);
             Side = ReturnDistanceBetween(Pnt, Pnt2, false);
             // With extend true, the closest point may fall on the polyline's prolongation past an
@@ -2632,7 +2638,7 @@ namespace CyroRio.Classes
                 // here.
                 Autodesk.AutoCAD.Geometry.Point3d pnt2 = PL.GetPointAtDist(sta + 0.1);
                 double azimuth = this.ReturnAzimuthInDegrees(pnt1, pnt2);
-                Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, azimuth + (18 * Math.PI / 180));
+                Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, (azimuth + 18) * Math.PI / 180);
                 double d3a = this.ReturnDistanceBetween(pnt, pnt2, false);
                 double d2a = this.ReturnDistanceBetween(pnt, pnt3, false);
                 if (d3a < d2a)
@@ -2833,8 +2839,10 @@ namespace CyroRio.Classes
                 }
                 catch (Exception ex)
                 {
+                    // A failure clears the selection and, like the returns above, leaves the view.
                     curdoc.Editor.SetImpliedSelection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { });
                     curdoc.Editor.SelectImplied();
+                    return;
                 }
             }
             Autodesk.AutoCAD.DatabaseServices.ViewTableRecord view = new Autodesk.AutoCAD.DatabaseServices.ViewTableRecord()
@@ -3049,7 +3057,7 @@ namespace CyroRio.Classes
                             // is refreshed, so the subdivision shows while it runs.
                             this.Draw2DPolyline(P2DC, "0", 2, 0, true);
                             curdoc.Editor.UpdateScreen();
-                            int nextId = parrentCode * 10 + ((i + 1) * (j + 1));
+                            int nextId = parrentCode * 10 + (i * 2 + j + 1);
                             idsList.Add(nextId);
                             GetExtents(nextId, ext, minChildDiag, idsList, out idsList);
                         }
@@ -3098,7 +3106,7 @@ namespace CyroRio.Classes
                             {
                                 break;
                             }
-                            int nextId = parrentCode * 10 + ((i + 1) * (j + 1));
+                            int nextId = parrentCode * 10 + (i * 2 + j + 1);
                             // One row is added per non-empty quadrant, linked to its parent by
                             // parrentid, with its corners in x1, y1, x2 and y2.
                             DataRow dr = childsDT.NewRow();

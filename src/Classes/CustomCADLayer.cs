@@ -76,8 +76,9 @@ namespace CyroRio.Classes
                     if (!lyrTable.Has(this.LayerName)) return false;
 
                     LayerTableRecord lyrTblRec = (LayerTableRecord)Tx.GetObject(lyrTable[this.LayerName], OpenMode.ForWrite);
-                    // The layer is frozen as well as switched off, the mirror of TurnLayerOn.
-                    lyrTblRec.IsFrozen = true;
+                    // The layer is frozen as well as switched off, the mirror of TurnLayerOn. The
+                    // current layer cannot be frozen, so it is only switched off.
+                    if (lyrTblRec.ObjectId != currDB.Clayer) lyrTblRec.IsFrozen = true;
                     lyrTblRec.IsOff = true;
                     Tx.Commit();
                     result = true;
@@ -97,10 +98,11 @@ namespace CyroRio.Classes
         {
             bool result = false;
 
-            // TrimEnd strips any trailing run of the characters _, T and H, not a fixed suffix.
-            // For example, "ROAD_T" and "ROAD_TH" both look up "ROAD". The trim is case-sensitive.
-            // Doubling quotes keeps a name with an apostrophe from breaking the Select filter.
-            DataRow[] lyrRow = standard.Select("Layer_DWG='" + this.LayerName.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("'", "''") + "'");
+            // Only one trailing "_T" or "_H" is stripped, so "ROAD_T" looks up "ROAD" while a name
+            // ending in T or H of its own, such as "PATH", stays whole. The match is
+            // case-sensitive. Doubling quotes keeps a name with an apostrophe from breaking the
+            // Select filter.
+            DataRow[] lyrRow = standard.Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(this.LayerName, "_[TH]$", "").Replace("'", "''") + "'");
 
             // With no matching row, the layer is not opened and stays as it is. With several rows,
             // only the first is used.
@@ -139,7 +141,7 @@ namespace CyroRio.Classes
                         if (dlgResult != DialogResult.Yes) return false;
                     }
 
-                    lyrTblRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, Convert.ToInt16(clrIndx));
+                    lyrTblRec.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByAci, Convert.ToInt16(clrIndx));
                     Tx.Commit();
                     result = true;
                 }
@@ -151,7 +153,7 @@ namespace CyroRio.Classes
         {
             bool result = false;
 
-            DataRow[] lyrRow = standard.Select("Layer_DWG='" + this.LayerName.TrimEnd(new char[] { '_', 'T', 'H' }).Replace("'", "''") + "'");
+            DataRow[] lyrRow = standard.Select("Layer_DWG='" + System.Text.RegularExpressions.Regex.Replace(this.LayerName, "_[TH]$", "").Replace("'", "''") + "'");
 
             if (lyrRow.Length == 0) return false;
 
@@ -193,7 +195,8 @@ namespace CyroRio.Classes
                     }
 
                     // The line type is loaded from the file only when the drawing lacks it. A load
-                    // failure is reported on the command line and not rethrown.
+                    // failure is reported on the command line and returns false, with the layer
+                    // left as it was.
                     if (!ltpType.Has(ltpTypeName))
                     {
                         try
@@ -203,6 +206,7 @@ namespace CyroRio.Classes
                         catch (Exception)
                         {
                             ed.WriteMessage("\nخطا در فراخوانی فایل نوع خط!");
+                            return false;
                         }
                     }
 
