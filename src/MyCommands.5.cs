@@ -66,8 +66,8 @@ namespace CyroRio
                 if (autoBoundaryForm.checkBox_polylines.Checked)
                 {
                     // Selects lightweight and old-style polylines that are on neither contour
-                    // layer.
-                    TypedValue[] tpvArr = new TypedValue[10];
+                    // layer. 3D polylines and meshes (flag 8, 16 or 64) are left out.
+                    TypedValue[] tpvArr = new TypedValue[14];
                     tpvArr[0] = new TypedValue((int)DxfCode.Operator, "<or");
                     tpvArr[1] = new TypedValue((int)DxfCode.Start, "LWPOLYLINE");
                     tpvArr[2] = new TypedValue((int)DxfCode.Start, "POLYLINE");
@@ -78,6 +78,10 @@ namespace CyroRio
                     tpvArr[7] = new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line");
                     tpvArr[8] = new TypedValue((int)DxfCode.Operator, "or>");
                     tpvArr[9] = new TypedValue((int)DxfCode.Operator, "not>");
+                    tpvArr[10] = new TypedValue((int)DxfCode.Operator, "<not");
+                    tpvArr[11] = new TypedValue((int)DxfCode.Operator, "&");
+                    tpvArr[12] = new TypedValue((int)DxfCode.Int16, 88);
+                    tpvArr[13] = new TypedValue((int)DxfCode.Operator, "not>");
                     SelectionFilter flter = new SelectionFilter(tpvArr);
                     var spt = ed.SelectAll(flter);
                     if (spt.Status == PromptStatus.OK)
@@ -116,7 +120,7 @@ namespace CyroRio
                     // The same type filter as the polyline section, but kept only to the two
                     // contour layers. It is the complement of that filter, so each polyline is
                     // collected by at most one of the two sections.
-                    TypedValue[] tpvArr = new TypedValue[10];
+                    TypedValue[] tpvArr = new TypedValue[14];
                     tpvArr[0] = new TypedValue((int)DxfCode.Operator, "<or");
                     tpvArr[1] = new TypedValue((int)DxfCode.Start, "LWPOLYLINE");
                     tpvArr[2] = new TypedValue((int)DxfCode.Start, "POLYLINE");
@@ -127,6 +131,10 @@ namespace CyroRio
                     tpvArr[7] = new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line");
                     tpvArr[8] = new TypedValue((int)DxfCode.Operator, "or>");
                     tpvArr[9] = new TypedValue((int)DxfCode.Operator, "and>");
+                    tpvArr[10] = new TypedValue((int)DxfCode.Operator, "<not");
+                    tpvArr[11] = new TypedValue((int)DxfCode.Operator, "&");
+                    tpvArr[12] = new TypedValue((int)DxfCode.Int16, 88);
+                    tpvArr[13] = new TypedValue((int)DxfCode.Operator, "not>");
                     SelectionFilter flter = new SelectionFilter(tpvArr);
                     var spt = ed.SelectAll(flter);
                     if (spt.Status == PromptStatus.OK)
@@ -274,7 +282,7 @@ namespace CyroRio
 				//Add PLines
 				if (autoBoundaryForm.checkBox_polylines.Checked)
 				{
-					TypedValue[] tpvArr = new TypedValue[10];
+					TypedValue[] tpvArr = new TypedValue[14];
 					tpvArr[0] = new TypedValue((int)DxfCode.Operator, "<or");
 					tpvArr[1] = new TypedValue((int)DxfCode.Start, "LWPOLYLINE");
 					tpvArr[2] = new TypedValue((int)DxfCode.Start, "POLYLINE");
@@ -285,6 +293,11 @@ namespace CyroRio
 					tpvArr[7] = new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line");
 					tpvArr[8] = new TypedValue((int)DxfCode.Operator, "or>");
 					tpvArr[9] = new TypedValue((int)DxfCode.Operator, "not>");
+					// 3D polylines and meshes (flag 8, 16 or 64) are left out.
+					tpvArr[10] = new TypedValue((int)DxfCode.Operator, "<not");
+					tpvArr[11] = new TypedValue((int)DxfCode.Operator, "&");
+					tpvArr[12] = new TypedValue((int)DxfCode.Int16, 88);
+					tpvArr[13] = new TypedValue((int)DxfCode.Operator, "not>");
 					SelectionFilter flter = new SelectionFilter(tpvArr);
 					var spt = ed.SelectAll(flter);
 					if (spt.Status == PromptStatus.OK)
@@ -316,7 +329,7 @@ namespace CyroRio
 				//Add Contours
 				if (autoBoundaryForm.checkBox_contours.Checked)
 				{
-					TypedValue[] tpvArr = new TypedValue[10];
+					TypedValue[] tpvArr = new TypedValue[14];
 					tpvArr[0] = new TypedValue((int)DxfCode.Operator, "<or");
 					tpvArr[1] = new TypedValue((int)DxfCode.Start, "LWPOLYLINE");
 					tpvArr[2] = new TypedValue((int)DxfCode.Start, "POLYLINE");
@@ -327,6 +340,11 @@ namespace CyroRio
 					tpvArr[7] = new TypedValue((int)DxfCode.LayerName, "Minor_Contour_Line");
 					tpvArr[8] = new TypedValue((int)DxfCode.Operator, "or>");
 					tpvArr[9] = new TypedValue((int)DxfCode.Operator, "and>");
+					// 3D polylines and meshes (flag 8, 16 or 64) are left out.
+					tpvArr[10] = new TypedValue((int)DxfCode.Operator, "<not");
+					tpvArr[11] = new TypedValue((int)DxfCode.Operator, "&");
+					tpvArr[12] = new TypedValue((int)DxfCode.Int16, 88);
+					tpvArr[13] = new TypedValue((int)DxfCode.Operator, "not>");
 					SelectionFilter flter = new SelectionFilter(tpvArr);
 					var spt = ed.SelectAll(flter);
 					if (spt.Status == PromptStatus.OK)

@@ -88,24 +88,29 @@ namespace CyroRio.Tests
         }
 
         /// <summary>Each check box adds its own objects only: contours are not plain polylines and
-        /// plain polylines are not contours. The largest precision makes the hull convex.</summary>
+        /// plain polylines are not contours; closed 3D polylines are neither. The largest precision
+        /// makes the hull convex, in both commands.</summary>
         [Theory]
         [InlineData(false, false, true, true, -50, -50, 100, 50)]
         [InlineData(true, true, false, false, 0, 60, 210, 210)]
         public void TheCheckBoxesChooseThePointSources(bool spots, bool polylines, bool contours, bool blocks, double x0, double y0, double x1, double y1)
         {
-            var s = new Session("LAYER name=Major_Contour_Line color=34\nBLOCK name=B base=0,0,0\nPOINT at=0,0,0\nENDBLOCK\n" +
-                "LWPOLYLINE layer=Major_Contour_Line vertices=\"0,0;100,0;100,50\"\nLWPOLYLINE vertices=\"200,200;210,200;210,210\"\n" +
-                "INSERT name=B at=-50,-50,0\nPOINT layer=Spot_Height at=0,60,0\n");
-            Session.AnswerDialog<AutoBoundary>(f =>
+            foreach (var command in new[] { "NCCDRAWPROJECTBOUNDARY", "NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD" })
             {
-                f.checkBox_spotheight.Checked = spots; f.checkBox_polylines.Checked = polylines;
-                f.checkBox_contours.Checked = contours; f.checkBox_blocks.Checked = blocks;
-                f.trackBar_precision.Value = f.trackBar_precision.Maximum;
-            });
-            s.Run("NCCDRAWPROJECTBOUNDARY");
-            var e = Boundary(s).GeometricExtents;
-            Assert.Equal(new[] { x0, y0, x1, y1 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+                var s = new Session("LAYER name=Major_Contour_Line color=34\nBLOCK name=B base=0,0,0\nPOINT at=0,0,0\nENDBLOCK\n" +
+                    "LWPOLYLINE layer=Major_Contour_Line vertices=\"0,0;100,0;100,50\"\nLWPOLYLINE vertices=\"200,200;210,200;210,210\"\n" +
+                    "INSERT name=B at=-50,-50,0\nPOINT layer=Spot_Height at=0,60,0\n" +
+                    "POLYLINE3D closed=1 vertices=\"0,0,1;300,0,1;300,300,1\"\nPOLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"0,0,1;300,0,1;300,300,1\"\n");
+                Session.AnswerDialog<AutoBoundary>(f =>
+                {
+                    f.checkBox_spotheight.Checked = spots; f.checkBox_polylines.Checked = polylines;
+                    f.checkBox_contours.Checked = contours; f.checkBox_blocks.Checked = blocks;
+                    f.trackBar_precision.Value = f.trackBar_precision.Maximum;
+                });
+                s.Run(command);
+                var e = Boundary(s).GeometricExtents;
+                Assert.Equal(new[] { x0, y0, x1, y1 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+            }
         }
 
         [Fact]
