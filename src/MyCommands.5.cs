@@ -463,17 +463,21 @@ namespace CyroRio
 								for (int geomIndex = 1; geomIndex < geoms.Count; geomIndex++)
 							{
 								Geometry multiG = geoms[geomIndex];
-								// All parts are merged into one geometry, and its coordinates are
-								// then written out as a single polyline.
+								// All parts are merged into one geometry. Each separate part of it
+								// is then written out as its own polyline along its outer ring.
 								curGeom = curGeom.Union(multiG);
 							}
 							
-							foreach (var curCord in curGeom.Coordinates)
+							for (int partIndex = 0; partIndex < curGeom.NumGeometries; partIndex++)
 							{
-								pointCollection.Add(new Point2d(curCord.X, curCord.Y));
+								pointCollection = new Point2dCollection();
+								foreach (var curCord in ((NetTopologySuite.Geometries.Polygon)curGeom.GetGeometryN(partIndex)).ExteriorRing.Coordinates)
+								{
+									pointCollection.Add(new Point2d(curCord.X, curCord.Y));
 
+								}
+								objIdColl.Add(CADAx.Draw2DPolyline(pointCollection, "0", 256, true));
 							}
-							objIdColl.Add(CADAx.Draw2DPolyline(pointCollection, "0", 256, true));
 							//Holes?-----------------
 							if (autoBoundaryForm.checkBox_holes.Checked)
 							{								

@@ -26,14 +26,16 @@ namespace CyroRio.Tests
 
         static void Fill(AutoBoundary f, int precision) { f.checkBox_spotheight.Checked = true; f.trackBar_precision.Value = precision; }
 
-        /// <summary>The one boundary drawn, on the standard's layer with its linetype.</summary>
-        static Polyline Boundary(Session s)
+        /// <summary>The boundaries drawn, on the standard's layer with its linetype.</summary>
+        static Polyline[] Boundaries(Session s)
         {
-            var pl = Assert.Single(s.Entities<Polyline>(), p => p.Layer == "Boundary_Limit");
-            Assert.Equal("Telbevex_Border", pl.Linetype);
+            var pls = s.Entities<Polyline>().Where(p => p.Layer == "Boundary_Limit").ToArray();
+            Assert.All(pls, pl => Assert.Equal("Telbevex_Border", pl.Linetype));
             Assert.Contains(s.List(), l => l.StartsWith("LWPOLYLINE") && l.Contains("layer=Boundary_Limit linetype=Telbevex_Border"));
-            return pl;
+            return pls;
         }
+
+        static Polyline Boundary(Session s) => Assert.Single(Boundaries(s));
 
         /// <summary>Every spot height inside or on the outline, the notch outside.</summary>
         static void AssertOutlinesTheL(Polyline pl)
@@ -74,7 +76,8 @@ namespace CyroRio.Tests
         }
 
         /// <summary>An island of four points far from the L makes a second part, which the
-        /// polygonizer gives first; the union must still start from the largest part.</summary>
+        /// polygonizer gives first; the union must still start from the largest part, and each
+        /// part gets an outline of its own.</summary>
         [Fact]
         public void AlphaShapeCommandKeepsTheLargestOfSeveralParts()
         {
@@ -82,9 +85,11 @@ namespace CyroRio.Tests
             var s = Drawing(L.Concat(island));
             Session.AnswerDialog<AutoBoundary>(f => Fill(f, 10));
             s.Run("NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD");
-            var vertices = Enumerable.Range(0, Boundary(s).NumberOfVertices).Select(i => Boundary(s).GetPoint2dAt(i)).ToList();
-            Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(100, 0), vertices);
-            Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(-60, -60), vertices);
+            var outlines = Boundaries(s).OrderBy(p => p.GeometricExtents.MinPoint.X).ToArray();
+            Assert.Equal(2, outlines.Length);
+            var e = outlines[0].GeometricExtents;
+            Assert.Equal(new double[] { -60, -60, -50, -50 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+            AssertOutlinesTheL(outlines[1]);
         }
 
         /// <summary>Each check box adds its own objects only: contours are not plain polylines and
