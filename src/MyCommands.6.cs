@@ -70,7 +70,8 @@ namespace CyroRio
             // This query filters on diag alone, so every row with the smallest diag is taken,
             // whatever its parrentid.
             selectedChilds = cad_tools.childsDT.Select("diag=" + DIAG.ToString());
-            
+            // The regions made below from the tiles; regions already in the drawing are left alone.
+            ObjectIdCollection newRegions = new ObjectIdCollection();
 
             using (caddoc.LockDocument())
             {
@@ -123,7 +124,7 @@ namespace CyroRio
 
 
                         ObjectId lpID = cad_tools.Draw2DPolyline(ptCol, telbevexLineLayer, telbevexLineColor, 0, true, true);
-                        Entity ent = (Entity)transaction.GetObject(lpID, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                        Entity ent = (Entity)transaction.GetObject(lpID, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                         // The outline is kept in dbCol for Region.CreateFromCurves, while the
                         // drawn polyline itself is erased.
                         dbCol.Add(ent);
@@ -147,7 +148,7 @@ namespace CyroRio
 
                         acRegion.Layer = telbevexLineLayer;
                         acRegion.ColorIndex = telbevexLineColor;
-                        btr.AppendEntity(acRegion);
+                        newRegions.Add(btr.AppendEntity(acRegion));
                         transaction.AddNewlyCreatedDBObject(acRegion, true);
                     }
                     // Committing here makes the new regions visible to the SelectAll calls in the
@@ -173,16 +174,16 @@ namespace CyroRio
 
                     if (psr.Status==PromptStatus.OK)
                     {
-                        if (psr.Value.Count > 1)
+                        if (newRegions.Count > 1)
                         {
-                            // Every other region is united into the first selected one. A region
+                            // Every other region made above is united into the first one. A region
                             // whose union throws is skipped, and the loop moves on.
-                            Region sourceRegion = (Region)transaction.GetObject(psr.Value.GetObjectIds()[0], OpenMode.ForWrite);
-                            for (int i = 1; i < psr.Value.Count; i++)
+                            Region sourceRegion = (Region)transaction.GetObject(newRegions[0], OpenMode.ForWrite);
+                            for (int i = 1; i < newRegions.Count; i++)
                             {
                                 try
                                 {                    
-                                    Region subtractRegion = (Region)transaction.GetObject(psr.Value.GetObjectIds()[i], OpenMode.ForWrite);
+                                    Region subtractRegion = (Region)transaction.GetObject(newRegions[i], OpenMode.ForWrite);
                                     sourceRegion.BooleanOperation(BooleanOperationType.BoolUnite, subtractRegion);
                                     subtractRegion.Dispose();
                                 }
@@ -210,9 +211,9 @@ namespace CyroRio
                     {
                         
 
-                        // Only the first region returned by SelectAll is turned into polylines, so
-                        // the merged result is expected there.
-                        Region acRegion = (Region)transaction.GetObject(psr.Value.GetObjectIds()[0], OpenMode.ForWrite);
+                        // Only the first region made above is turned into polylines, so the merged
+                        // result is expected there.
+                        Region acRegion = (Region)transaction.GetObject(newRegions[0], OpenMode.ForWrite);
                         cad_tools.ConvertRegiontoMultiplePolylines(acRegion,true);
                         acRegion.Erase();
                     }
@@ -232,10 +233,11 @@ namespace CyroRio
 
                     if (psr.Status == PromptStatus.OK)
                     {
-                        // Any regions still left are erased, including those already united into
-                        // the first and those skipped after a failed union.
+                        // Any regions of this run still left are erased, including those already
+                        // united into the first and those skipped after a failed union.
                         foreach (ObjectId lpID in psr.Value.GetObjectIds())
                         {
+                            if (!newRegions.Contains(lpID)) continue;
 
                             Entity ent = (Entity)transaction.GetObject(lpID, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                             ent.Erase();

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 using CyroRio.Forms;
 using NetTopologySuite.Geometries;
 using Xunit;
@@ -116,6 +117,19 @@ namespace CyroRio.Tests
                 var e = Boundary(s).GeometricExtents;
                 Assert.Equal(new[] { x0, y0, x1, y1 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
             }
+        }
+
+        /// <summary>The tile command (its name is taken by the first boundary command, so it is
+        /// called directly) outlines the drawing and leaves a region the user drew alone.</summary>
+        [Fact]
+        public void TileBoundaryLeavesTheUsersRegionsAlone()
+        {
+            var s = new Session("LINE start=0,0,0 end=100,0,0\nLINE start=0,0,0 end=0,100,0\nREGION loops=\"200,200;210,200;210,210;200,210\"\n");
+            InputQueue.Enqueue(new[] { "30" });
+            new MyCommands().NCCDRAWPROJECTBOUNDARY_OLD();
+            Assert.Equal(100, Assert.Single(s.Entities<Region>()).Area, 6);
+            Assert.NotEmpty(s.Entities<Polyline>());
+            Assert.All(s.Entities<Polyline>(), p => Assert.Equal("Boundary_Limit", p.Layer));
         }
 
         [Fact]
