@@ -91,11 +91,12 @@ namespace CyroRio
                 using (Transaction tran = currDB.TransactionManager.StartTransaction())
                 {
                     Entity ent = (Entity)tran.GetObject(Pr_Result.ObjectId, OpenMode.ForRead);
-                    // Both polyline kinds are accepted. An old-style 2D polyline is converted into
-                    // a lightweight copy used only for its geometry.
+                    // Both polyline kinds are accepted. Either is read into a copy used only for
+                    // its geometry, which stays readable once this transaction ends; an old-style
+                    // 2D polyline is converted into a lightweight one.
                     if (ent is Polyline)
                     {
-                        boundary = (Polyline)ent;
+                        boundary = (Polyline)ent.Clone();
                     }
                     if (ent is Polyline2d)
                     {
@@ -104,7 +105,7 @@ namespace CyroRio
                     }
                 }
                 // The view is zoomed onto the boundary before the selections that depend on it.
-                cadAdd.ZoomToObject(boundary.ObjectId, false, 0.5);
+                cadAdd.ZoomToObject(Pr_Result.ObjectId, false, 0.5);
 
                 int sheetColor = Convert.ToInt16(layerSettings[0]["color_dwg"]);
                 string sheetLayer = layerSettings[0]["layer_dwg"].ToString();
@@ -158,7 +159,7 @@ namespace CyroRio
                             // Iterate through the objects collected, erasing each
                             foreach (ObjectId id in selres.Value.GetObjectIds())
                             {
-                                Polyline sheetToDel = (Polyline)tran.GetObject(id, OpenMode.ForWrite);
+                                Entity sheetToDel = (Entity)tran.GetObject(id, OpenMode.ForWrite);
                                 acTypValAr = new TypedValue[4];
                                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "TEXT"), 0);
                                 acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
@@ -168,7 +169,7 @@ namespace CyroRio
                                 acSelFtr = new SelectionFilter(acTypValAr);
                                 // Labels lying inside each old sheet, on the "_T" layer, are
                                 // erased along with it.
-                                PromptSelectionResult selres_txt = cadAdd.SelectObjectsByPolyline(sheetToDel, acSelFtr);
+                                PromptSelectionResult selres_txt = sheetToDel is Polyline2d ? cadAdd.SelectObjectsByPolyline((Polyline2d)sheetToDel, acSelFtr) : cadAdd.SelectObjectsByPolyline((Polyline)sheetToDel, acSelFtr);
                                 if (selres_txt.Status == PromptStatus.OK)
                                 {
                                     foreach (ObjectId id_txt in selres_txt.Value.GetObjectIds())

@@ -80,6 +80,21 @@ namespace CyroRio.Tests
             Assert.Equal((1200.0, 300.0), labels["A003"]);
         }
 
+        /// <summary>An old-style boundary and an old-style sheet inside it are read as well: the
+        /// view goes to the boundary, the old sheet and its label are erased, new ones drawn.</summary>
+        [Fact]
+        public void OldStylePolylinesServeAsBoundaryAndOldSheets()
+        {
+            var s = new Session("LAYER name=Sheet color=5\nPOLYLINE2D layer=Boundary_Limit closed=1 vertices=\"50,50;1550,50;1550,550;50,550\"\n" +
+                "POLYLINE2D layer=Sheet closed=1 vertices=\"0,0;800,0;800,600;0,600\"\nTEXT layer=Sheet_T at=400,300,0 height=60 text=\"A007\"\n");
+            s.Run("NCCDRAWSHEETS", "50,300");
+            var view = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor.GetCurrentView();
+            Assert.Equal(new double[] { 800, 300 }, new[] { view.CenterPoint.X, view.CenterPoint.Y });
+            Assert.Empty(s.Entities<Polyline2d>().Where(p => p.Layer == "Sheet"));
+            Assert.Equal(2, Sheets(s).Length);
+            Assert.Equal(new[] { "A001", "A002" }, Labels(s));
+        }
+
         [Fact]
         public void DirectionInsertsTheNorthArrowTurnedToTheAzimuth()
         {
