@@ -199,19 +199,18 @@ namespace CyroRio
                         double angle = TELBEVEXFunctions.ReturnAzimuthInRadians(BasePoint.X, BasePoint.Y, SecondPoint.X, SecondPoint.Y);
 
                         Point3d ProfilePNT = BasePoint;
-                        double dist = TELBEVEXFunctions.ReturnDistanceBetween(ProfilePNT, SecondPoint, false);
+                        double dist = pl2_top.GetDistanceAtParameter(i + 1) - pldist;
 
-                        // dist only counts this segment down, one step per pass, so the loop
-                        // equals dist > 0. For a 25.5-unit segment at step 1 it runs 26 times.
-                        // pldist is never reset between segments, so a sample near a vertex can
-                        // fall on the next segment while still using this segment's angle.
+                        // dist is what is left of this segment past pldist, counted down one
+                        // step per pass, so the loop equals dist > 0. pldist runs along the whole
+                        // top line, so each segment takes the samples that fall on it, with its
+                        // own angle. For a 25.5-unit first segment at step 1 it runs 26 times.
                         while (dist + deviderror > deviderror)
                         {
                             try
                             {
-                                // GetPointAtDist throws once pldist passes the end of the
-                                // polyline. That ends this segment's loop, and each later segment
-                                // then breaks on its first sample.
+                                // GetPointAtDist throws past the end of the polyline, which the
+                                // loop above never reaches.
                                 ProfilePNT = pl2_top.GetPointAtDist(pldist);
                             }
                             catch { break; }
@@ -491,7 +490,7 @@ namespace CyroRio
 
                         Point3d ProfilePNT = BasePoint;
                         int z = 0;
-                        double dist = TELBEVEXFunctions.ReturnDistanceBetween(ProfilePNT, SecondPoint, false);
+                        double dist = pl2_top.GetDistanceAtParameter(i + 1) - pldist;
                         
 
                         // Same sampling rule as the trench: loop while this segment's remaining
@@ -563,7 +562,7 @@ namespace CyroRio
 
                         int z = 0;
 
-                        double dist = TELBEVEXFunctions.ReturnDistanceBetween(ProfilePNT, SecondPoint, false);
+                        double dist = pl2_top.GetDistanceAtParameter(i + 1) - pldist;
 
                         while (dist + deviderror > deviderror)
                         {

@@ -73,6 +73,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return ps.Take(i).Sum(p => p.Length) + ps[i].Length * t;
         }
 
+        public double GetDistanceAtParameter(double value) { var (i, t) = Unparam(value); return Pieces_().Take(i).Sum(p => p.Length) + Pieces_()[i].Length * t; }
+
         public double GetParameterAtPoint(Point3d point) { var (i, t) = OnCurve(point); return Param(i, t); }
 
         (int, double) AtDist(double dist)

@@ -163,6 +163,18 @@ namespace CyroRio.Tests
             }
         }
 
+        /// <summary>A top line bent twice, its segments 10.2 units long, inside two rectangles.</summary>
+        const string BentTop = "LWPOLYLINE vertices=\"0,0;10.2,0;10.2,10.2;20.4,10.2\"\n" +
+            "LWPOLYLINE closed=1 vertices=\"-5,-5;30,-5;30,30;-5,30\"\nLWPOLYLINE closed=1 vertices=\"-10,-10;35,-10;35,35;-10,35\"\n";
+
+        /// <summary>One tick a unit along the bent top line, from 0 to 30, each square to the
+        /// segment it starts on: only the middle segment (x = 10.2) has level ticks.</summary>
+        static void AssertSquareToTheBentTop(ICollection<Line> ticks, int passes)
+        {
+            Assert.Equal(31 * passes, ticks.Count);
+            Assert.All(ticks, t => Assert.Equal(0, Math.Abs(t.StartPoint.X - 10.2) < 1e-9 && t.StartPoint.Y > 0 ? t.EndPoint.Y - t.StartPoint.Y : t.EndPoint.X - t.StartPoint.X, 6));
+        }
+
         [Fact]
         public void TrenchDrawsAlternatingTicksToTheBottomLine()
         {
@@ -177,6 +189,10 @@ namespace CyroRio.Tests
                 var layer = (LayerTableRecord)tr.GetObject(((LayerTable)tr.GetObject(s.Db.LayerTableId, OpenMode.ForRead))["Trench"], OpenMode.ForRead);
                 Assert.Equal("Telbevex_0", ((LinetypeTableRecord)tr.GetObject(layer.LinetypeObjectId, OpenMode.ForRead)).Name);
             }
+
+            s = new Session(BentTop);
+            s.Run("NCCDRAWTRENCH", "5,0", "30,10");
+            AssertSquareToTheBentTop(s.Entities<Line>().Where(l => l.Layer == "Trench").ToList(), 1);
         }
 
         [Fact]
@@ -188,6 +204,10 @@ namespace CyroRio.Tests
             AssertTicks(ticks.Where(l => l.EndPoint.Y > 0), 10);
             AssertTicks(ticks.Where(l => l.EndPoint.Y < 0), -10);
             Assert.Equal(103, s.List().Length);
+
+            s = new Session(BentTop);
+            s.Run("NCCDRAWEMBANKMENT", "5,0", "30,10", "35,10");
+            AssertSquareToTheBentTop(s.Entities<Line>().Where(l => l.Layer == "Embankment").ToList(), 2);
         }
 
         [Fact]
