@@ -46,8 +46,8 @@ namespace CyroRio
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
                     // Matches LWPOLYLINE or POLYLINE on Major_Contour_Line, but excludes entities
-                    // whose group 70 flag equals exactly 8, the 3D polyline value. Only Polyline
-                    // and Polyline2d are handled below.
+                    // whose group 70 flags share a bit with 88 (3D polyline, 3D mesh, polyface
+                    // mesh). Only Polyline and Polyline2d are handled below.
                     TypedValue[] lnTypes =
                    {
                         new TypedValue((int)DxfCode.Operator, "<and"),   
@@ -58,7 +58,8 @@ namespace CyroRio
                         new TypedValue((int)DxfCode.Operator, "or>"),    
                         new TypedValue((int)DxfCode.Operator, "<and"),  
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue((int)DxfCode.Int16, 8),
+                        new TypedValue((int)DxfCode.Operator, "&"),
+                        new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),                              
                         new TypedValue((int)DxfCode.Operator, "and>"),                       
                         new TypedValue((int)DxfCode.Operator, "and>"),                

@@ -529,8 +529,8 @@ namespace CyroRio
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
                     // Keeps LWPOLYLINE or POLYLINE entities on the Major_Contour_Line layer,
-                    // except those whose group 70 flags equal exactly 8 (the 3D polyline bit
-                    // alone).
+                    // except those whose group 70 flags share a bit with 88 (3D polyline, 3D
+                    // mesh, polyface mesh).
                     TypedValue[] filter = new TypedValue[]  { new TypedValue((int)DxfCode.Operator ,"<and"),
                                                                    new TypedValue((int)DxfCode.Operator ,"<and"),
                                                                    new TypedValue((int)DxfCode.Operator ,"<or"),
@@ -539,7 +539,8 @@ namespace CyroRio
                                         new TypedValue((int)DxfCode.Operator ,"or>"),
                                                               new TypedValue((int)DxfCode.Operator ,"<and"),
                                     new TypedValue((int)DxfCode.Operator ,"<not"),
-                                new TypedValue((int)DxfCode.Int16, 8),
+                                new TypedValue((int)DxfCode.Operator ,"&"),
+                                new TypedValue((int)DxfCode.Int16, 88),
                                 new TypedValue((int)DxfCode.Operator ,"not>"),
                                                        new TypedValue((int)DxfCode.Operator ,"and>"),
                                         new TypedValue((int)DxfCode.Operator ,"and>"),

@@ -49,14 +49,21 @@ namespace CyroRio.Tests
             // No major contour within the search radius: nothing is drawn.
             s.Run("NCCDRAWCONTOURLABEL", "30,50");
             Assert.Equal(2, s.Entities<MText>().Length);
+
+            // A closed 3D polyline on the layer, within the search radius, is no contour.
+            s = new Session("LWPOLYLINE layer=Major_Contour_Line elevation=100 vertices=\"0,0;100,0\"\nLWPOLYLINE layer=Minor_Contour_Line elevation=101 vertices=\"0,0.5;100,0.5\"\n" +
+                "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"0,4,0;100,4,0;100,6,0;0,6,0\"\n");
+            s.Run("NCCDRAWCONTOURLABEL", "30,0.2");
+            Assert.Equal("100.00", Assert.Single(s.Entities<MText>()).Contents);
         }
 
         [Fact]
         public void MultiContourLabelsLabelsEachCrossedMajorContourOnceAtTheCrossing()
         {
-            var s = new Session(Contours);
+            // The line also crosses a closed 3D polyline on the layer, which is no contour.
+            var s = new Session(Contours + "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"60,-36,0;80,-36,0;80,-34,0;60,-34,0\"\n");
             Assert.Contains("NCCDRAWMULTICONTOURLABELS", s.Host.Commands.Keys);
-            s.Run("NCCDRAWMULTICONTOURLABELS", "70,-5", "70,25");
+            s.Run("NCCDRAWMULTICONTOURLABELS", "70,-40", "70,25");
             var labels = s.Entities<MText>().OrderBy(t => t.Location.Y).ToArray();
             Assert.Equal(new[] { "100.00", "105.00", "110.00" }, labels.Select(t => t.Contents));
             Assert.Equal(new double[] { 0, 10, 20 }, labels.Select(t => Math.Round(t.Location.Y, 6)));
