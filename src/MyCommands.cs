@@ -84,10 +84,13 @@ namespace CyroRio
             }
             catch (System.Exception ex)
             {
+                ole.Close();
                 System.Windows.Forms.MessageBox.Show(ex.Message,
                                                  "System Message",
                                                  System.Windows.Forms.MessageBoxButtons.OK,
                                                  System.Windows.Forms.MessageBoxIcon.Warning);
+                // Without a loaded standard table there is no column to add.
+                return;
             }
 
             // A cache without "favorite" gets the column, non-null with default 0, and is

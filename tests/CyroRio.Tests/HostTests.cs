@@ -37,6 +37,13 @@ namespace CyroRio.Tests
             var standard = commands.tmpDS.Tables["standard"];
             Assert.True(standard.Columns.Contains("favorite"));
             Assert.Contains(standard.Rows.Cast<System.Data.DataRow>(), r => (string)r["Layer_DWG"] == "Major_Contour_Line");
+
+            // A support folder without the standard: the failure is shown and the instance still made.
+            string empty = Path.Combine(Path.GetTempPath(), "cyrorio-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(empty);
+            Autodesk.AutoCAD.ApplicationServices.Application.SetSystemVariable("ACADPREFIX", empty + Path.DirectorySeparatorChar);
+            Assert.Null(new MyCommands().tmpDS.Tables["standard"]);
+            Assert.Contains(Session.Messages, m => m.Contains("standard_ZAMINI"));
         }
     }
 }
