@@ -629,6 +629,8 @@ namespace CyroRio
 
            checkfrm.CustomScale = mscale;
            DialogResult dr = checkfrm.ShowDialog();
+           // The dialog is done with once it closes; the typed scale stays readable.
+           checkfrm.Dispose();
 
             // Cancelling the dialog leaves every stored scale as it was.
             if (dr != DialogResult.OK) { return; }

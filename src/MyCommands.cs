@@ -359,6 +359,10 @@ namespace CyroRio
             }
             catch (System.Exception E)
             {
+                // The failure is told on the command line and passed on, so the caller draws no
+                // table for stations that were not drawn.
+                ed.WriteMessage("\n" + E.Message);
+                throw;
             }
         }
 
