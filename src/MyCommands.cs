@@ -84,10 +84,13 @@ namespace CyroRio
             }
             catch (System.Exception ex)
             {
+                ole.Close();
                 System.Windows.Forms.MessageBox.Show(ex.Message,
                                                  "System Message",
                                                  System.Windows.Forms.MessageBoxButtons.OK,
                                                  System.Windows.Forms.MessageBoxIcon.Warning);
+                // Without a loaded standard table there is no column to add.
+                return;
             }
 
             // A cache without "favorite" gets the column, non-null with default 0, and is
@@ -356,6 +359,10 @@ namespace CyroRio
             }
             catch (System.Exception E)
             {
+                // The failure is told on the command line and passed on, so the caller draws no
+                // table for stations that were not drawn.
+                ed.WriteMessage("\n" + E.Message);
+                throw;
             }
         }
 
@@ -529,8 +536,8 @@ namespace CyroRio
                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
                     // Keeps LWPOLYLINE or POLYLINE entities on the Major_Contour_Line layer,
-                    // except those whose group 70 flags equal exactly 8 (the 3D polyline bit
-                    // alone).
+                    // except those whose group 70 flags share a bit with 88 (3D polyline, 3D
+                    // mesh, polyface mesh).
                     TypedValue[] filter = new TypedValue[]  { new TypedValue((int)DxfCode.Operator ,"<and"),
                                                                    new TypedValue((int)DxfCode.Operator ,"<and"),
                                                                    new TypedValue((int)DxfCode.Operator ,"<or"),
@@ -539,7 +546,8 @@ namespace CyroRio
                                         new TypedValue((int)DxfCode.Operator ,"or>"),
                                                               new TypedValue((int)DxfCode.Operator ,"<and"),
                                     new TypedValue((int)DxfCode.Operator ,"<not"),
-                                new TypedValue((int)DxfCode.Int16, 8),
+                                new TypedValue((int)DxfCode.Operator ,"&"),
+                                new TypedValue((int)DxfCode.Int16, 88),
                                 new TypedValue((int)DxfCode.Operator ,"not>"),
                                                        new TypedValue((int)DxfCode.Operator ,"and>"),
                                         new TypedValue((int)DxfCode.Operator ,"and>"),

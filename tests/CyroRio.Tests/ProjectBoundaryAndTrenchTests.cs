@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
 using CyroRio.Forms;
 using NetTopologySuite.Geometries;
 using Xunit;
@@ -26,14 +27,16 @@ namespace CyroRio.Tests
 
         static void Fill(AutoBoundary f, int precision) { f.checkBox_spotheight.Checked = true; f.trackBar_precision.Value = precision; }
 
-        /// <summary>The one boundary drawn, on the standard's layer with its linetype.</summary>
-        static Polyline Boundary(Session s)
+        /// <summary>The boundaries drawn, on the standard's layer with its linetype.</summary>
+        static Polyline[] Boundaries(Session s)
         {
-            var pl = Assert.Single(s.Entities<Polyline>(), p => p.Layer == "Boundary_Limit");
-            Assert.Equal("Telbevex_Border", pl.Linetype);
+            var pls = s.Entities<Polyline>().Where(p => p.Layer == "Boundary_Limit").ToArray();
+            Assert.All(pls, pl => Assert.Equal("Telbevex_Border", pl.Linetype));
             Assert.Contains(s.List(), l => l.StartsWith("LWPOLYLINE") && l.Contains("layer=Boundary_Limit linetype=Telbevex_Border"));
-            return pl;
+            return pls;
         }
+
+        static Polyline Boundary(Session s) => Assert.Single(Boundaries(s));
 
         /// <summary>Every spot height inside or on the outline, the notch outside.</summary>
         static void AssertOutlinesTheL(Polyline pl)
@@ -74,7 +77,8 @@ namespace CyroRio.Tests
         }
 
         /// <summary>An island of four points far from the L makes a second part, which the
-        /// polygonizer gives first; the union must still start from the largest part.</summary>
+        /// polygonizer gives first; the union must still start from the largest part, and each
+        /// part gets an outline of its own.</summary>
         [Fact]
         public void AlphaShapeCommandKeepsTheLargestOfSeveralParts()
         {
@@ -82,9 +86,11 @@ namespace CyroRio.Tests
             var s = Drawing(L.Concat(island));
             Session.AnswerDialog<AutoBoundary>(f => Fill(f, 10));
             s.Run("NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD");
-            var vertices = Enumerable.Range(0, Boundary(s).NumberOfVertices).Select(i => Boundary(s).GetPoint2dAt(i)).ToList();
-            Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(100, 0), vertices);
-            Assert.Contains(new Autodesk.AutoCAD.Geometry.Point2d(-60, -60), vertices);
+            var outlines = Boundaries(s).OrderBy(p => p.GeometricExtents.MinPoint.X).ToArray();
+            Assert.Equal(2, outlines.Length);
+            var e = outlines[0].GeometricExtents;
+            Assert.Equal(new double[] { -60, -60, -50, -50 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+            AssertOutlinesTheL(outlines[1]);
         }
 
         /// <summary>The 0..100 grid less its nine points inside 30..70: CreateAlphaShape gives the
@@ -107,24 +113,42 @@ namespace CyroRio.Tests
         }
 
         /// <summary>Each check box adds its own objects only: contours are not plain polylines and
-        /// plain polylines are not contours. The largest precision makes the hull convex.</summary>
+        /// plain polylines are not contours; closed 3D polylines are neither. The largest precision
+        /// makes the hull convex, in both commands.</summary>
         [Theory]
         [InlineData(false, false, true, true, -50, -50, 100, 50)]
         [InlineData(true, true, false, false, 0, 60, 210, 210)]
         public void TheCheckBoxesChooseThePointSources(bool spots, bool polylines, bool contours, bool blocks, double x0, double y0, double x1, double y1)
         {
-            var s = new Session("LAYER name=Major_Contour_Line color=34\nBLOCK name=B base=0,0,0\nPOINT at=0,0,0\nENDBLOCK\n" +
-                "LWPOLYLINE layer=Major_Contour_Line vertices=\"0,0;100,0;100,50\"\nLWPOLYLINE vertices=\"200,200;210,200;210,210\"\n" +
-                "INSERT name=B at=-50,-50,0\nPOINT layer=Spot_Height at=0,60,0\n");
-            Session.AnswerDialog<AutoBoundary>(f =>
+            foreach (var command in new[] { "NCCDRAWPROJECTBOUNDARY", "NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD" })
             {
-                f.checkBox_spotheight.Checked = spots; f.checkBox_polylines.Checked = polylines;
-                f.checkBox_contours.Checked = contours; f.checkBox_blocks.Checked = blocks;
-                f.trackBar_precision.Value = f.trackBar_precision.Maximum;
-            });
-            s.Run("NCCDRAWPROJECTBOUNDARY");
-            var e = Boundary(s).GeometricExtents;
-            Assert.Equal(new[] { x0, y0, x1, y1 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+                var s = new Session("LAYER name=Major_Contour_Line color=34\nBLOCK name=B base=0,0,0\nPOINT at=0,0,0\nENDBLOCK\n" +
+                    "LWPOLYLINE layer=Major_Contour_Line vertices=\"0,0;100,0;100,50\"\nLWPOLYLINE vertices=\"200,200;210,200;210,210\"\n" +
+                    "INSERT name=B at=-50,-50,0\nPOINT layer=Spot_Height at=0,60,0\n" +
+                    "POLYLINE3D closed=1 vertices=\"0,0,1;300,0,1;300,300,1\"\nPOLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"0,0,1;300,0,1;300,300,1\"\n");
+                Session.AnswerDialog<AutoBoundary>(f =>
+                {
+                    f.checkBox_spotheight.Checked = spots; f.checkBox_polylines.Checked = polylines;
+                    f.checkBox_contours.Checked = contours; f.checkBox_blocks.Checked = blocks;
+                    f.trackBar_precision.Value = f.trackBar_precision.Maximum;
+                });
+                s.Run(command);
+                var e = Boundary(s).GeometricExtents;
+                Assert.Equal(new[] { x0, y0, x1, y1 }, new[] { e.MinPoint.X, e.MinPoint.Y, e.MaxPoint.X, e.MaxPoint.Y });
+            }
+        }
+
+        /// <summary>The tile command (its name is taken by the first boundary command, so it is
+        /// called directly) outlines the drawing and leaves a region the user drew alone.</summary>
+        [Fact]
+        public void TileBoundaryLeavesTheUsersRegionsAlone()
+        {
+            var s = new Session("LINE start=0,0,0 end=100,0,0\nLINE start=0,0,0 end=0,100,0\nREGION loops=\"200,200;210,200;210,210;200,210\"\n");
+            InputQueue.Enqueue(new[] { "30" });
+            new MyCommands().NCCDRAWPROJECTBOUNDARY_OLD();
+            Assert.Equal(100, Assert.Single(s.Entities<Region>()).Area, 6);
+            Assert.NotEmpty(s.Entities<Polyline>());
+            Assert.All(s.Entities<Polyline>(), p => Assert.Equal("Boundary_Limit", p.Layer));
         }
 
         [Fact]
@@ -158,6 +182,18 @@ namespace CyroRio.Tests
             }
         }
 
+        /// <summary>A top line bent twice, its segments 10.2 units long, inside two rectangles.</summary>
+        const string BentTop = "LWPOLYLINE vertices=\"0,0;10.2,0;10.2,10.2;20.4,10.2\"\n" +
+            "LWPOLYLINE closed=1 vertices=\"-5,-5;30,-5;30,30;-5,30\"\nLWPOLYLINE closed=1 vertices=\"-10,-10;35,-10;35,35;-10,35\"\n";
+
+        /// <summary>One tick a unit along the bent top line, from 0 to 30, each square to the
+        /// segment it starts on: only the middle segment (x = 10.2) has level ticks.</summary>
+        static void AssertSquareToTheBentTop(ICollection<Line> ticks, int passes)
+        {
+            Assert.Equal(31 * passes, ticks.Count);
+            Assert.All(ticks, t => Assert.Equal(0, Math.Abs(t.StartPoint.X - 10.2) < 1e-9 && t.StartPoint.Y > 0 ? t.EndPoint.Y - t.StartPoint.Y : t.EndPoint.X - t.StartPoint.X, 6));
+        }
+
         [Fact]
         public void TrenchDrawsAlternatingTicksToTheBottomLine()
         {
@@ -172,6 +208,10 @@ namespace CyroRio.Tests
                 var layer = (LayerTableRecord)tr.GetObject(((LayerTable)tr.GetObject(s.Db.LayerTableId, OpenMode.ForRead))["Trench"], OpenMode.ForRead);
                 Assert.Equal("Telbevex_0", ((LinetypeTableRecord)tr.GetObject(layer.LinetypeObjectId, OpenMode.ForRead)).Name);
             }
+
+            s = new Session(BentTop);
+            s.Run("NCCDRAWTRENCH", "5,0", "30,10");
+            AssertSquareToTheBentTop(s.Entities<Line>().Where(l => l.Layer == "Trench").ToList(), 1);
         }
 
         [Fact]
@@ -183,6 +223,10 @@ namespace CyroRio.Tests
             AssertTicks(ticks.Where(l => l.EndPoint.Y > 0), 10);
             AssertTicks(ticks.Where(l => l.EndPoint.Y < 0), -10);
             Assert.Equal(103, s.List().Length);
+
+            s = new Session(BentTop);
+            s.Run("NCCDRAWEMBANKMENT", "5,0", "30,10", "35,10");
+            AssertSquareToTheBentTop(s.Entities<Line>().Where(l => l.Layer == "Embankment").ToList(), 2);
         }
 
         [Fact]
