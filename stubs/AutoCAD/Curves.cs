@@ -66,14 +66,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return (i, t);
         }
 
-        public double GetDistAtPoint(Point3d point)
+        /// <summary>The length along the curve up to fraction t of piece i.</summary>
+        double DistAt((int, double) at)
         {
-            var (i, t) = OnCurve(point);
+            var (i, t) = at;
             var ps = Pieces_();
             return ps.Take(i).Sum(p => p.Length) + ps[i].Length * t;
         }
 
-        public double GetDistanceAtParameter(double value) { var (i, t) = Unparam(value); return Pieces_().Take(i).Sum(p => p.Length) + Pieces_()[i].Length * t; }
+        public double GetDistAtPoint(Point3d point) => DistAt(OnCurve(point));
+
+        public double GetDistanceAtParameter(double value) => DistAt(Unparam(value));
 
         public double GetParameterAtPoint(Point3d point) { var (i, t) = OnCurve(point); return Param(i, t); }
 
