@@ -20,14 +20,14 @@ namespace CyroRio.Classes
 
             var dt = new DelaunayTriangulationBuilder();
             dt.SetSites(coords);
-            var triEnvelopes = dt.GetTriangles(factory);
+            var triangles = dt.GetTriangles(factory);
 
             var alpha2 = alpha * alpha;
             var lines = new List<LineString>(capacity: 50000);
 
-            for (int i = 0; i < triEnvelopes.NumGeometries; i++)
+            for (int i = 0; i < triangles.NumGeometries; i++)
             {
-                if (!(triEnvelopes.GetGeometryN(i) is Polygon tri))
+                if (!(triangles.GetGeometryN(i) is Polygon tri))
                     continue;
 
                 var p = tri.Coordinates;
@@ -94,15 +94,15 @@ namespace CyroRio.Classes
 
             var dt = new DelaunayTriangulationBuilder();
             dt.SetSites(coords);
-            var triEnvelopes = dt.GetTriangles(factory);
+            var triangles = dt.GetTriangles(factory);
 
 
             var alpha2 = alpha * alpha;
             var lines = new List<LineString>(capacity: 50000);
 
-            for (int i = 0; i < triEnvelopes.NumGeometries; i++)
+            for (int i = 0; i < triangles.NumGeometries; i++)
             {
-                if (!(triEnvelopes.GetGeometryN(i) is Polygon tri))
+                if (!(triangles.GetGeometryN(i) is Polygon tri))
                     continue;
 
                 var p = tri.Coordinates;
