@@ -81,8 +81,7 @@ namespace CyroRio.Classes
 
             // Holes smaller than 10 square input units are discarded together with their area.
             double minHoleArea = 10.0;
-            var robust = BuildPolygonsWithHolesRobust(coll, minHoleArea);
-            return robust;
+            return BuildPolygonsWithHolesRobust(coll, minHoleArea);
         }
 
         public static GeometryCollection CreateAlphaShapeCollection(IList<Coordinate> coords, double alpha)
@@ -267,8 +266,7 @@ namespace CyroRio.Classes
                     holes = hs.ToArray();
 
                 var shell = polys[i].Shell.Copy() as LinearRing;
-                var polyWithHoles = new Polygon(shell, holes, factory);
-                results.Add(polyWithHoles);
+                results.Add(new Polygon(shell, holes, factory));
             }
 
             // One outline comes back as a Polygon and several as a MultiPolygon.
