@@ -130,12 +130,12 @@ namespace CyroRio.Classes
                             // is not enough and the radius widens.
                             if (result_main.Value.Count >= 2)
                             {
-                                // Despite the names, max starts high and ends as the lowest
-                                // elevation found, and min starts low and ends as the highest.
-                                double max = double.MaxValue;
-                                double min = double.MinValue;
+                                // minElevation starts high and ends as the lowest elevation
+                                // found, and maxElevation starts low and ends as the highest.
+                                double minElevation = double.MaxValue;
+                                double maxElevation = double.MinValue;
 
-                                if (max != min)
+                                if (minElevation != maxElevation)
                                 {
                                     Polyline minPoly = new Polyline();
                                     Polyline maxPoly = new Polyline();
@@ -160,23 +160,23 @@ namespace CyroRio.Classes
                                         // Strict comparisons keep the first polyline on ties. For
                                         // example, elevations 1205, 1200, 1210 leave minPoly at
                                         // 1200 and maxPoly at 1210.
-                                        if (sourcePoly.Elevation < max)
+                                        if (sourcePoly.Elevation < minElevation)
                                         {
-                                            max = sourcePoly.Elevation;
+                                            minElevation = sourcePoly.Elevation;
                                             minPoly = sourcePoly;
                                         }
 
-                                        if (sourcePoly.Elevation > min)
+                                        if (sourcePoly.Elevation > maxElevation)
                                         {
                                             maxPoly = sourcePoly;
-                                            min = sourcePoly.Elevation;
+                                            maxElevation = sourcePoly.Elevation;
                                         }
                                     }
 
                                     // Equal lowest and highest values mean every hit shares one
                                     // elevation, for example two pieces of the same contour. No
                                     // uphill direction exists, so the radius widens.
-                                    if (max != min)
+                                    if (minElevation != maxElevation)
                                     {
                                         // extend is true, so the nearest point may lie on the
                                         // extension past a polyline's end.
@@ -272,10 +272,10 @@ namespace CyroRio.Classes
                         {
                             if (result_main.Value.Count >= 2)
                             {
-                                double max = double.MaxValue;
-                                double min = double.MinValue;
+                                double minElevation = double.MaxValue;
+                                double maxElevation = double.MinValue;
 
-                                if (max != min)
+                                if (minElevation != maxElevation)
                                 {
                                     Polyline minPoly = new Polyline();
                                     Polyline maxPoly = new Polyline();
@@ -297,20 +297,20 @@ namespace CyroRio.Classes
                                             sourcePoly = (Polyline)dimEnt;
                                         }
 
-                                        if (sourcePoly.Elevation < max)
+                                        if (sourcePoly.Elevation < minElevation)
                                         {
-                                            max = sourcePoly.Elevation;
+                                            minElevation = sourcePoly.Elevation;
                                             minPoly = sourcePoly;
                                         }
 
-                                        if (sourcePoly.Elevation > min)
+                                        if (sourcePoly.Elevation > maxElevation)
                                         {
                                             maxPoly = sourcePoly;
-                                            min = sourcePoly.Elevation;
+                                            maxElevation = sourcePoly.Elevation;
                                         }
                                     }
 
-                                    if (max != min)
+                                    if (minElevation != maxElevation)
                                     {
                                         Point3d nearestMinPointFromPt = minPoly.GetClosestPointTo(pntForCheck, true);
                                         Point3d nearestMaxPointFromPt = maxPoly.GetClosestPointTo(pntForCheck, true);
