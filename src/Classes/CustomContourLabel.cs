@@ -142,19 +142,19 @@ namespace CyroRio.Classes
 
                                     foreach (ObjectId objID in result_main.Value.GetObjectIds())
                                     {
-                                        Entity dimEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
+                                        Entity contourEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
 
                                         Polyline sourcePoly = new Polyline();
 
                                         //in order to select the correct object, Z values of lines should be checked
-                                        if (dimEnt.GetType().Name.ToLower().Equals("polyline2d"))
+                                        if (contourEnt.GetType().Name.ToLower().Equals("polyline2d"))
                                         {
-                                            Polyline2d polyLine2D = (Polyline2d)dimEnt;
+                                            Polyline2d polyLine2D = (Polyline2d)contourEnt;
                                             sourcePoly.ConvertFrom(polyLine2D, false);
                                         }
                                         else
                                         {
-                                            sourcePoly = (Polyline)dimEnt;
+                                            sourcePoly = (Polyline)contourEnt;
                                         }
 
                                         // Strict comparisons keep the first polyline on ties. For
@@ -282,19 +282,19 @@ namespace CyroRio.Classes
 
                                     foreach (ObjectId objID in result_main.Value.GetObjectIds())
                                     {
-                                        Entity dimEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
+                                        Entity contourEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
 
                                         Polyline sourcePoly = new Polyline();
 
                                         //in order to select the correct object, Z values of lines should be checked
-                                        if (dimEnt.GetType().Name.ToLower().Equals("polyline2d"))
+                                        if (contourEnt.GetType().Name.ToLower().Equals("polyline2d"))
                                         {
-                                            Polyline2d polyLine2D = (Polyline2d)dimEnt;
+                                            Polyline2d polyLine2D = (Polyline2d)contourEnt;
                                             sourcePoly.ConvertFrom(polyLine2D, false);
                                         }
                                         else
                                         {
-                                            sourcePoly = (Polyline)dimEnt;
+                                            sourcePoly = (Polyline)contourEnt;
                                         }
 
                                         if (sourcePoly.Elevation < minElevation)
