@@ -58,7 +58,7 @@ namespace CyroRio.Classes
                 {
                     // Passing false means no id is created for a handle that is not in the
                     // drawing.
-                    Handle handle = new Handle(Convert.ToInt64(objHandle));
+                    Handle handle = new Handle(objHandle);
                     ObjectId id = currDB.GetObjectId(false, handle, 0);
                     _blkObj = (BlockReference)tr.GetObject(id, OpenMode.ForWrite);
                 }

@@ -53,7 +53,7 @@ namespace CyroRio.Classes
             {
                 using (Transaction Tx = currDB.TransactionManager.StartTransaction())
                 {
-                    Handle h = new Handle(Convert.ToInt64(objHandle));
+                    Handle h = new Handle(objHandle);
                     // Passing false means an unknown handle is not created. Only an existing
                     // handle in this database resolves.
                     ObjectId id = currDB.GetObjectId(false, h, 0);
@@ -86,7 +86,7 @@ namespace CyroRio.Classes
                     }
 
                     // Colour index 256 is the ByLayer value of the AutoCAD colour index.
-                    this.TargetEntity.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.None, Convert.ToInt16(256));
+                    this.TargetEntity.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.None, 256);
                     Tx.Commit();
                     result = true;
                 }
