@@ -2639,9 +2639,9 @@ namespace CyroRio.Classes
                 Autodesk.AutoCAD.Geometry.Point3d pnt2 = PL.GetPointAtDist(sta + 0.1);
                 double azimuth = this.ReturnAzimuthInDegrees(pnt1, pnt2);
                 Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, (azimuth + 18) * Math.PI / 180);
-                double d3a = this.ReturnDistanceBetween(pnt, pnt2, false);
-                double d2a = this.ReturnDistanceBetween(pnt, pnt3, false);
-                if (d3a < d2a)
+                double distToAheadPoint = this.ReturnDistanceBetween(pnt, pnt2, false);
+                double distToRightPoint = this.ReturnDistanceBetween(pnt, pnt3, false);
+                if (distToAheadPoint < distToRightPoint)
                 {
                     d[1] = -ReturnDistanceBetween(pnt, pnt1, false);
                 }
