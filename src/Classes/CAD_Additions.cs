@@ -1697,15 +1697,15 @@ namespace CyroRio.Classes
             Autodesk.AutoCAD.Geometry.Point3d Pnt2; Pnt2 = default(Autodesk.AutoCAD.Geometry.Point3d);
             // Z is set to 0. Every distance below is planar, so the polyline's elevation does not
             // change the result.
-            Autodesk.AutoCAD.Geometry.Point3d Pnt_3 = new Autodesk.AutoCAD.Geometry.Point3d(Pnt.X, Pnt.Y, 0);
-            closestpoint = PL.GetClosestPointTo(Pnt_3, false);
+            Autodesk.AutoCAD.Geometry.Point3d PntAtZ0 = new Autodesk.AutoCAD.Geometry.Point3d(Pnt.X, Pnt.Y, 0);
+            closestpoint = PL.GetClosestPointTo(PntAtZ0, false);
             double tgangle, Side, L, d, offset;
             tgangle = GetPolylineTangentRotationAtPoint(PL, closestpoint);
             Pnt3 = GetPolarPoint(closestpoint, 1, tgangle - (20 * Math.PI / 180));
             Pnt2 = GetPolarPoint(closestpoint, 1, tgangle + (20 * Math.PI / 180));
-            L = ReturnDistanceBetween(Pnt_3, Pnt2, false);
-            Side = ReturnDistanceBetween(Pnt_3, Pnt3, false);
-            d = ReturnDistanceBetween(PL.GetClosestPointTo(Pnt_3, true), Pnt_3, false);
+            L = ReturnDistanceBetween(PntAtZ0, Pnt2, false);
+            Side = ReturnDistanceBetween(PntAtZ0, Pnt3, false);
+            d = ReturnDistanceBetween(PL.GetClosestPointTo(PntAtZ0, true), PntAtZ0, false);
             if (L <= d)
             {
                 offset = -d;
