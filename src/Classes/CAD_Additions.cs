@@ -260,8 +260,7 @@ namespace CyroRio.Classes
             if (dist == 0) return P0;
             // The angle runs counter-clockwise from +X: cos drives X and sin drives Y. Example:
             // (10, 5) with dist 2 and angle π/2 gives (10, 7). Z is carried over unchanged.
-            Autodesk.AutoCAD.Geometry.Point3d P1 = new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Cos(azimuthInRad)), P0.Y + (dist * System.Math.Sin(azimuthInRad)), P0.Z);
-            return P1;
+            return new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Cos(azimuthInRad)), P0.Y + (dist * System.Math.Sin(azimuthInRad)), P0.Z);
         }
         /// <summary>
         /// Check if 2 entities have overlap by another entity extents
@@ -305,8 +304,7 @@ namespace CyroRio.Classes
             // Here the angle is an azimuth clockwise from north: sin drives X and cos drives Y,
             // the reverse of GetPolarPoint. Example: (10, 5) with dist 2 and azimuth π/2 gives
             // (12, 5), due east.
-            Autodesk.AutoCAD.Geometry.Point3d P1 = new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Sin(azimuth)), P0.Y + (dist * System.Math.Cos(azimuth)), P0.Z);
-            return P1;
+            return new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Sin(azimuth)), P0.Y + (dist * System.Math.Cos(azimuth)), P0.Z);
         }
         /// <summary>
         /// Insert a block to a certain location
@@ -1599,8 +1597,7 @@ namespace CyroRio.Classes
         /// <returns></returns>
         public double ReturnDistanceBetween(Autodesk.AutoCAD.Geometry.Point2d pnt1, Autodesk.AutoCAD.Geometry.Point2d pnt2)
         {
-            double length = Math.Sqrt(Math.Pow(pnt1.X - pnt2.X, 2) + Math.Pow(pnt1.Y - pnt2.Y, 2));
-            return length;
+            return Math.Sqrt(Math.Pow(pnt1.X - pnt2.X, 2) + Math.Pow(pnt1.Y - pnt2.Y, 2));
         }
 
         /// <summary>
