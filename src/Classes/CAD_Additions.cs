@@ -448,7 +448,7 @@ namespace CyroRio.Classes
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(curdb.CurrentSpaceId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     // The boundary entity must be new and not yet in any database. It is appended
                     // only so the loop below can refer to it by ObjectId.
-                    Autodesk.AutoCAD.DatabaseServices.ObjectId id2 = btr.AppendEntity(ent);
+                    Autodesk.AutoCAD.DatabaseServices.ObjectId boundaryId = btr.AppendEntity(ent);
                     tr.AddNewlyCreatedDBObject(ent, true);
                     Autodesk.AutoCAD.DatabaseServices.Hatch hth = new Autodesk.AutoCAD.DatabaseServices.Hatch();
                     hth.PatternScale = patternScale;
@@ -456,7 +456,7 @@ namespace CyroRio.Classes
                     // so the pattern is anchored to the shape rather than to the drawing origin.
                     hth.Origin = new Autodesk.AutoCAD.Geometry.Point2d((ent.Bounds.Value.MinPoint.X + ent.Bounds.Value.MaxPoint.X) / 2, (ent.Bounds.Value.MinPoint.Y + ent.Bounds.Value.MaxPoint.Y) / 2);
                     hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.PreDefined, patternName);
-                    hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { id2 }));
+                    hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { boundaryId }));
                     // Non-associative, so the hatch keeps its own loop geometry and does not
                     // depend on the boundary erased below.
                     hth.Associative = false;
