@@ -2979,11 +2979,11 @@ namespace CyroRio.Classes
                                 {
                                     break;
                                 }
-                                double x1l = Convert.ToDouble(drs2[0]["x2"]), y1l = Convert.ToDouble(drs2[0]["y2"]);
-                                p2C.Add(new Autodesk.AutoCAD.Geometry.Point2d(x1l, y1l));
+                                double nextX = Convert.ToDouble(drs2[0]["x2"]), nextY = Convert.ToDouble(drs2[0]["y2"]);
+                                p2C.Add(new Autodesk.AutoCAD.Geometry.Point2d(nextX, nextY));
                                 drs2[0]["joint"] = true;
-                                x2 = x1l;
-                                y2 = y1l;
+                                x2 = nextX;
+                                y2 = nextY;
                             }
                             // Each chain goes through the smoothing routine at elevation 0, on the
                             // region's layer and color. That routine takes its own lock and
