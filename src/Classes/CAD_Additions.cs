@@ -2819,8 +2819,8 @@ namespace CyroRio.Classes
                         // Group code 8 is the layer name. Filter values are wildcard patterns, so
                         // characters such as * or # in layername act as patterns. SelectAll is not
                         // limited to the current view and includes objects in paper space layouts.
-                        Autodesk.AutoCAD.DatabaseServices.TypedValue[] layId = new Autodesk.AutoCAD.DatabaseServices.TypedValue[1] { new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.LayerName, layername) };
-                        Autodesk.AutoCAD.EditorInput.SelectionFilter f = new Autodesk.AutoCAD.EditorInput.SelectionFilter(layId);
+                        Autodesk.AutoCAD.DatabaseServices.TypedValue[] layerFilterValues = new Autodesk.AutoCAD.DatabaseServices.TypedValue[1] { new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.LayerName, layername) };
+                        Autodesk.AutoCAD.EditorInput.SelectionFilter f = new Autodesk.AutoCAD.EditorInput.SelectionFilter(layerFilterValues);
                         Autodesk.AutoCAD.EditorInput.PromptSelectionResult psr = curdoc.Editor.SelectAll(f);
                         if (!psr.Status.Equals(Autodesk.AutoCAD.EditorInput.PromptStatus.OK)) return;
                         objectCollection = psr.Value.GetObjectIds();
