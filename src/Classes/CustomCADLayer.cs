@@ -159,7 +159,7 @@ namespace CyroRio.Classes
 
             // ACADPREFIX is a semicolon-separated search path. Only its first folder is used to
             // locate TELBEVEX.lin.
-            string fileInPath = AcApp.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
+            string supportFolder = AcApp.GetSystemVariable("ACADPREFIX").ToString().Split(';')[0];
 
             string ltpTypeName = lyrRow[0]["style_dwg"].ToString();
             // style_dwg may hold several comma-separated values, and only the first is taken as
@@ -201,7 +201,7 @@ namespace CyroRio.Classes
                     {
                         try
                         {
-                            currDB.LoadLineTypeFile(ltpTypeName, fileInPath.TrimEnd(new char[] { '\\' }) + "\\TELBEVEX.lin");
+                            currDB.LoadLineTypeFile(ltpTypeName, supportFolder.TrimEnd(new char[] { '\\' }) + "\\TELBEVEX.lin");
                         }
                         catch (Exception)
                         {
