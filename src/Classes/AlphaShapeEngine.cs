@@ -20,14 +20,14 @@ namespace CyroRio.Classes
 
             var dt = new DelaunayTriangulationBuilder();
             dt.SetSites(coords);
-            var triEnvelopes = dt.GetTriangles(factory);
+            var triangles = dt.GetTriangles(factory);
 
             var alpha2 = alpha * alpha;
             var lines = new List<LineString>(capacity: 50000);
 
-            for (int i = 0; i < triEnvelopes.NumGeometries; i++)
+            for (int i = 0; i < triangles.NumGeometries; i++)
             {
-                if (!(triEnvelopes.GetGeometryN(i) is Polygon tri))
+                if (!(triangles.GetGeometryN(i) is Polygon tri))
                     continue;
 
                 var p = tri.Coordinates;
@@ -81,8 +81,7 @@ namespace CyroRio.Classes
 
             // Holes smaller than 10 square input units are discarded together with their area.
             double minHoleArea = 10.0;
-            var robust = BuildPolygonsWithHolesRobust(coll, minHoleArea);
-            return robust;
+            return BuildPolygonsWithHolesRobust(coll, minHoleArea);
         }
 
         public static GeometryCollection CreateAlphaShapeCollection(IList<Coordinate> coords, double alpha)
@@ -94,15 +93,15 @@ namespace CyroRio.Classes
 
             var dt = new DelaunayTriangulationBuilder();
             dt.SetSites(coords);
-            var triEnvelopes = dt.GetTriangles(factory);
+            var triangles = dt.GetTriangles(factory);
 
 
             var alpha2 = alpha * alpha;
             var lines = new List<LineString>(capacity: 50000);
 
-            for (int i = 0; i < triEnvelopes.NumGeometries; i++)
+            for (int i = 0; i < triangles.NumGeometries; i++)
             {
-                if (!(triEnvelopes.GetGeometryN(i) is Polygon tri))
+                if (!(triangles.GetGeometryN(i) is Polygon tri))
                     continue;
 
                 var p = tri.Coordinates;
@@ -267,8 +266,7 @@ namespace CyroRio.Classes
                     holes = hs.ToArray();
 
                 var shell = polys[i].Shell.Copy() as LinearRing;
-                var polyWithHoles = new Polygon(shell, holes, factory);
-                results.Add(polyWithHoles);
+                results.Add(new Polygon(shell, holes, factory));
             }
 
             // One outline comes back as a Polygon and several as a MultiPolygon.

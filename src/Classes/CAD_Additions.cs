@@ -260,8 +260,7 @@ namespace CyroRio.Classes
             if (dist == 0) return P0;
             // The angle runs counter-clockwise from +X: cos drives X and sin drives Y. Example:
             // (10, 5) with dist 2 and angle π/2 gives (10, 7). Z is carried over unchanged.
-            Autodesk.AutoCAD.Geometry.Point3d P1 = new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Cos(azimuthInRad)), P0.Y + (dist * System.Math.Sin(azimuthInRad)), P0.Z);
-            return P1;
+            return new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Cos(azimuthInRad)), P0.Y + (dist * System.Math.Sin(azimuthInRad)), P0.Z);
         }
         /// <summary>
         /// Check if 2 entities have overlap by another entity extents
@@ -305,8 +304,7 @@ namespace CyroRio.Classes
             // Here the angle is an azimuth clockwise from north: sin drives X and cos drives Y,
             // the reverse of GetPolarPoint. Example: (10, 5) with dist 2 and azimuth π/2 gives
             // (12, 5), due east.
-            Autodesk.AutoCAD.Geometry.Point3d P1 = new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Sin(azimuth)), P0.Y + (dist * System.Math.Cos(azimuth)), P0.Z);
-            return P1;
+            return new Autodesk.AutoCAD.Geometry.Point3d(P0.X + (dist * System.Math.Sin(azimuth)), P0.Y + (dist * System.Math.Cos(azimuth)), P0.Z);
         }
         /// <summary>
         /// Insert a block to a certain location
@@ -450,7 +448,7 @@ namespace CyroRio.Classes
                     Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(curdb.CurrentSpaceId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
                     // The boundary entity must be new and not yet in any database. It is appended
                     // only so the loop below can refer to it by ObjectId.
-                    Autodesk.AutoCAD.DatabaseServices.ObjectId id2 = btr.AppendEntity(ent);
+                    Autodesk.AutoCAD.DatabaseServices.ObjectId boundaryId = btr.AppendEntity(ent);
                     tr.AddNewlyCreatedDBObject(ent, true);
                     Autodesk.AutoCAD.DatabaseServices.Hatch hth = new Autodesk.AutoCAD.DatabaseServices.Hatch();
                     hth.PatternScale = patternScale;
@@ -458,7 +456,7 @@ namespace CyroRio.Classes
                     // so the pattern is anchored to the shape rather than to the drawing origin.
                     hth.Origin = new Autodesk.AutoCAD.Geometry.Point2d((ent.Bounds.Value.MinPoint.X + ent.Bounds.Value.MaxPoint.X) / 2, (ent.Bounds.Value.MinPoint.Y + ent.Bounds.Value.MaxPoint.Y) / 2);
                     hth.SetHatchPattern(Autodesk.AutoCAD.DatabaseServices.HatchPatternType.PreDefined, patternName);
-                    hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { id2 }));
+                    hth.AppendLoop(Autodesk.AutoCAD.DatabaseServices.HatchLoopTypes.Outermost, new Autodesk.AutoCAD.DatabaseServices.ObjectIdCollection(new Autodesk.AutoCAD.DatabaseServices.ObjectId[] { boundaryId }));
                     // Non-associative, so the hatch keeps its own loop geometry and does not
                     // depend on the boundary erased below.
                     hth.Associative = false;
@@ -1599,8 +1597,7 @@ namespace CyroRio.Classes
         /// <returns></returns>
         public double ReturnDistanceBetween(Autodesk.AutoCAD.Geometry.Point2d pnt1, Autodesk.AutoCAD.Geometry.Point2d pnt2)
         {
-            double length = Math.Sqrt(Math.Pow(pnt1.X - pnt2.X, 2) + Math.Pow(pnt1.Y - pnt2.Y, 2));
-            return length;
+            return Math.Sqrt(Math.Pow(pnt1.X - pnt2.X, 2) + Math.Pow(pnt1.Y - pnt2.Y, 2));
         }
 
         /// <summary>
@@ -1697,15 +1694,15 @@ namespace CyroRio.Classes
             Autodesk.AutoCAD.Geometry.Point3d Pnt2; Pnt2 = default(Autodesk.AutoCAD.Geometry.Point3d);
             // Z is set to 0. Every distance below is planar, so the polyline's elevation does not
             // change the result.
-            Autodesk.AutoCAD.Geometry.Point3d Pnt_3 = new Autodesk.AutoCAD.Geometry.Point3d(Pnt.X, Pnt.Y, 0);
-            closestpoint = PL.GetClosestPointTo(Pnt_3, false);
+            Autodesk.AutoCAD.Geometry.Point3d PntAtZ0 = new Autodesk.AutoCAD.Geometry.Point3d(Pnt.X, Pnt.Y, 0);
+            closestpoint = PL.GetClosestPointTo(PntAtZ0, false);
             double tgangle, Side, L, d, offset;
             tgangle = GetPolylineTangentRotationAtPoint(PL, closestpoint);
             Pnt3 = GetPolarPoint(closestpoint, 1, tgangle - (20 * Math.PI / 180));
             Pnt2 = GetPolarPoint(closestpoint, 1, tgangle + (20 * Math.PI / 180));
-            L = ReturnDistanceBetween(Pnt_3, Pnt2, false);
-            Side = ReturnDistanceBetween(Pnt_3, Pnt3, false);
-            d = ReturnDistanceBetween(PL.GetClosestPointTo(Pnt_3, true), Pnt_3, false);
+            L = ReturnDistanceBetween(PntAtZ0, Pnt2, false);
+            Side = ReturnDistanceBetween(PntAtZ0, Pnt3, false);
+            d = ReturnDistanceBetween(PL.GetClosestPointTo(PntAtZ0, true), PntAtZ0, false);
             if (L <= d)
             {
                 offset = -d;
@@ -2639,9 +2636,9 @@ namespace CyroRio.Classes
                 Autodesk.AutoCAD.Geometry.Point3d pnt2 = PL.GetPointAtDist(sta + 0.1);
                 double azimuth = this.ReturnAzimuthInDegrees(pnt1, pnt2);
                 Autodesk.AutoCAD.Geometry.Point3d pnt3 = GetPolarPointByAzimuth(pnt1, 0.1, (azimuth + 18) * Math.PI / 180);
-                double d3a = this.ReturnDistanceBetween(pnt, pnt2, false);
-                double d2a = this.ReturnDistanceBetween(pnt, pnt3, false);
-                if (d3a < d2a)
+                double distToAheadPoint = this.ReturnDistanceBetween(pnt, pnt2, false);
+                double distToRightPoint = this.ReturnDistanceBetween(pnt, pnt3, false);
+                if (distToAheadPoint < distToRightPoint)
                 {
                     d[1] = -ReturnDistanceBetween(pnt, pnt1, false);
                 }
@@ -2822,8 +2819,8 @@ namespace CyroRio.Classes
                         // Group code 8 is the layer name. Filter values are wildcard patterns, so
                         // characters such as * or # in layername act as patterns. SelectAll is not
                         // limited to the current view and includes objects in paper space layouts.
-                        Autodesk.AutoCAD.DatabaseServices.TypedValue[] layId = new Autodesk.AutoCAD.DatabaseServices.TypedValue[1] { new Autodesk.AutoCAD.DatabaseServices.TypedValue(8, layername) };
-                        Autodesk.AutoCAD.EditorInput.SelectionFilter f = new Autodesk.AutoCAD.EditorInput.SelectionFilter(layId);
+                        Autodesk.AutoCAD.DatabaseServices.TypedValue[] layerFilterValues = new Autodesk.AutoCAD.DatabaseServices.TypedValue[1] { new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)Autodesk.AutoCAD.DatabaseServices.DxfCode.LayerName, layername) };
+                        Autodesk.AutoCAD.EditorInput.SelectionFilter f = new Autodesk.AutoCAD.EditorInput.SelectionFilter(layerFilterValues);
                         Autodesk.AutoCAD.EditorInput.PromptSelectionResult psr = curdoc.Editor.SelectAll(f);
                         if (!psr.Status.Equals(Autodesk.AutoCAD.EditorInput.PromptStatus.OK)) return;
                         objectCollection = psr.Value.GetObjectIds();
@@ -2982,11 +2979,11 @@ namespace CyroRio.Classes
                                 {
                                     break;
                                 }
-                                double x1l = Convert.ToDouble(drs2[0]["x2"]), y1l = Convert.ToDouble(drs2[0]["y2"]);
-                                p2C.Add(new Autodesk.AutoCAD.Geometry.Point2d(x1l, y1l));
+                                double nextX = Convert.ToDouble(drs2[0]["x2"]), nextY = Convert.ToDouble(drs2[0]["y2"]);
+                                p2C.Add(new Autodesk.AutoCAD.Geometry.Point2d(nextX, nextY));
                                 drs2[0]["joint"] = true;
-                                x2 = x1l;
-                                y2 = y1l;
+                                x2 = nextX;
+                                y2 = nextY;
                             }
                             // Each chain goes through the smoothing routine at elevation 0, on the
                             // region's layer and color. That routine takes its own lock and

@@ -93,7 +93,7 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Operator, "&"),
                                                                         new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
@@ -130,53 +130,53 @@ namespace CyroRio.Classes
                             // is not enough and the radius widens.
                             if (result_main.Value.Count >= 2)
                             {
-                                // Despite the names, max starts high and ends as the lowest
-                                // elevation found, and min starts low and ends as the highest.
-                                double max = double.MaxValue;
-                                double min = double.MinValue;
+                                // minElevation starts high and ends as the lowest elevation
+                                // found, and maxElevation starts low and ends as the highest.
+                                double minElevation = double.MaxValue;
+                                double maxElevation = double.MinValue;
 
-                                if (max != min)
+                                if (minElevation != maxElevation)
                                 {
                                     Polyline minPoly = new Polyline();
                                     Polyline maxPoly = new Polyline();
 
                                     foreach (ObjectId objID in result_main.Value.GetObjectIds())
                                     {
-                                        Entity dimEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
+                                        Entity contourEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
 
                                         Polyline sourcePoly = new Polyline();
 
                                         //in order to select the correct object, Z values of lines should be checked
-                                        if (dimEnt.GetType().Name.ToLower().Equals("polyline2d"))
+                                        if (contourEnt.GetType().Name.ToLower().Equals("polyline2d"))
                                         {
-                                            Polyline2d polyLine2D = (Polyline2d)dimEnt;
+                                            Polyline2d polyLine2D = (Polyline2d)contourEnt;
                                             sourcePoly.ConvertFrom(polyLine2D, false);
                                         }
                                         else
                                         {
-                                            sourcePoly = (Polyline)dimEnt;
+                                            sourcePoly = (Polyline)contourEnt;
                                         }
 
                                         // Strict comparisons keep the first polyline on ties. For
                                         // example, elevations 1205, 1200, 1210 leave minPoly at
                                         // 1200 and maxPoly at 1210.
-                                        if (sourcePoly.Elevation < max)
+                                        if (sourcePoly.Elevation < minElevation)
                                         {
-                                            max = sourcePoly.Elevation;
+                                            minElevation = sourcePoly.Elevation;
                                             minPoly = sourcePoly;
                                         }
 
-                                        if (sourcePoly.Elevation > min)
+                                        if (sourcePoly.Elevation > maxElevation)
                                         {
                                             maxPoly = sourcePoly;
-                                            min = sourcePoly.Elevation;
+                                            maxElevation = sourcePoly.Elevation;
                                         }
                                     }
 
                                     // Equal lowest and highest values mean every hit shares one
                                     // elevation, for example two pieces of the same contour. No
                                     // uphill direction exists, so the radius widens.
-                                    if (max != min)
+                                    if (minElevation != maxElevation)
                                     {
                                         // extend is true, so the nearest point may lie on the
                                         // extension past a polyline's end.
@@ -242,7 +242,7 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Operator, "&"),
                                                                         new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
@@ -272,45 +272,45 @@ namespace CyroRio.Classes
                         {
                             if (result_main.Value.Count >= 2)
                             {
-                                double max = double.MaxValue;
-                                double min = double.MinValue;
+                                double minElevation = double.MaxValue;
+                                double maxElevation = double.MinValue;
 
-                                if (max != min)
+                                if (minElevation != maxElevation)
                                 {
                                     Polyline minPoly = new Polyline();
                                     Polyline maxPoly = new Polyline();
 
                                     foreach (ObjectId objID in result_main.Value.GetObjectIds())
                                     {
-                                        Entity dimEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
+                                        Entity contourEnt = (Entity)tr.GetObject(objID, OpenMode.ForRead);
 
                                         Polyline sourcePoly = new Polyline();
 
                                         //in order to select the correct object, Z values of lines should be checked
-                                        if (dimEnt.GetType().Name.ToLower().Equals("polyline2d"))
+                                        if (contourEnt.GetType().Name.ToLower().Equals("polyline2d"))
                                         {
-                                            Polyline2d polyLine2D = (Polyline2d)dimEnt;
+                                            Polyline2d polyLine2D = (Polyline2d)contourEnt;
                                             sourcePoly.ConvertFrom(polyLine2D, false);
                                         }
                                         else
                                         {
-                                            sourcePoly = (Polyline)dimEnt;
+                                            sourcePoly = (Polyline)contourEnt;
                                         }
 
-                                        if (sourcePoly.Elevation < max)
+                                        if (sourcePoly.Elevation < minElevation)
                                         {
-                                            max = sourcePoly.Elevation;
+                                            minElevation = sourcePoly.Elevation;
                                             minPoly = sourcePoly;
                                         }
 
-                                        if (sourcePoly.Elevation > min)
+                                        if (sourcePoly.Elevation > maxElevation)
                                         {
                                             maxPoly = sourcePoly;
-                                            min = sourcePoly.Elevation;
+                                            maxElevation = sourcePoly.Elevation;
                                         }
                                     }
 
-                                    if (max != min)
+                                    if (minElevation != maxElevation)
                                     {
                                         Point3d nearestMinPointFromPt = minPoly.GetClosestPointTo(pntForCheck, true);
                                         Point3d nearestMaxPointFromPt = maxPoly.GetClosestPointTo(pntForCheck, true);
@@ -391,7 +391,7 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Operator, "&"),
                                                                         new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
@@ -500,7 +500,7 @@ namespace CyroRio.Classes
                                                                  new TypedValue((int)DxfCode.Operator, "or>"),
                                                                  new TypedValue((int)DxfCode.Operator, "<and"),
                                                                      new TypedValue((int)DxfCode.Operator, "<not"),
-                                                                        new TypedValue(-4, "&"),
+                                                                        new TypedValue((int)DxfCode.Operator, "&"),
                                                                         new TypedValue((int)DxfCode.Int16, 88),
                                                                      new TypedValue((int)DxfCode.Operator, "not>"),
                                                                  new TypedValue((int)DxfCode.Operator, "and>"),
