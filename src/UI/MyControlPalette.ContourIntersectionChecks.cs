@@ -18,7 +18,7 @@ namespace CyroRio.UI
         /// </summary>
         private int CheckContoursIntersections_OLD()
         {
-            int flag = 0;
+            int rowsAdded = 0;
 
             // Zooming to extents here has no effect on SelectAll, which does not depend on the
             // current view.
@@ -122,7 +122,7 @@ namespace CyroRio.UI
                             dr["flagtypeid"] = 54;
                             dr["flagcategory"] = MyFlagTypes.GetItemByValue(54).Category;
                             objList.Rows.Add(dr);
-                            flag++;
+                            rowsAdded++;
                             foreach (Point3d pnt in pts)
                             {
                                 cadAdd.DrawCircle(pnt, 5, "0", 1);
@@ -138,7 +138,7 @@ namespace CyroRio.UI
                 }
             }
             meter.Stop();
-            return flag;
+            return rowsAdded;
         }
         /// <summary>
         /// Pairwise contour check that uses NetTopologySuite for the intersection. Each crossing
@@ -147,14 +147,14 @@ namespace CyroRio.UI
         /// </summary>
         private int CheckContoursIntersections()
         {
-            int flag = 0;
+            int rowsAdded = 0;
 
             CAD_Additions cadAdd = new CAD_Additions();
             // The zoom does not affect the whole-drawing SelectAll below.
             cadAdd.ZoomExtents();
 
-            ProgressMeter mm = new ProgressMeter();
-            mm.Start("کنترل تقاطع منحنی های میزان");
+            ProgressMeter meter = new ProgressMeter();
+            meter.Start("کنترل تقاطع منحنی های میزان");
 
 
             ObjectId[] objids = new ObjectId[0];
@@ -192,27 +192,27 @@ namespace CyroRio.UI
                 if (prSelRes.Status == PromptStatus.OK)
                 {
                     objids = prSelRes.Value.GetObjectIds();
-                    mm.SetLimit(prSelRes.Value.Count);
+                    meter.SetLimit(prSelRes.Value.Count);
                 }
                 else
                 {
                     // No contour matched the filter, so there are no faults to report. The
                     // meter started above is stopped first.
-                    mm.Stop();
+                    meter.Stop();
                     return 0;
                 }
 
 
 
                 // One intersector instance is reused for every pair.
-                var scIntN = new ContourIntersectionNTS();
+                var intersector = new ContourIntersectionNTS();
 
                 using (var trans = currDB.TransactionManager.StartTransaction())
                 {
                     for (int i = 0; i < objids.Length; i++)
                     {
                         System.Threading.Thread.Sleep(1);
-                        mm.MeterProgress();
+                        meter.MeterProgress();
                         System.Windows.Forms.Application.DoEvents();
 
                         // The filter admits only polyline types, which are read as Curve here.
@@ -229,7 +229,7 @@ namespace CyroRio.UI
                             if (!cadAdd.CheckIfHaveOverlap(ent1, ent2))
                                 continue;
 
-                            var ptcol = scIntN.FindIntersectionsWithNTS(ent1, ent2);
+                            var ptcol = intersector.FindIntersectionsWithNTS(ent1, ent2);
 
                             // Either a null result or an empty result means the pair does not
                             // cross, and no row is added.
@@ -252,7 +252,7 @@ namespace CyroRio.UI
                             objList.Rows.Add(dr);
                             // Counts crossing pairs. A pair that meets at three points still adds
                             // one.
-                            flag++;
+                            rowsAdded++;
                             foreach (Point3d pnt in ptcol)
                             {
                                 // One marker is drawn at each crossing point.
@@ -268,8 +268,8 @@ namespace CyroRio.UI
                     trans.Commit();
                 }
             }
-            mm.Stop();
-            return flag;
+            meter.Stop();
+            return rowsAdded;
         }
         /// <summary>
         /// Flags each watercourse that crosses a single contour two or more times (flag type 75).
@@ -277,15 +277,15 @@ namespace CyroRio.UI
         /// </summary>
         private int CheckContoursIntersectionsWithWatercources()
         {
-            int flag = 0;
+            int rowsAdded = 0;
 
             CAD_Additions cadAdd = new CAD_Additions();
             // SelectCrossingWindow below only finds objects visible in the current view, so the
             // drawing is zoomed to its extents first.
             cadAdd.ZoomExtents();
 
-            ProgressMeter mm = new ProgressMeter();
-            mm.Start("کنترل تقاطع منحنی های میزان");
+            ProgressMeter meter = new ProgressMeter();
+            meter.Start("کنترل تقاطع منحنی های میزان");
 
 
             ObjectId[] objids = new ObjectId[0];
@@ -350,7 +350,7 @@ namespace CyroRio.UI
                     if (prSelRes.Status == PromptStatus.OK)
                     {
                         objids = prSelRes.Value.GetObjectIds();
-                        mm.SetLimit(prSelRes.Value.Count);
+                        meter.SetLimit(prSelRes.Value.Count);
                     }
 
 
@@ -358,7 +358,7 @@ namespace CyroRio.UI
                     for (int i = 0; i < objids.Length; i++)
                     {
                         System.Threading.Thread.Sleep(1);
-                        mm.MeterProgress();
+                        meter.MeterProgress();
                         System.Windows.Forms.Application.DoEvents();
 
                         Polyline ent1 = new Polyline();
@@ -375,12 +375,12 @@ namespace CyroRio.UI
 
                         // Only contours crossing the watercourse's bounding box are fetched,
                         // instead of testing every contour in the drawing.
-                        var crvs3d = ed.SelectCrossingWindow(ent1.GeometricExtents.MinPoint, ent1.GeometricExtents.MaxPoint, filter);
+                        var nearContours = ed.SelectCrossingWindow(ent1.GeometricExtents.MinPoint, ent1.GeometricExtents.MaxPoint, filter);
 
-                        if (crvs3d.Status != PromptStatus.OK)
+                        if (nearContours.Status != PromptStatus.OK)
                             continue;
 
-                        foreach (var id in crvs3d.Value.GetObjectIds())
+                        foreach (var id in nearContours.Value.GetObjectIds())
                         {
                             Point3dCollection pts = new Point3dCollection();
                             var ent2 = new Polyline();
@@ -399,7 +399,7 @@ namespace CyroRio.UI
                             // watercourse's elevation makes crossings at different heights
                             // detectable. The original value must be restored on every path before
                             // the commit, or it would be saved.
-                            var elvo = ent2.Elevation;
+                            var contourElevation = ent2.Elevation;
                             ent2.Elevation = ent1.Elevation;
 
                             ent1.IntersectWith(ent2, Intersect.ExtendNone, pts, IntPtr.Zero, IntPtr.Zero);
@@ -422,7 +422,7 @@ namespace CyroRio.UI
                             // count as a fault. The elevation is restored before skipping.
                             if (pts.Count < 2)
                             {
-                                ent2.Elevation = elvo;
+                                ent2.Elevation = contourElevation;
                                 continue;
                             }
 
@@ -437,14 +437,14 @@ namespace CyroRio.UI
                             dr["flagtypeid"] = 75;
                             dr["flagcategory"] = MyFlagTypes.GetItemByValue(75).Category;
                             objList.Rows.Add(dr);
-                            flag++;
+                            rowsAdded++;
                             foreach (Point3d pnt in pts)
                             {
                                 cadAdd.DrawCircle(pnt, 5, "0", 1);
                             }
 
                             // This restores the elevation for pairs that were reported.
-                            ent2.Elevation = elvo;
+                            ent2.Elevation = contourElevation;
 
                         }
 
@@ -453,8 +453,8 @@ namespace CyroRio.UI
                     trans.Commit();
                 }
             }
-            mm.Stop();
-            return flag;
+            meter.Stop();
+            return rowsAdded;
         }
     }
 }
