@@ -23,11 +23,11 @@ namespace CyroRio.UI
         {
             int flaggedObjects = 0;
 
-            CAD_Additions cgeo = new CAD_Additions();
+            CAD_Additions cadAdditions = new CAD_Additions();
 
             // Editor.SelectCrossingWindow only finds objects visible in the current view, so the
             // drawing is zoomed to its extents before any crossing window is taken below.
-            cgeo.ZoomExtents();
+            cadAdditions.ZoomExtents();
  
             ProgressMeter pm = new ProgressMeter();
 
@@ -41,13 +41,13 @@ namespace CyroRio.UI
                 {
                     // Each non-empty line of the setting is one layer name. CR and LF are both
                     // separators, so CRLF and bare LF lists both work.
-                    string[] vals = CyroRio.Properties.Settings.Default.OtherFeaturesList.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] layerNames = CyroRio.Properties.Settings.Default.OtherFeaturesList.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    foreach (string val in vals)
+                    foreach (string layerName in layerNames)
                     {
                         // Contour filter: LWPOLYLINE or POLYLINE, excluding those whose DXF group
                         // 70 has bit 8, 16 or 64 set (3D polylines and meshes), on either contour
-                        // layer. It does not depend on val and is the same on every pass. The
+                        // layer. It does not depend on layerName and is the same on every pass. The
                         // casts below expect only Polyline and Polyline2d objects to get through.
                         TypedValue[] acTypValAr1 = new TypedValue[18];
                         acTypValAr1.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
@@ -72,8 +72,8 @@ namespace CyroRio.UI
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr1);
 
-                        // Same shape as the contour filter, but matching the layer named by val.
-                        // Both layer slots hold val, so the <or> has one real choice.
+                        // Same shape as the contour filter, but matching the layer named by layerName.
+                        // Both layer slots hold layerName, so the <or> has one real choice.
                         TypedValue[] acTypValAr2 = new TypedValue[18];
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
@@ -89,8 +89,8 @@ namespace CyroRio.UI
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 12);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 13);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 14);
-                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, val), 15);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, layerName), 14);
+                        acTypValAr2.SetValue(new TypedValue((int)DxfCode.LayerName, layerName), 15);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 16);
                         acTypValAr2.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 17);
 
@@ -177,7 +177,7 @@ namespace CyroRio.UI
                                 // against 0.
                                 for (int p = 1; p < ptCol.Count; p++)
                                 {
-                                    double distance = cgeo.ReturnDistanceBetween(ptCol[p], ptCol[p - 1], false);
+                                    double distance = cadAdditions.ReturnDistanceBetween(ptCol[p], ptCol[p - 1], false);
 
                                     //حذف نقاطی که فاصله نزدیک به هم دارند
                                     //اگر فاصله دو نقطه برخورد رودخانه و منحنی میزان کمتر از 5 سانتیمتر باشد یعنی یکی است
@@ -216,7 +216,7 @@ namespace CyroRio.UI
                                 // can stand for several circles.
                                 foreach (Point3d pt in ptCol)
                                 {
-                                    cgeo.DrawCircle(pt, 5, "0", 1);
+                                    cadAdditions.DrawCircle(pt, 5, "0", 1);
                                 }
 
                                 pitem2.Elevation = elev;
@@ -293,9 +293,9 @@ namespace CyroRio.UI
                         }
                         else
                         {
-                            string klayer = row[0]["layer_dwg"].ToString();
+                            string standardLayer = row[0]["layer_dwg"].ToString();
                             // Layer names are compared without regard to case.
-                            if (!br.Layer.ToUpper().Equals(klayer.ToUpper()))
+                            if (!br.Layer.ToUpper().Equals(standardLayer.ToUpper()))
                             {
                                 DataRow dr2 = objList.NewRow();
                                 dr2["featuretype"] = "Block";
@@ -617,10 +617,10 @@ namespace CyroRio.UI
                         if (Convert.ToBoolean(flagTypes.Select("value=6")[0]["enabled"]) && row.Length > 0 && typ != "Hatch" && typ != "DBText")
                         {
                             // Check the linetype of the current layer against the standad dataset
-                            string[] linetype = row[0]["style_dwg"].ToString().ToLower().Split(',');
+                            string[] allowedLinetypes = row[0]["style_dwg"].ToString().ToLower().Split(',');
                             // "ByLayer" is matched case-sensitively, and style_dwg is split on
                             // commas as in CheckLayersWithStandard, so any listed linetype passes.
-                            if (entity.Linetype != "ByLayer" && !linetype.Contains(entity.Linetype.ToLower()))
+                            if (entity.Linetype != "ByLayer" && !allowedLinetypes.Contains(entity.Linetype.ToLower()))
                             {
                                 DataRow dr1 = objList.NewRow();
                                 dr1["featuretype"] = typ;
