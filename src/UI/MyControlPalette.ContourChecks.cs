@@ -44,10 +44,10 @@ namespace CyroRio.UI
                     if (lt.Has("Major_Contour_Line"))
                     {
                         var dbLayer = trans.GetObject(lt["Major_Contour_Line"], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
-                        // isActive is true when the layer is frozen or turned off, which is the
+                        // isHidden is true when the layer is frozen or turned off, which is the
                         // state that gets flagged.
-                        var isActive = dbLayer.IsFrozen || dbLayer.IsOff; // Check for frozen or off layer.
-                        if (isActive) // فعال نبودن لایه منحنی میزان اصلی
+                        var isHidden = dbLayer.IsFrozen || dbLayer.IsOff; // Check for frozen or off layer.
+                        if (isHidden) // فعال نبودن لایه منحنی میزان اصلی
                         {
                             var dr = objList.NewRow();
                             dr["featuretype"] = "Layer";
@@ -88,8 +88,8 @@ namespace CyroRio.UI
                         // A missing label layer is recorded as flag 44, and that row alone decides
                         // whether the label checks further down run.
                         var dbLayer2 = trans.GetObject(lt["Major_Contour_Line_T"], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
-                        var isActive = dbLayer2.IsFrozen || dbLayer2.IsOff; // Check for frozen or off layer.
-                        if (isActive) // فعال نبودن لایه برچسب منحنی میزان اصلی
+                        var isHidden = dbLayer2.IsFrozen || dbLayer2.IsOff; // Check for frozen or off layer.
+                        if (isHidden) // فعال نبودن لایه برچسب منحنی میزان اصلی
                         {
                             var dr = objList.NewRow();
                             dr["featuretype"] = "Layer";
@@ -123,8 +123,8 @@ namespace CyroRio.UI
                         // A missing minor layer is recorded as flag 45, which gates the minor
                         // closed-line check. No label layer is checked for minor contours.
                         var dbLayer = trans.GetObject(lt["Minor_Contour_Line"], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTableRecord;
-                        var isActive = dbLayer.IsFrozen || dbLayer.IsOff; // Check for frozen or off layer.
-                        if (isActive) // فعال نبودن لایه منحنی میزان فرعی
+                        var isHidden = dbLayer.IsFrozen || dbLayer.IsOff; // Check for frozen or off layer.
+                        if (isHidden) // فعال نبودن لایه منحنی میزان فرعی
                         {
                             var dr = objList.NewRow();
                             dr["featuretype"] = "Layer";
