@@ -20,7 +20,7 @@ namespace CyroRio.UI
         /// how many it added. The layer checks must run first, because the later blocks read
         /// objList for flags 49 and 50 to decide whether each layer exists.
         /// </summary>
-        private int CheckHeightPoints(bool v)
+        private int CheckHeightPoints(bool skipFrozenLayers)
             {
             int newAddedMistakeCount = 0;
             var pm = new ProgressMeter();
@@ -457,8 +457,8 @@ namespace CyroRio.UI
             var pm = new ProgressMeter();
             double tolerance = CurrentMapScale / 1000;
             var cadAdditions = new CAD_Additions();
-            var FilterPoint = new[] { new TypedValue((int)DxfCode.Start, "INSERT") };
-            var FilterBlock = new SelectionFilter(FilterPoint);
+            var BlockValues = new[] { new TypedValue((int)DxfCode.Start, "INSERT") };
+            var FilterBlock = new SelectionFilter(BlockValues);
             var SpotHeightValues = new[] {
                     new TypedValue (-4,"<and"),
                     new TypedValue((int) DxfCode.Start, "Point"),      

@@ -628,8 +628,8 @@ namespace CyroRio.UI
                                     {
                                         try
                                         {
-                                            double lat = Convert.ToDouble(text.TextString.Substring(0, 6));
-                                            double lon = Convert.ToDouble(text.TextString.Substring(6, 7));
+                                            double easting = Convert.ToDouble(text.TextString.Substring(0, 6));
+                                            double northing = Convert.ToDouble(text.TextString.Substring(6, 7));
                                         }
                                         catch
                                         {

@@ -556,7 +556,7 @@ namespace CyroRio.UI
                                 thePoly.Elevation);
 
                             //Check the orientation of the polygon
-                            Point3d thirdPoint = new Point3d();
+                            Point3d lowerLeftCorner = new Point3d();
                             bool hasCorrectOrientation = false;
                             // Scans vertices in order and keeps the first whose azimuth from the
                             // centre lies strictly between 180 and 270 degrees. A corner at
@@ -568,7 +568,7 @@ namespace CyroRio.UI
                                 if (azimuthValue > 180 && azimuthValue < 270)
                                 {
                                     hasCorrectOrientation = true;
-                                    thirdPoint = thePoly.GetPoint3dAt(i);
+                                    lowerLeftCorner = thePoly.GetPoint3dAt(i);
                                     break;
                                 }
                             }
@@ -595,8 +595,8 @@ namespace CyroRio.UI
                             // spacing is 200. An x of 400 gives 400 × 10 / 2000 = 2, so the floor
                             // difference is 0. An x of 450 gives 2.25 and a difference of −0.25,
                             // which raises flag 70.
-                            double xPntA = thirdPoint.X;
-                            double yPntA = thirdPoint.Y;
+                            double xPntA = lowerLeftCorner.X;
+                            double yPntA = lowerLeftCorner.Y;
 
                             //Check if corner point falls on grid
                             double roundDown1 = Math.Floor(xPntA * 10 / CurrentMapScale) - (xPntA * 10 / CurrentMapScale);

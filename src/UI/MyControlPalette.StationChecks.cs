@@ -29,7 +29,7 @@ namespace CyroRio.UI
         /// </summary>
         private int CheckStationsWithList(bool skipFrozenLayers, bool skipOffLayers)
         {
-            string decP = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
+            string decimalSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
             int error_count = 0;
             // An empty list is filled only when the user accepts and the StationManager dialog
             // returns OK. Otherwise the run goes on with the empty list, and every station text is
@@ -261,7 +261,7 @@ namespace CyroRio.UI
                                         double h;
 
                                         //حذف فاصله های مابین اعداد
-                                        h = Convert.ToDouble(txt.TextString.Trim().Replace(" ", "").Replace(".", decP).Replace("/", decP));
+                                        h = Convert.ToDouble(txt.TextString.Trim().Replace(" ", "").Replace(".", decimalSeparator).Replace("/", decimalSeparator));
                                         // The elevation must match the listed Z to within 0.001
                                         // whatever the map scale. Spaces are removed, and both '.'
                                         // and '/' become the culture's decimal separator, so
@@ -353,7 +353,7 @@ namespace CyroRio.UI
         /// </summary>
         private int CheckStationsOnMap(bool skipFrozenLayers, bool skipOffLayers)
         {
-            string decP = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
+            string decimalSeparator = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
             int error_count = 0;
             ProgressMeter pm;
             pm = new ProgressMeter();
@@ -413,9 +413,9 @@ namespace CyroRio.UI
                         sc = CurrentMapScale / 1000;//رنج جستجو را بر اساس مقیاس نقشه تنظیم می‌کنیم
 
                         //مرکز نقشه را پیدا می‌کنیم
-                        Point3d mp;
-                        mp = br.Position;
-                        Point3d mp2;
+                        Point3d insertionPoint;
+                        insertionPoint = br.Position;
+                        Point3d symbolCentre;
                         // The insertion point must sit at the centre of the symbol's extents to
                         // within 0.001, a fixed tolerance that does not follow the map scale. Only
                         // for the block named telbevex_basic_station (compared case-insensitively)
@@ -423,15 +423,15 @@ namespace CyroRio.UI
                         // 2, 2.31 is taken off the centre's Y before the comparison.
                         if (br.Name.ToLower() != "telbevex_basic_station")
                         {
-                            mp2 = new Point3d(((br.GeometricExtents.MaxPoint.X + br.GeometricExtents.MinPoint.X) / 2), ((br.GeometricExtents.MaxPoint.Y + br.GeometricExtents.MinPoint.Y) / 2), ((br.GeometricExtents.MaxPoint.Z + br.GeometricExtents.MinPoint.Z) / 2));
+                            symbolCentre = new Point3d(((br.GeometricExtents.MaxPoint.X + br.GeometricExtents.MinPoint.X) / 2), ((br.GeometricExtents.MaxPoint.Y + br.GeometricExtents.MinPoint.Y) / 2), ((br.GeometricExtents.MaxPoint.Z + br.GeometricExtents.MinPoint.Z) / 2));
                         }
                         else
                         {
-                            mp2 = new Point3d(((br.GeometricExtents.MaxPoint.X + br.GeometricExtents.MinPoint.X) / 2), ((br.GeometricExtents.MaxPoint.Y + br.GeometricExtents.MinPoint.Y) / 2) - (sc * 1.155), ((br.GeometricExtents.MaxPoint.Z + br.GeometricExtents.MinPoint.Z) / 2));
+                            symbolCentre = new Point3d(((br.GeometricExtents.MaxPoint.X + br.GeometricExtents.MinPoint.X) / 2), ((br.GeometricExtents.MaxPoint.Y + br.GeometricExtents.MinPoint.Y) / 2) - (sc * 1.155), ((br.GeometricExtents.MaxPoint.Z + br.GeometricExtents.MinPoint.Z) / 2));
                         }
 
                         double dist;
-                        dist = Math.Sqrt(Math.Pow((mp2.X - mp.X), 2) + Math.Pow((mp2.Y - mp.Y), 2));
+                        dist = Math.Sqrt(Math.Pow((symbolCentre.X - insertionPoint.X), 2) + Math.Pow((symbolCentre.Y - insertionPoint.Y), 2));
                         if (dist > 0.001)
                         {//بلوک ایستگاه بر مرکز خط تطبیق ندارد
                             DataRow rw = objList.NewRow();
@@ -478,7 +478,7 @@ namespace CyroRio.UI
                         {//متن ایستگاه پیدا شده است
                             DBText txt;
                             txt = (DBText)tr.GetObject(acSSPrompt.Value.GetObjectIds().OrderBy(id => !double.TryParse(
-                                ((DBText)tr.GetObject(id, OpenMode.ForRead)).TextString.Trim().Replace(" ", "").Replace(".", decP).Replace("/", decP), out _)).First(), OpenMode.ForRead);
+                                ((DBText)tr.GetObject(id, OpenMode.ForRead)).TextString.Trim().Replace(" ", "").Replace(".", decimalSeparator).Replace("/", decimalSeparator), out _)).First(), OpenMode.ForRead);
                             string z = txt.TextString;
 
                             ltr = (LayerTableRecord)tr.GetObject(txt.LayerId, OpenMode.ForRead);
@@ -488,7 +488,7 @@ namespace CyroRio.UI
                             try
                             {
                                 //حذف فاصله های مابین اعداد
-                                Convert.ToDouble(txt.TextString.Trim().Replace(" ", "").Replace(".", decP).Replace("/", decP));
+                                Convert.ToDouble(txt.TextString.Trim().Replace(" ", "").Replace(".", decimalSeparator).Replace("/", decimalSeparator));
                             }
                             catch
                             {

@@ -231,7 +231,7 @@ namespace CyroRio.UI
             DataRowView drv = (DataRowView)contextMenuStrip1.Tag;
             int flagTypeID = (int)drv["flagtypeid"];
 
-            string linename;
+            string layerName;
             Classes.CustomCADLayer cADLayer;
             Classes.CustomEntity custEnt;
             Classes.CustomBlock cb, custBlock;
@@ -244,16 +244,16 @@ namespace CyroRio.UI
             {
                 //color
                 case 0:
-                    linename = drv["featurelayer"].ToString();
+                    layerName = drv["featurelayer"].ToString();
 
-                    cADLayer = new Classes.CustomCADLayer(linename);
+                    cADLayer = new Classes.CustomCADLayer(layerName);
 
                     drv.Row["fixed"] = cADLayer.MatchColorWithStandard(dataSet_standard.Tables["standard"], true);
                     break;
                 //line
                 case 3:
-                    linename = drv["featurelayer"].ToString();
-                    cADLayer = new Classes.CustomCADLayer(linename);
+                    layerName = drv["featurelayer"].ToString();
+                    cADLayer = new Classes.CustomCADLayer(layerName);
                     drv.Row["fixed"] = cADLayer.MatchLinetypeWithStandard(dataSet_standard.Tables["standard"], true);
                     break;
                 //color
@@ -299,8 +299,8 @@ namespace CyroRio.UI
                 case 61:
                 case 62:
                 case 63:
-                    linename = drv["featurelayer"].ToString();
-                    cADLayer = new Classes.CustomCADLayer(linename);
+                    layerName = drv["featurelayer"].ToString();
+                    cADLayer = new Classes.CustomCADLayer(layerName);
                     drv.Row["fixed"] = cADLayer.TurnLayerOn();
                     // Redraws the drawing so the layer that was just turned on becomes visible.
                     ed.UpdateScreen();
@@ -319,12 +319,12 @@ namespace CyroRio.UI
 
                     if (dResult == DialogResult.Yes)
                     {
-                        linename = drv.Row["featurelayer"].ToString();
+                        layerName = drv.Row["featurelayer"].ToString();
                         // The standard lookup strips one trailing "_T" or "_H" suffix, so
                         // "Road_T" and "Road_H" both look up "Road" while "PATH" stays "PATH".
                         // Single quotes are doubled because DataTable.Select expressions use them
                         // as string delimiters.
-                        DataRow[] rr = dataSet_standard.Tables["standard"].Select("layer_dwg='" + System.Text.RegularExpressions.Regex.Replace(linename, "_[TH]$", "").Replace("'", "''") + "'");
+                        DataRow[] rr = dataSet_standard.Tables["standard"].Select("layer_dwg='" + System.Text.RegularExpressions.Regex.Replace(layerName, "_[TH]$", "").Replace("'", "''") + "'");
 
                         if (rr.Length == 0)
                         {
@@ -337,7 +337,7 @@ namespace CyroRio.UI
                         // The linetype is loaded before the layer is added so the new layer can
                         // use it. The layer keeps its full name, suffix included.
                         cAD_Additions.LoadLineTypeFromFile(rr[0]["style_dwg"].ToString(), toolFolder + "\\TELBEVEX.lin");
-                        cAD_Additions.AddLayer(linename, (int)System.Convert.ToInt16(rr[0]["color_dwg"]), rr[0]["style_dwg"].ToString());
+                        cAD_Additions.AddLayer(layerName, (int)System.Convert.ToInt16(rr[0]["color_dwg"]), rr[0]["style_dwg"].ToString());
                         drv.Row["fixed"] = true;
                     }
                     break;

@@ -328,10 +328,10 @@ namespace CyroRio.UI
 
         private void CheckSystemVarriables(bool fixIssues)
         {
-            double ltsccaleval = System.Convert.ToDouble(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("LTSCALE"));
+            double ltscaleValue = System.Convert.ToDouble(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("LTSCALE"));
             // The comparison is exact, so any value other than 1, such as 0.5 or 10, triggers the
             // prompt.
-            if (ltsccaleval != 1 && fixIssues)
+            if (ltscaleValue != 1 && fixIssues)
             {
                 DialogResult dr = MessageBox.Show("مقدار مقیاس نوع خط فایل برابر 1 نیست. آیا تمایل دارید اصلاح شود؟", "پیام سیستم", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                 if (dr == DialogResult.Yes)
