@@ -410,11 +410,11 @@ namespace CyroRio.UI
                                 int verticesHasSpotHeightCount = 0;
                                 for (int i = 0; i < verticesCount; i++)
                                     {
-                                    var vertex = BuildingPolyLine.GetPoint3dAt((int)i);
+                                    var vertex = BuildingPolyLine.GetPoint3dAt(i);
                                     // A vertex counts if at least one Spot_Height point lies
                                     // within the search radius. One point near two close vertices
                                     // counts for both.
-                                    var result2 = cadAdditions.SelectObjectsByRadius(vertex, (double)0.05 * tolerance, SpotHeightFilter);
+                                    var result2 = cadAdditions.SelectObjectsByRadius(vertex, 0.05 * tolerance, SpotHeightFilter);
                                     if (result2.Status == PromptStatus.OK)
                                         {
                                         verticesHasSpotHeightCount++;
@@ -491,7 +491,7 @@ namespace CyroRio.UI
                         cadAdditions.ZoomToObject(BlockObjId, false, 0.5);
                         // Only the insertion point is searched, not the block's extent. A point
                         // elsewhere under the symbol does not count.
-                        var result2 = cadAdditions.SelectObjectsByRadius(BlockRef.Position, (double)0.05 * tolerance, SpotHeightFilter);
+                        var result2 = cadAdditions.SelectObjectsByRadius(BlockRef.Position, 0.05 * tolerance, SpotHeightFilter);
                         if (result2.Status != PromptStatus.OK)
                             {
                             System.Data.DataRow newrwx = objList.NewRow();

@@ -337,7 +337,7 @@ namespace CyroRio.UI
                         // The linetype is loaded before the layer is added so the new layer can
                         // use it. The layer keeps its full name, suffix included.
                         cAD_Additions.LoadLineTypeFromFile(rr[0]["style_dwg"].ToString(), toolFolder + "\\TELBEVEX.lin");
-                        cAD_Additions.AddLayer(layerName, (int)System.Convert.ToInt16(rr[0]["color_dwg"]), rr[0]["style_dwg"].ToString());
+                        cAD_Additions.AddLayer(layerName, System.Convert.ToInt16(rr[0]["color_dwg"]), rr[0]["style_dwg"].ToString());
                         drv.Row["fixed"] = true;
                     }
                     break;
