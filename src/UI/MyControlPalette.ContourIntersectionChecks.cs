@@ -118,9 +118,9 @@ namespace CyroRio.UI
                             dr["featuretype"] = comtype;
                             dr["featurelayer"] = IntersectCurve.Layer;
                             dr["featurehandle"] = IntersectCurve.Handle.Value;
-                            dr["flagtype"] = MyFlagTypes.GetItemByValue(54).Name;
-                            dr["flagtypeid"] = 54;
-                            dr["flagcategory"] = MyFlagTypes.GetItemByValue(54).Category;
+                            dr["flagtype"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Name;
+                            dr["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot;
+                            dr["flagcategory"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category;
                             objList.Rows.Add(dr);
                             rowsAdded++;
                             foreach (Point3d pnt in pts)
@@ -246,9 +246,9 @@ namespace CyroRio.UI
                             dr["featuretype"] = comtype;
                             dr["featurelayer"] = ent1.Layer;
                             dr["featurehandle"] = ent1.Handle.Value;
-                            dr["flagtype"] = MyFlagTypes.GetItemByValue(54).Name;
-                            dr["flagtypeid"] = 54;
-                            dr["flagcategory"] = MyFlagTypes.GetItemByValue(54).Category;
+                            dr["flagtype"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Name;
+                            dr["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot;
+                            dr["flagcategory"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category;
                             objList.Rows.Add(dr);
                             // Counts crossing pairs. A pair that meets at three points still adds
                             // one.

@@ -413,9 +413,9 @@ namespace CyroRio.UI
                             dr1["featuretype"] = "Layer";
                             dr1["featurelayer"] = acLyrTblRec.Name;
                             dr1["featurehandle"] = acLyrTblRec.Handle.Value;
-                            dr1["flagtype"] = MyFlagTypes.GetItemByValue(77).Name;
-                            dr1["flagtypeid"] = 77;
-                            dr1["flagcategory"] = MyFlagTypes.GetItemByValue(77).Category;
+                            dr1["flagtype"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_layer_not_in_standard).Name;
+                            dr1["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_layer_not_in_standard;
+                            dr1["flagcategory"] = MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_layer_not_in_standard).Category;
                             objList.Rows.Add(dr1);
 
                             flaggedObjects++;

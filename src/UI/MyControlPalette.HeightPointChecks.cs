@@ -271,9 +271,9 @@ namespace CyroRio.UI
                                     newrwx["featuretype"] = "DBText";
                                     newrwx["featurelayer"] = dbtx.Layer;
                                     newrwx["featurehandle"] = dbtx.Handle.Value;
-                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                    newrwx["flagtypeid"] = 23;
-                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                    newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                     objList.Rows.Add(newrwx);
                                     newAddedMistakeCount++;
                                     }
@@ -288,9 +288,9 @@ namespace CyroRio.UI
                                         newrwx["featuretype"] = "DBText";
                                         newrwx["featurelayer"] = dbtx.Layer;
                                         newrwx["featurehandle"] = dbtx.Handle.Value;
-                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                        newrwx["flagtypeid"] = 23;
-                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                        newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                         objList.Rows.Add(newrwx);
                                         newAddedMistakeCount++;
                                         }
@@ -308,9 +308,9 @@ namespace CyroRio.UI
                                         newrwx["featuretype"] = "DBText";
                                         newrwx["featurelayer"] = dbtx.Layer;
                                         newrwx["featurehandle"] = dbtx.Handle.Value;
-                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                        newrwx["flagtypeid"] = 23;
-                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                        newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                         objList.Rows.Add(newrwx);
                                         newAddedMistakeCount++;
                                         }
@@ -430,9 +430,9 @@ namespace CyroRio.UI
                                     newrwx["featuretype"] = "Polyline";
                                     newrwx["featurelayer"] = layername;
                                     newrwx["featurehandle"] = objBuilding.Handle.Value;
-                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(73).Name;
-                                    newrwx["flagtypeid"] = 73;
-                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(73).Category;
+                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Name;
+                                    newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_with_building;
+                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category;
                                     objList.Rows.Add(newrwx);
                                     newAddedMistakeCount++;
                                     }

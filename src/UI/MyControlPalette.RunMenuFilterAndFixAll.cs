@@ -160,7 +160,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 "تعداد " + objList.Rows.Count.ToString() + " خطا در این مرحله شناسایی شد. ",
-                                MyFlagTypes.GetItemByValue(7).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_ownership_bounadry_not_in_standard).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }
                     else
@@ -168,7 +168,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 " کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                MyFlagTypes.GetItemByValue(7).Category, MessageBoxButtons.OK,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_ownership_bounadry_not_in_standard).Category, MessageBoxButtons.OK,
                                 MessageBoxIcon.Information,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }
@@ -209,7 +209,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 "تعداد " + objList.Rows.Count.ToString() + " خطا در این مرحله شناسایی شد. ",
-                                MyFlagTypes.GetItemByValue(54).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }
                     else
@@ -217,7 +217,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 " کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                MyFlagTypes.GetItemByValue(54).Category, MessageBoxButtons.OK,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category, MessageBoxButtons.OK,
                                 MessageBoxIcon.Information,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }
@@ -317,7 +317,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 "تعداد " + objList.Rows.Count.ToString() + " خطا در این مرحله شناسایی شد. ",
-                                MyFlagTypes.GetItemByValue(73).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }
                     else
@@ -325,7 +325,7 @@ namespace CyroRio.UI
                         DialogResult res =
                             MessageBox.Show(
                                 " کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                MyFlagTypes.GetItemByValue(73).Category, MessageBoxButtons.OK,
+                                MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category, MessageBoxButtons.OK,
                                 MessageBoxIcon.Information,
                                 MessageBoxDefaultButton.Button1, MessageBoxOptions.RtlReading);
                     }

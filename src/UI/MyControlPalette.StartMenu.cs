@@ -143,14 +143,14 @@ namespace CyroRio.UI
             if (objList.Rows.Count > 0)
             {
                 DialogResult tmpres = MessageBox.Show(String.Concat("تعداد ", objList.Rows.Count.ToString(), " خطا در این مرحله شناسایی شد. "),
-                                                    Classes.MyFlagTypes.GetItemByValue(54).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                                    Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                                     MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading); //در صورت راست چین بودن باید این پارامتر ارسال گردد
             }
             else
             {
                 DialogResult tmpres = MessageBox.Show(" کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                                    Classes.MyFlagTypes.GetItemByValue(54).Category,
+                                                    Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_contour_with_intersection_or_overshoot).Category,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading); //در صورت راست چین بودن باید این پارامتر ارسال گردد
             }
@@ -284,14 +284,14 @@ namespace CyroRio.UI
             if (objList.Rows.Count > 0)
             {
                 DialogResult tmpres = MessageBox.Show(String.Concat("تعداد ", objList.Rows.Count.ToString(), " خطا در این مرحله شناسایی شد. "),
-                                                     Classes.MyFlagTypes.GetItemByValue(73).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                                     Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                                      MessageBoxDefaultButton.Button1,
                                                      MessageBoxOptions.RtlReading); //در صورت راست چین بودن باید این پارامتر ارسال گردد
             }
             else
             {
                 DialogResult tmpres = MessageBox.Show(" کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                                    Classes.MyFlagTypes.GetItemByValue(73).Category, MessageBoxButtons.OK, MessageBoxIcon.Information,
+                                                    Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category, MessageBoxButtons.OK, MessageBoxIcon.Information,
                                                     MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading);
             }
@@ -319,14 +319,14 @@ namespace CyroRio.UI
             if (objList.Rows.Count > 0)
             {
                 DialogResult tmpres = MessageBox.Show(String.Concat("تعداد ", objList.Rows.Count.ToString(), " خطا در این مرحله شناسایی شد. "),
-                                                    Classes.MyFlagTypes.GetItemByValue(7).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
+                                                    Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_ownership_bounadry_not_in_standard).Category, MessageBoxButtons.OK, MessageBoxIcon.Warning,
                                                     MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading);
             }
             else
             {
                 DialogResult tmpres = MessageBox.Show(" کنترل بدون شناسایی خطا، به پایان رسید. ",
-                                                    Classes.MyFlagTypes.GetItemByValue(7).Category,
+                                                    Classes.MyFlagTypes.GetItemByValue((int)Classes.MyFlagTypes.FlagTypeIDs.ft_ownership_bounadry_not_in_standard).Category,
                                                     MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1,
                                                     MessageBoxOptions.RtlReading);
             }
