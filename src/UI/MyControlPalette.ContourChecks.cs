@@ -182,17 +182,17 @@ namespace CyroRio.UI
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),
                     };
                         var sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        var o = ed.SelectAll(sf); // get all objects that passed the criteria.
-                        if (o.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // number of objects that passed the criteria, is greater than 0
+                        var selection = ed.SelectAll(sf); // get all objects that passed the criteria.
+                        if (selection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // number of objects that passed the criteria, is greater than 0
                         {
                             pm.Start("کنترل نوع عوارض لایه منحنی میزان اصلی ");
                             // The limit equals the selection count and MeterProgress is called
                             // once per object, so the meter reaches its end with the last object.
-                            pm.SetLimit(o.Value.Count);  // use for progressmeter.
+                            pm.SetLimit(selection.Value.Count);  // use for progressmeter.
                             // DoEvents lets the palette process pending window messages while the
                             // loop runs, so the progress meter can repaint.
                             Application.DoEvents();
-                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in o.Value.GetObjectIds())
+                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in selection.Value.GetObjectIds())
                             {
                                 pm.MeterProgress();
                                 Application.DoEvents();
@@ -246,10 +246,10 @@ namespace CyroRio.UI
                         // the case where none pass is recorded, as a single layer-level flag 47
                         // with no handle.
                         sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        o = ed.SelectAll(sf); // get all objects that passed the criteria.
+                        selection = ed.SelectAll(sf); // get all objects that passed the criteria.
                         // SelectAll returns a non-OK status when nothing matches, so an empty
                         // result is detected here through the status rather than through a count.
-                        if (o.Status !=Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // no objects passed the criteria
+                        if (selection.Status !=Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // no objects passed the criteria
                         {
                             var dr = objList.NewRow();
                             dr["featuretype"] = "Polyline";
@@ -285,13 +285,13 @@ namespace CyroRio.UI
                         new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>"),
                     };
                         var sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        var o = ed.SelectAll(sf); // get all objects that passed the criteria.
-                        if (o.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // number of objects that passed the criteria, is greater than 0
+                        var selection = ed.SelectAll(sf); // get all objects that passed the criteria.
+                        if (selection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // number of objects that passed the criteria, is greater than 0
                         {
                             //       عوارض غیر بسته در لایه منحنی میزان فرعی
                             pm.Start("کنترل نوع عوارض لایه منحنی میزان اصلی و فرعی");
-                            pm.SetLimit(o.Value.Count);  // use for progressmeter.
-                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in o.Value.GetObjectIds())
+                            pm.SetLimit(selection.Value.Count);  // use for progressmeter.
+                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in selection.Value.GetObjectIds())
                             {
                                 pm.MeterProgress();
                                 Application.DoEvents();
@@ -338,10 +338,10 @@ namespace CyroRio.UI
                         };
                         sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
                         sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        o = ed.SelectAll(sf); // get all objects that passed the criteria.
+                        selection = ed.SelectAll(sf); // get all objects that passed the criteria.
                         // Flag 48 is the minor-layer counterpart of 47. It is added at most once
                         // and without a handle.
-                        if (o.Status !=Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // عدم حضور خطوط بسته در لایه منحنی میزان فرعی
+                        if (selection.Status !=Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // عدم حضور خطوط بسته در لایه منحنی میزان فرعی
                         {
                             var dr = objList.NewRow();
                             dr["featuretype"] = "Polyline";
@@ -376,12 +376,12 @@ namespace CyroRio.UI
                             new Autodesk.AutoCAD.DatabaseServices.TypedValue(-4, "and>")
                     };
                         var sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        var o = ed.SelectAll(sf);
-                        if (o.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // عوانص غیر متن در لایه برچسب منحنی میزان اصلی
+                        var selection = ed.SelectAll(sf);
+                        if (selection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK) // عوانص غیر متن در لایه برچسب منحنی میزان اصلی
                         {
                             pm.Start("کنترل نوع عوارض لایه برچسب منحنی میزان اصلی");
-                            pm.SetLimit(o.Value.Count);  // use for progressmeter.
-                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in o.Value.GetObjectIds())
+                            pm.SetLimit(selection.Value.Count);  // use for progressmeter.
+                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in selection.Value.GetObjectIds())
                             {
                                 pm.MeterProgress();
                                 Application.DoEvents();
@@ -413,12 +413,12 @@ namespace CyroRio.UI
                         // Selects only TEXT and MTEXT on the label layer. These are the labels
                         // whose value, orientation and elevation are checked below.
                         sf = new Autodesk.AutoCAD.EditorInput.SelectionFilter(tvs);
-                        o = ed.SelectAll(sf); // get all objects that passed the criteria.
-                        if (o.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
+                        selection = ed.SelectAll(sf); // get all objects that passed the criteria.
+                        if (selection.Status == Autodesk.AutoCAD.EditorInput.PromptStatus.OK)
                         {
                             // Flag 28 here is the same layer-level row the else branch adds when
                             // the selection status is not OK.
-                            if (o.Value.Count == 0) // عدم حضور متن در لایه برچسب منحنی میزان اصلی
+                            if (selection.Value.Count == 0) // عدم حضور متن در لایه برچسب منحنی میزان اصلی
                             {
                                 var dr = objList.NewRow();
                                 dr["featuretype"] = "TEXT";
@@ -431,8 +431,8 @@ namespace CyroRio.UI
                                 iErrorCount += 1;
                             }
                             pm.Start("کنترل مقدار و جهت برچسب منحنی میزان اصلی");
-                            pm.SetLimit(o.Value.Count);  // use for progressmeter.
-                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in o.Value.GetObjectIds())
+                            pm.SetLimit(selection.Value.Count);  // use for progressmeter.
+                            foreach (Autodesk.AutoCAD.DatabaseServices.ObjectId objId in selection.Value.GetObjectIds())
                             {
                                 pm.MeterProgress();
                                 Application.DoEvents();
