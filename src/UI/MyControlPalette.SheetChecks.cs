@@ -490,16 +490,16 @@ namespace CyroRio.UI
                             Point2d p1 = thePoly.GetPoint2dAt(1);
                             Point2d p2 = thePoly.NumberOfVertices > 3 ? thePoly.GetPoint2dAt(3) : p1;
 
-                            double polyWidth = Math.Sqrt(Math.Pow(p2.X - p1.X, 2) + Math.Pow(p2.Y - p1.Y, 2));
+                            double polyDiagonal = Math.Sqrt(Math.Pow(p2.X - p1.X, 2) + Math.Pow(p2.Y - p1.Y, 2));
 
-                            PromptSelectionResult psResult_2;
+                            PromptSelectionResult frameLabels;
 
                             // The frame is 800 by 600 units at a mapScale of 1, where mapScale is
                             // CurrentMapScale / 1000. For CurrentMapScale 2000, mapScale is 2. The
                             // expected diagonal is then 1000 × 2 = 2000 and the expected area
                             // 480000 × 4 = 1920000. The diagonal must match within 0.0001 and the
                             // area within 0.5 × 2 = 1. Either mismatch raises a single flag 64.
-                            if (Math.Abs(polyWidth - sheetDiagonal) > 0.0001 || Math.Abs(thePoly.Area - sheetArea) > 0.5 * mapScale)
+                            if (Math.Abs(polyDiagonal - sheetDiagonal) > 0.0001 || Math.Abs(thePoly.Area - sheetArea) > 0.5 * mapScale)
                             {
                                 DataRow errorRow = objList.NewRow();
                                 errorRow["featuretype"] = featureType[featureType.Length - 1];
@@ -516,9 +516,9 @@ namespace CyroRio.UI
                             // Any non-OK status is taken as no label inside the frame (flag 67).
                             // Only an OK result holding more than one entity counts as several
                             // labels (flag 68), so the two flags never both fire for one frame.
-                            psResult_2 = cad.SelectObjectsByPolyline(thePoly, textFilter);
+                            frameLabels = cad.SelectObjectsByPolyline(thePoly, textFilter);
 
-                            if (psResult_2.Status != PromptStatus.OK)
+                            if (frameLabels.Status != PromptStatus.OK)
                             {
                                 DataRow errorRow = objList.NewRow();
                                 errorRow["featuretype"] = featureType[featureType.Length - 1];
@@ -531,7 +531,7 @@ namespace CyroRio.UI
                                 objList.Rows.Add(errorRow);
                                 flagCount++;
                             }
-                            else if (psResult_2.Value.Count > 1)
+                            else if (frameLabels.Value.Count > 1)
                             {
                                 DataRow errorRow = objList.NewRow();
                                 errorRow["featuretype"] = featureType[featureType.Length - 1];
