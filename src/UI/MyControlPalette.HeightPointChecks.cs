@@ -20,7 +20,7 @@ namespace CyroRio.UI
         /// how many it added. The layer checks must run first, because the later blocks read
         /// objList for flags 49 and 50 to decide whether each layer exists.
         /// </summary>
-        private int CheckHeightPoints(bool v)
+        private int CheckHeightPoints(bool skipFrozenLayers)
             {
             int newAddedMistakeCount = 0;
             var pm = new ProgressMeter();
@@ -271,9 +271,9 @@ namespace CyroRio.UI
                                     newrwx["featuretype"] = "DBText";
                                     newrwx["featurelayer"] = dbtx.Layer;
                                     newrwx["featurehandle"] = dbtx.Handle.Value;
-                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                    newrwx["flagtypeid"] = 23;
-                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                    newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                     objList.Rows.Add(newrwx);
                                     newAddedMistakeCount++;
                                     }
@@ -288,9 +288,9 @@ namespace CyroRio.UI
                                         newrwx["featuretype"] = "DBText";
                                         newrwx["featurelayer"] = dbtx.Layer;
                                         newrwx["featurehandle"] = dbtx.Handle.Value;
-                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                        newrwx["flagtypeid"] = 23;
-                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                        newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                         objList.Rows.Add(newrwx);
                                         newAddedMistakeCount++;
                                         }
@@ -308,9 +308,9 @@ namespace CyroRio.UI
                                         newrwx["featuretype"] = "DBText";
                                         newrwx["featurelayer"] = dbtx.Layer;
                                         newrwx["featurehandle"] = dbtx.Handle.Value;
-                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Name;
-                                        newrwx["flagtypeid"] = 23;
-                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(23).Category;
+                                        newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Name;
+                                        newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format;
+                                        newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_point_wrong_format).Category;
                                         objList.Rows.Add(newrwx);
                                         newAddedMistakeCount++;
                                         }
@@ -410,11 +410,11 @@ namespace CyroRio.UI
                                 int verticesHasSpotHeightCount = 0;
                                 for (int i = 0; i < verticesCount; i++)
                                     {
-                                    var vertex = BuildingPolyLine.GetPoint3dAt((int)i);
+                                    var vertex = BuildingPolyLine.GetPoint3dAt(i);
                                     // A vertex counts if at least one Spot_Height point lies
                                     // within the search radius. One point near two close vertices
                                     // counts for both.
-                                    var result2 = cadAdditions.SelectObjectsByRadius(vertex, (double)0.05 * tolerance, SpotHeightFilter);
+                                    var result2 = cadAdditions.SelectObjectsByRadius(vertex, 0.05 * tolerance, SpotHeightFilter);
                                     if (result2.Status == PromptStatus.OK)
                                         {
                                         verticesHasSpotHeightCount++;
@@ -430,9 +430,9 @@ namespace CyroRio.UI
                                     newrwx["featuretype"] = "Polyline";
                                     newrwx["featurelayer"] = layername;
                                     newrwx["featurehandle"] = objBuilding.Handle.Value;
-                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(73).Name;
-                                    newrwx["flagtypeid"] = 73;
-                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue(73).Category;
+                                    newrwx["flagtype"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Name;
+                                    newrwx["flagtypeid"] = (int)MyFlagTypes.FlagTypeIDs.ft_height_with_building;
+                                    newrwx["flagcategory"] = CyroRio.Classes.MyFlagTypes.GetItemByValue((int)MyFlagTypes.FlagTypeIDs.ft_height_with_building).Category;
                                     objList.Rows.Add(newrwx);
                                     newAddedMistakeCount++;
                                     }
@@ -457,8 +457,8 @@ namespace CyroRio.UI
             var pm = new ProgressMeter();
             double tolerance = CurrentMapScale / 1000;
             var cadAdditions = new CAD_Additions();
-            var FilterPoint = new[] { new TypedValue((int)DxfCode.Start, "INSERT") };
-            var FilterBlock = new SelectionFilter(FilterPoint);
+            var BlockValues = new[] { new TypedValue((int)DxfCode.Start, "INSERT") };
+            var FilterBlock = new SelectionFilter(BlockValues);
             var SpotHeightValues = new[] {
                     new TypedValue (-4,"<and"),
                     new TypedValue((int) DxfCode.Start, "Point"),      
@@ -491,7 +491,7 @@ namespace CyroRio.UI
                         cadAdditions.ZoomToObject(BlockObjId, false, 0.5);
                         // Only the insertion point is searched, not the block's extent. A point
                         // elsewhere under the symbol does not count.
-                        var result2 = cadAdditions.SelectObjectsByRadius(BlockRef.Position, (double)0.05 * tolerance, SpotHeightFilter);
+                        var result2 = cadAdditions.SelectObjectsByRadius(BlockRef.Position, 0.05 * tolerance, SpotHeightFilter);
                         if (result2.Status != PromptStatus.OK)
                             {
                             System.Data.DataRow newrwx = objList.NewRow();
