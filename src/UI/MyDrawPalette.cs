@@ -679,13 +679,13 @@ namespace CyroRio.UI
             string blockname = drv["Block_Name"].ToString();
             string name = drv["Farsi_Name"].ToString();
 
-            Double huse_angle = 0;
-            Double huse_scale = CurrentMapScale / 1000;
-            try { huse_angle = Convert.ToDouble(drv["Hatch_Rotate"]); }
+            Double hatchAngle = 0;
+            Double hatchScale = CurrentMapScale / 1000;
+            try { hatchAngle = Convert.ToDouble(drv["Hatch_Rotate"]); }
             catch { }
             // The per-feature Hatch_Scale is multiplied by the map factor. For example, 2 at 1:500
             // gives 1.0. A non-numeric cell keeps the plain map factor.
-            try { huse_scale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
+            try { hatchScale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
             catch { }
 
             // CELTSCALE is a drawing-wide setting. It stays at this value after drawing ends.
@@ -778,7 +778,7 @@ namespace CyroRio.UI
 
                         Entity ent = ((Entity)objs[0]);
 
-                        ObjectId hatchid= ac_add.InsertHatch(ent, hatchname, huse_scale, huse_angle);
+                        ObjectId hatchid= ac_add.InsertHatch(ent, hatchname, hatchScale, hatchAngle);
 
                         Point3d ptcenter = ppr.Value;
 
@@ -788,7 +788,7 @@ namespace CyroRio.UI
                             {
                                 Hatch h = (Hatch)aTrans.GetObject(hatchid, OpenMode.ForWrite);
                                 // The table stores degrees, so 45 becomes 0.785 rad.
-                                h.PatternAngle = huse_angle * Math.PI / 180;
+                                h.PatternAngle = hatchAngle * Math.PI / 180;
 
                                 // The pattern origin is set to the picked point.
                                 h.Origin = new Point2d(ptcenter.X, ptcenter.Y);
@@ -1205,13 +1205,13 @@ namespace CyroRio.UI
             string hatchname = drv["Hatch_Name"].ToString();
             string blockname = drv["Block_Name"].ToString();
             Double weight = 0;
-            Double huse_angle = 0;
-            Double huse_scale = CurrentMapScale / 1000;
+            Double hatchAngle = 0;
+            Double hatchScale = CurrentMapScale / 1000;
             try { weight = Convert.ToDouble(drv["weight_dwg"]); }
             catch { }
-            try { huse_angle = Convert.ToDouble(drv["Hatch_Rotate"]); }
+            try { hatchAngle = Convert.ToDouble(drv["Hatch_Rotate"]); }
             catch { }
-            try { huse_scale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
+            try { hatchScale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
             catch { }
             LineWeight  lweight = LineWeight.ByLayer;
             // Weights are in millimetres. Only 0, 0.2, 0.3, 0.4 and 0.5 map to a line weight, and
@@ -1279,17 +1279,17 @@ namespace CyroRio.UI
             
             if (toolStripButton_line.Checked)
             {
-                ConvertSelectedPolyLines(drv, layername, huse_scale, weight);
+                ConvertSelectedPolyLines(drv, layername, hatchScale, weight);
             }
 
             if (toolStripButton_block.Checked)
             {
-                ConvertSelectedBlocks(drv, layername, blockname, huse_scale);
+                ConvertSelectedBlocks(drv, layername, blockname, hatchScale);
             }
 
             if (toolStripButton_hatch.Checked)
             {
-                ConvertSelectedHatchs(drv, layername, hatchname, huse_scale, huse_angle);
+                ConvertSelectedHatchs(drv, layername, hatchname, hatchScale, hatchAngle);
             }
 
             if (toolStripButton_text.Checked)
