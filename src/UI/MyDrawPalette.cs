@@ -148,56 +148,56 @@ namespace CyroRio.UI
         {
             dataGridView_featlist.AutoGenerateColumns = false;
                        
-            DataGridViewImageColumn dgvic = new DataGridViewImageColumn();
-            dgvic.FillWeight = 12;
-            dgvic.DataPropertyName = "favorite";
+            DataGridViewImageColumn favoriteColumn = new DataGridViewImageColumn();
+            favoriteColumn.FillWeight = 12;
+            favoriteColumn.DataPropertyName = "favorite";
             // Column order matters: index 0 is the image checked in CellFormatting, and index 3 is
             // the class column toggled in FilterFeaturesList.
-            dataGridView_featlist.Columns.Add(dgvic);
+            dataGridView_featlist.Columns.Add(favoriteColumn);
 
-            DataGridViewTextBoxColumn dgvtbc = new DataGridViewTextBoxColumn();
-            dgvtbc.DataPropertyName = "Farsi_Name";
-            dgvtbc.HeaderText = "نام عارضه";
-            dgvtbc.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc);
+            DataGridViewTextBoxColumn farsiNameColumn = new DataGridViewTextBoxColumn();
+            farsiNameColumn.DataPropertyName = "Farsi_Name";
+            farsiNameColumn.HeaderText = "نام عارضه";
+            farsiNameColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(farsiNameColumn);
 
-            DataGridViewTextBoxColumn dgvtbc2 = new DataGridViewTextBoxColumn();
-            dgvtbc2.DataPropertyName = "English_Name";
-            dgvtbc2.HeaderText = "نام انگلیسی";
-            dgvtbc2.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc2);
+            DataGridViewTextBoxColumn englishNameColumn = new DataGridViewTextBoxColumn();
+            englishNameColumn.DataPropertyName = "English_Name";
+            englishNameColumn.HeaderText = "نام انگلیسی";
+            englishNameColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(englishNameColumn);
 
-            DataGridViewTextBoxColumn dgvtbc3 = new DataGridViewTextBoxColumn();
-            dgvtbc3.DataPropertyName = "class";
-            dgvtbc3.HeaderText = "دسته بندی";
-            dgvtbc3.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc3);
+            DataGridViewTextBoxColumn classColumn = new DataGridViewTextBoxColumn();
+            classColumn.DataPropertyName = "class";
+            classColumn.HeaderText = "دسته بندی";
+            classColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(classColumn);
             
             dataGridView_search.AutoGenerateColumns = false;
 
-            DataGridViewButtonColumn dgvbc = new DataGridViewButtonColumn();
-            dgvbc.FillWeight = 20;
-            dgvbc.DataPropertyName = "select";
-            dgvbc.DefaultCellStyle.NullValue = "انتخاب";
-            DataGridViewTextBoxColumn dgvtbcs = new DataGridViewTextBoxColumn();
-            dgvtbcs.DataPropertyName = "Farsi_Name";
-            dgvtbcs.HeaderText = "نام عارضه";
-            dgvtbcs.FillWeight = 40;
-            DataGridViewTextBoxColumn dgvtbcs2 = new DataGridViewTextBoxColumn();
-            dgvtbcs2.DataPropertyName = "English_Name";
-            dgvtbcs2.HeaderText = "نام انگلیسی";
-            dgvtbcs2.FillWeight = 40;
-            DataGridViewTextBoxColumn dgvtbcs3 = new DataGridViewTextBoxColumn();
-            dgvtbcs3.DataPropertyName = "class";
-            dgvtbcs3.HeaderText = "دسته بندی";
-            dgvtbcs3.FillWeight = 40;
+            DataGridViewButtonColumn selectColumn = new DataGridViewButtonColumn();
+            selectColumn.FillWeight = 20;
+            selectColumn.DataPropertyName = "select";
+            selectColumn.DefaultCellStyle.NullValue = "انتخاب";
+            DataGridViewTextBoxColumn searchFarsiNameColumn = new DataGridViewTextBoxColumn();
+            searchFarsiNameColumn.DataPropertyName = "Farsi_Name";
+            searchFarsiNameColumn.HeaderText = "نام عارضه";
+            searchFarsiNameColumn.FillWeight = 40;
+            DataGridViewTextBoxColumn searchEnglishNameColumn = new DataGridViewTextBoxColumn();
+            searchEnglishNameColumn.DataPropertyName = "English_Name";
+            searchEnglishNameColumn.HeaderText = "نام انگلیسی";
+            searchEnglishNameColumn.FillWeight = 40;
+            DataGridViewTextBoxColumn searchClassColumn = new DataGridViewTextBoxColumn();
+            searchClassColumn.DataPropertyName = "class";
+            searchClassColumn.HeaderText = "دسته بندی";
+            searchClassColumn.FillWeight = 40;
 
             // Column 0 of the search grid is the select button. The search click handlers tell
             // button clicks from row double-clicks by this index.
-            dataGridView_search.Columns.Add(dgvbc);
-            dataGridView_search.Columns.Add(dgvtbcs);
-            dataGridView_search.Columns.Add(dgvtbcs2);
-            dataGridView_search.Columns.Add(dgvtbcs3);
+            dataGridView_search.Columns.Add(selectColumn);
+            dataGridView_search.Columns.Add(searchFarsiNameColumn);
+            dataGridView_search.Columns.Add(searchEnglishNameColumn);
+            dataGridView_search.Columns.Add(searchClassColumn);
         }
 
         private void MyDrawPalette_Load(object sender, EventArgs e)
