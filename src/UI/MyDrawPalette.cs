@@ -121,13 +121,13 @@ namespace CyroRio.UI
                 {
                     continue;
                 }
-                ToolStripMenuItem _t = (ToolStripMenuItem)t;
-                _t.Checked = false;
+                ToolStripMenuItem menuItem = (ToolStripMenuItem)t;
+                menuItem.Checked = false;
                 // Tags hold the scale as a string and a whole double prints without decimals. 500
                 // matches "500", while 2500 matches nothing and falls through to the custom item.
-                if (_t.Tag.Equals(CurrentMapScale.ToString()))
+                if (menuItem.Tag.Equals(CurrentMapScale.ToString()))
                 {
-                    _t.Checked = true;
+                    menuItem.Checked = true;
                     isfound = true;
                     break;
                 }
@@ -438,7 +438,7 @@ namespace CyroRio.UI
         /// <summary>
         /// Search ignores the category and matches on either name within the checked type.
         /// </summary>
-        private void FilterFeaturesList1(string FeatureName)
+        private void FilterSearchList(string FeatureName)
         {
             DataRowView drv = (DataRowView)toolStripComboBox_category.ComboBox.SelectedItem;
            
@@ -886,7 +886,7 @@ namespace CyroRio.UI
 
         private void toolStripTextBox_filter_TextChanged(object sender, EventArgs e)
         {
-            FilterFeaturesList1(toolStripTextBox_filter.Text);
+            FilterSearchList(toolStripTextBox_filter.Text);
             if (toolStripTextBox_filter.Text == "")
             {
                 tableLayoutPanel2.RowStyles[3].Height = 0;
