@@ -965,9 +965,9 @@ namespace CyroRio.UI
 
             ac_add.ZoomExtents();
 
-            double newHatchScale=CurrentMapScale / 1000;
+            double newScaleFactor=CurrentMapScale / 1000;
 
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CELTSCALE", newHatchScale);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CELTSCALE", newScaleFactor);
             
             #region Hatch
             TypedValue[] filList = new TypedValue[1] { 
@@ -986,7 +986,7 @@ namespace CyroRio.UI
                             Hatch hatch = (Hatch)aTrans.GetObject(item, OpenMode.ForWrite);
                             // Every hatch gets the bare map factor, without the per-feature
                             // Hatch_Scale used when drawing.
-                            hatch.PatternScale = newHatchScale;
+                            hatch.PatternScale = newScaleFactor;
              
                             hatch.EvaluateHatch(true);
                         }
@@ -1013,7 +1013,7 @@ namespace CyroRio.UI
                             BlockReference bref = (BlockReference)aTrans.GetObject(item, OpenMode.ForWrite);
                             // Every block reference in the drawing gets the same uniform factor,
                             // whatever it was inserted with.
-                            bref.ScaleFactors = new Scale3d(newHatchScale, newHatchScale, newHatchScale);
+                            bref.ScaleFactors = new Scale3d(newScaleFactor, newScaleFactor, newScaleFactor);
                         }
                         aTrans.Commit();
                     }
@@ -1040,7 +1040,7 @@ namespace CyroRio.UI
                         foreach (ObjectId item in res2.Value.GetObjectIds())
                         {
                             Entity ent = (Entity)aTrans.GetObject(item, OpenMode.ForWrite);
-                            ent.LinetypeScale = newHatchScale;
+                            ent.LinetypeScale = newScaleFactor;
                         }
                         aTrans.Commit();
                     }
@@ -1130,14 +1130,14 @@ namespace CyroRio.UI
                     Entity ent = (Entity)aTrans.GetObject(psr.Value.GetObjectIds()[0], OpenMode.ForRead);
                     // The last part of the .NET type name is used. For example,
                     // "...DatabaseServices.Polyline" gives "POLYLINE" and DBText gives "DBTEXT".
-                    string _type = ent.GetType().ToString().ToUpper().Split('.')[ent.GetType().ToString().ToUpper().Split('.').Length -1];
+                    string typeName = ent.GetType().ToString().ToUpper().Split('.')[ent.GetType().ToString().ToUpper().Split('.').Length -1];
                     
                     string layername = ent.Layer;
 
                     string msg = "";
                     string entType = "";
                     
-                    switch (_type)
+                    switch (typeName)
                     {
                         case "POLYLINE":
                         case "LWPOLYLINE":
@@ -1477,7 +1477,7 @@ namespace CyroRio.UI
             // The menu Tag (Basic, Main or Auxilary) chooses the archive block. The second name is
             // also the layer the height and name labels go on.
             string blockname = "Telbevex_" + e.ClickedItem.Tag.ToString() + "_STATION";
-            string blockname2 = e.ClickedItem.Tag.ToString() + "_STATION";
+            string stationLayer = e.ClickedItem.Tag.ToString() + "_STATION";
             CAD_Additions ac_add = new CAD_Additions();
             ImportBlockFromArchive(blockname);
 
@@ -1497,7 +1497,7 @@ namespace CyroRio.UI
                         double z = Convert.ToDouble(drv["z"]);
 
                         Point3d pt = new Point3d(x, y, z);
-                        ac_add.InsertBlock(pt, blockname, blockname2, ltscale, ltscale, ltscale, 0, false);
+                        ac_add.InsertBlock(pt, blockname, stationLayer, ltscale, ltscale, ltscale, 0, false);
 
                         ObjectId textsid = ac_add.AddNewTextStyle("Telbevex_ITALIC", "ITALICC.shx");
 
@@ -1515,14 +1515,14 @@ namespace CyroRio.UI
                         {
                             ptz = new Point3d(x - offsetx + 0.47459716 * ltscale - 0.6 * ltscale, y - 0.120 * ltscale - hsize / 3, z);
                         }
-                        ac_add.InsertText(ptzstr, ptz, hsize, 0, blockname2, 256, AttachmentPoint.BottomLeft, textsid);
+                        ac_add.InsertText(ptzstr, ptz, hsize, 0, stationLayer, 256, AttachmentPoint.BottomLeft, textsid);
 
                         // The name label is centred roughly over the station. For example, "ST12"
                         // at hsize 2.5 gives offsetx 13.333, so the label starts 5.33 units left
                         // of x.
                         offsetx = (1.3333333333 * hsize) + name.Length * hsize;
                         Point3d pt1 = new Point3d(x - offsetx /2.5, y + 3.4 * ltscale*1.5 - hsize / 3, z); 
-                        ac_add.InsertText(name, pt1, hsize, 0, blockname2, 256, AttachmentPoint.BottomLeft, textsid);
+                        ac_add.InsertText(name, pt1, hsize, 0, stationLayer, 256, AttachmentPoint.BottomLeft, textsid);
                     }
 
                     tr.Commit();
