@@ -1792,10 +1792,10 @@ namespace CyroRio.UI
                         // are kept. For example, 1234.567 gives "001234.57", so the label is
                         // "34.57". These are the last two digits only while |z| is below
                         // 1,000,000.
-                        string a = items[0].Substring(4, 2);
-                        string b = items[1];
+                        string wholeMetres = items[0].Substring(4, 2);
+                        string decimals = items[1];
 
-                        ptzstr = a + "." + b;
+                        ptzstr = wholeMetres + "." + decimals;
 
                         // The label is placed 2.14285714*hsize left of and 0.38094953*hsize below
                         // the point. At 1:1000 (hsize 1.5) that is 3.21 left and 0.57 down.
@@ -1854,19 +1854,19 @@ namespace CyroRio.UI
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
                         string[] items1 = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-                        string a = items1[0].Substring(4, 2);
+                        string wholeMetres = items1[0].Substring(4, 2);
                         if (z < 0)
                         {
                             // Negative heights take their integer part from -Ceiling(z), the
                             // whole metres of |z|, padded with zeros to six characters. For
                             // example, -123.4 gives "000123", then "23", and the label becomes
                             // "-23.40"; -5.2 gives "-05.20".
-                            a = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
-                            a = "-" + a;
+                            wholeMetres = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
+                            wholeMetres = "-" + wholeMetres;
                         }
-                        string b = items1[1];
+                        string decimals = items1[1];
 
-                        ptzstr = a + "." + b;
+                        ptzstr = wholeMetres + "." + decimals;
 
                         Point3d ptz = new Point3d(x - 2.14285714 * hsize, y - 0.38094953 * hsize, z);
 
