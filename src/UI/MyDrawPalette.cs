@@ -2270,10 +2270,10 @@ namespace CyroRio.UI
                                 // The sheet number is everything after the first character. For
                                 // example, "A012" gives 12. Any text on this layer that is not a
                                 // letter followed by a number throws here.
-                                int txt = Convert.ToInt16(text.TextString.Substring(1, text.TextString.Length - 1));
-                                if (txt > firstSheetIndex)
+                                int sheetNumber = Convert.ToInt16(text.TextString.Substring(1, text.TextString.Length - 1));
+                                if (sheetNumber > firstSheetIndex)
                                 {
-                                    firstSheetIndex = txt;
+                                    firstSheetIndex = sheetNumber;
                                 }
                             }
 
@@ -2296,8 +2296,8 @@ namespace CyroRio.UI
                 // One sheet is 800 by 600 drawing units at 1:1000, or 400 by 300 at 1:500.
                 double sheetLength = 800 * dlt;
                 double sheetWidth = 600 * dlt;
-                DataTable dt = new DataTable();
-                dt.Columns.Add("plid", typeof(string));
+                DataTable drawnSheets = new DataTable();
+                drawnSheets.Columns.Add("plid", typeof(string));
                 
                 using (cadDoc.LockDocument())
                 {
@@ -2337,9 +2337,9 @@ namespace CyroRio.UI
                                 polyline.Closed = true;
                                 polyline.Elevation = pline.Elevation;
 
-                                DataRow drw = dt.NewRow();
+                                DataRow drw = drawnSheets.NewRow();
                                 drw["plid"] = sheetid.Handle.Value.ToString();
-                                dt.Rows.Add(drw);
+                                drawnSheets.Rows.Add(drw);
 
                                 // A row ends after the first sheet whose right edge passes maxX.
                                 // For example, with left 12300, width 800 and maxX 14000, the row
@@ -2407,9 +2407,9 @@ namespace CyroRio.UI
 
                         foreach (ObjectId item in psr1.Value.GetObjectIds())
                         {
-                            // Only sheets drawn in this run are recorded in dt by handle. Older
+                            // Only sheets drawn in this run are recorded in drawnSheets by handle. Older
                             // sheet polylines on the layer are never erased or renumbered here.
-                            DataRow[] drw= dt.Select("plid='" + item.Handle.Value.ToString() + "'");
+                            DataRow[] drw= drawnSheets.Select("plid='" + item.Handle.Value.ToString() + "'");
                             if (drw.Length==0)
                             {
                                 continue;
@@ -2452,36 +2452,36 @@ namespace CyroRio.UI
                         {
                             return;
                         }
-                        DataTable dt1 = new DataTable();
-                        dt1.Columns.Add("id", typeof(ObjectId));
-                        dt1.Columns.Add("x", typeof(double));
-                        dt1.Columns.Add("y", typeof(double));
-                        dt1.Columns.Add("name", typeof(string));
+                        DataTable sheetCentres = new DataTable();
+                        sheetCentres.Columns.Add("id", typeof(ObjectId));
+                        sheetCentres.Columns.Add("x", typeof(double));
+                        sheetCentres.Columns.Add("y", typeof(double));
+                        sheetCentres.Columns.Add("name", typeof(string));
 
                         foreach (ObjectId item in psr1.Value.GetObjectIds())
                         {
                             Entity ent = (Entity)aTrans.GetObject(item, OpenMode.ForRead);
-                            DataRow[] drw = dt.Select("plid='" + item.Handle.Value.ToString() + "'");
+                            DataRow[] drw = drawnSheets.Select("plid='" + item.Handle.Value.ToString() + "'");
                             if (drw.Length == 0)
                             {
                                 continue;
                             }
-                            DataRow drw1 = dt1.NewRow();
+                            DataRow drw1 = sheetCentres.NewRow();
                             drw1["id"] = item;
                             
                             drw1["x"] = (ent.GeometricExtents.MaxPoint.X + ent.GeometricExtents.MinPoint.X) / 2;
                             drw1["y"] = (ent.GeometricExtents.MaxPoint.Y + ent.GeometricExtents.MinPoint.Y) / 2;
-                            dt1.Rows.Add(drw1);
+                            sheetCentres.Rows.Add(drw1);
                         }
-                        DataView dv = new DataView(dt1);
+                        DataView dv = new DataView(sheetCentres);
                         // Sorting by centre y descending, then x ascending, numbers sheets row by
                         // row from the top-left.
                         dv.Sort = "y desc , x asc";
-                        dt1 = dv.ToTable();
-                        for (int i = 0; i < dt1.Rows.Count; i++)
+                        sheetCentres = dv.ToTable();
+                        for (int i = 0; i < sheetCentres.Rows.Count; i++)
                         {
-                            double x = (double)dt1.Rows[i]["x"];
-                            double y = (double)dt1.Rows[i]["y"];
+                            double x = (double)sheetCentres.Rows[i]["x"];
+                            double y = (double)sheetCentres.Rows[i]["y"];
 
                             // Labels run A001, A002 and so on, shifted by firstSheetIndex. With a
                             // previous highest of 12, the first new sheet is A013. Text height is
