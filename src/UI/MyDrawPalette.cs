@@ -2528,12 +2528,12 @@ namespace CyroRio.UI
             ac.ZoomExtents();
             double width = currDB.Extmax.X - currDB.Extmin.X;
             double height = currDB.Extmax.Y - currDB.Extmin.Y;
-            double export = Math.Max(width, height);
+            double squareSide = Math.Max(width, height);
             Point3d pt = new Point3d((currDB.Extmax.X + currDB.Extmin.X) / 2, (currDB.Extmax.Y + currDB.Extmin.Y) / 2, 0);
             // A square of side max(width, height) centred on the drawing extents is searched in
             // steps of at least the entered size. For example, extents 3000 by 1000 from the
             // origin give a square from (0,-1000) to (3000,2000).
-            ac.GetExtents(0, new Extents3d(new Point3d(pt.X - (export / 2), pt.Y - (export / 2), 0), new Point3d(pt.X + (export / 2), pt.Y + (export / 2), 0)), increament);
+            ac.GetExtents(0, new Extents3d(new Point3d(pt.X - (squareSide / 2), pt.Y - (squareSide / 2), 0), new Point3d(pt.X + (squareSide / 2), pt.Y + (squareSide / 2), 0)), increament);
             
 
             // Only the smallest cells found (lowest diag among non-root rows) are used, and all
@@ -2550,7 +2550,7 @@ namespace CyroRio.UI
                     BlockTable bt = trans.GetObject(currDB.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord btr = trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 
-                    DBObjectCollection deletedRows = new DBObjectCollection();
+                    DBObjectCollection cellOutlines = new DBObjectCollection();
 
 
                     if (firstLayerChildRows.Length == 0)
@@ -2586,17 +2586,17 @@ namespace CyroRio.UI
                         ObjectId sheetid = ac.Draw2DPolyline(pts, layername, color, 0, true, true);
                         Entity ent = (Entity)trans.GetObject(sheetid, OpenMode.ForWrite);
 
-                        deletedRows.Add(ent);
+                        cellOutlines.Add(ent);
 
                         // The rectangles are only needed as curves for the regions. They are
                         // erased but stay open in this transaction for CreateFromCurves.
                         ent.Erase();
                     }
 
-                    DBObjectCollection deltedregions = new DBObjectCollection();
-                    deltedregions = Autodesk.AutoCAD.DatabaseServices.Region.CreateFromCurves(deletedRows);
+                    DBObjectCollection regions = new DBObjectCollection();
+                    regions = Autodesk.AutoCAD.DatabaseServices.Region.CreateFromCurves(cellOutlines);
                     
-                    foreach (Autodesk.AutoCAD.DatabaseServices.DBObject item in deltedregions)
+                    foreach (Autodesk.AutoCAD.DatabaseServices.DBObject item in regions)
                     {
                         Autodesk.AutoCAD.DatabaseServices.Region r= (Autodesk.AutoCAD.DatabaseServices.Region)item;
                         r.Layer = layername;
