@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issue 6: NCCDRAWCONTOURLABEL, NCCDRAWMULTICONTOURLABELS and LineJigger.</summary>
+    /// <summary>NCCDRAWCONTOURLABEL, NCCDRAWMULTICONTOURLABELS and LineJigger.</summary>
     public class ContourLabelTests
     {
         // Ground rises to the north. The 105 contour has a vertex at x=70; the 110 one is drawn westward.

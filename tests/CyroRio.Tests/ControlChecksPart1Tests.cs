@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issue 13: the control palette's checks of layers, features, blocks, height points, cadastre and
+    /// <summary>The control palette's checks of layers, features, blocks, height points, cadastre and
     /// sheets, run as its start menu runs them, and the fixers on their rows.</summary>
     public class ControlChecksPart1Tests : IDisposable
     {

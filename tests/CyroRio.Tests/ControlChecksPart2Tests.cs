@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issue 14: the contour, contour-intersection and station checks of the control palette.</summary>
+    /// <summary>The contour, contour-intersection and station checks of the control palette.</summary>
     public class ControlChecksPart2Tests : IDisposable
     {
         MyControlPalette palette;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>The draw palette (issue 11), driven through its own handlers as its buttons run them.</summary>
+    /// <summary>The draw palette, driven through its own handlers as its buttons run them.</summary>
     public class DrawPaletteTests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issue 7: NCCDRAWPROJECTBOUNDARY and NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD.</summary>
+    /// <summary>NCCDRAWPROJECTBOUNDARY and NCCDRAWPROJECTBOUNDARY_ALPHASHAPEMETHOD.</summary>
     public class ProjectBoundaryTests
     {
         /// <summary>Spot heights every 10 units on an L: the 0..100 square less the notch x, y > 40.</summary>
@@ -164,7 +164,7 @@ namespace CyroRio.Tests
         }
     }
 
-    /// <summary>Issue 9: NCCDRAWTRENCH and NCCDRAWEMBANKMENT.</summary>
+    /// <summary>NCCDRAWTRENCH and NCCDRAWEMBANKMENT.</summary>
     public class TrenchTests
     {
         /// <summary>The ticks drawn from the top line y = 0 toward the bottom line at y = bottom:

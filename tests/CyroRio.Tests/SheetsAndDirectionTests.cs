@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issue 8: NCCDRAWSHEETS and NCCDRAWDIRECTION.</summary>
+    /// <summary>NCCDRAWSHEETS and NCCDRAWDIRECTION.</summary>
     public class SheetsAndDirectionTests
     {
         // Two boundaries, each about two 800 x 600 sheets wide and one high at 1:1000.

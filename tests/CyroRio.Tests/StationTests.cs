@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CyroRio.Tests
 {
-    /// <summary>Issues 4 (station commands and StationManager) and 10 (map scale: NCCCHANGESCALE, GlobalSettings, CustomScaleForm).</summary>
+    /// <summary>The station commands and StationManager, and the map scale (NCCCHANGESCALE, GlobalSettings, CustomScaleForm).</summary>
     public class StationTests
     {
         static DataTable Points(params object[] v)
