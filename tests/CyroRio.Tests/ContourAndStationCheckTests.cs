@@ -11,7 +11,7 @@ using Xunit;
 namespace CyroRio.Tests
 {
     /// <summary>The contour, contour-intersection and station checks of the control palette.</summary>
-    public class ControlChecksPart2Tests : IDisposable
+    public class ContourAndStationCheckTests : IDisposable
     {
         MyControlPalette palette;
 

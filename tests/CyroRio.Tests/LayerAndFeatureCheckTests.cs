@@ -11,7 +11,7 @@ namespace CyroRio.Tests
 {
     /// <summary>The control palette's checks of layers, features, blocks, height points, cadastre and
     /// sheets, run as its start menu runs them, and the fixers on their rows.</summary>
-    public class ControlChecksPart1Tests : IDisposable
+    public class LayerAndFeatureCheckTests : IDisposable
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Instance;
         const string Blocks = "BLOCK name=Telbevex_TREE base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nBLOCK name=Telbevex_WELL base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nBLOCK name=Foo_Block base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\n";
