@@ -41,7 +41,7 @@ namespace CyroRio.Tests
             palette.FindForm()?.Dispose();
         }
 
-        static string H<T>(Session s, Func<T, bool> which) where T : Entity => s.Entities<T>().Single(which).Handle.ToString();
+        static string HandleOf<T>(Session s, Func<T, bool> which) where T : Entity => s.Entities<T>().Single(which).Handle.ToString();
 
         const string Contours = "LAYER name=Major_Contour_Line color=1\nLAYER name=Major_Contour_Line_T color=1\nLAYER name=Minor_Contour_Line color=2\n" +
             "LAYER name=Watercourse color=5\nLAYER name=Road color=1\n" +
@@ -64,8 +64,8 @@ namespace CyroRio.Tests
             var s = new Session(Contours + Labels + "MTEXT layer=Major_Contour_Line_T at=100,0,0 height=2 rotation=10 attach=MiddleCenter text=\"100.00\"\n" +
                 "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"300,300,0;310,300,0;310,310,0\"\n");
             Open(s);
-            Assert.Equal(new[] { "25:" + H<Line>(s, e => true), "25:" + H<Polyline3d>(s, e => true), "34:" + H<Circle>(s, e => true),
-                "29:" + H<MText>(s, t => t.Rotation > 3), "30:" + H<MText>(s, t => t.Contents == "110.00"), "30:" + H<MText>(s, t => t.Contents == "abc") }, Check(25));
+            Assert.Equal(new[] { "25:" + HandleOf<Line>(s, e => true), "25:" + HandleOf<Polyline3d>(s, e => true), "34:" + HandleOf<Circle>(s, e => true),
+                "29:" + HandleOf<MText>(s, t => t.Rotation > 3), "30:" + HandleOf<MText>(s, t => t.Contents == "110.00"), "30:" + HandleOf<MText>(s, t => t.Contents == "abc") }, Check(25));
         }
 
         /// <summary>A closed 3D polyline on the contour layer beside a label is no contour: the label checks and fixes pass it by.</summary>
@@ -112,7 +112,7 @@ namespace CyroRio.Tests
             var s = new Session(Contours + "LWPOLYLINE layer=Minor_Contour_Line elevation=102 vertices=\"50,-10;50,10\"\n" +
                 "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"150,-5,0;160,-5,0;160,5,0\"\n");
             Open(s);
-            Assert.Equal(new[] { "54:" + H<Polyline>(s, c => c.Elevation == 100), "54:" + H<Polyline>(s, c => c.Elevation == 101) }, Check(54));
+            Assert.Equal(new[] { "54:" + HandleOf<Polyline>(s, c => c.Elevation == 100), "54:" + HandleOf<Polyline>(s, c => c.Elevation == 101) }, Check(54));
             Assert.Equal(new[] { "50,0", "50,4" }, s.Entities<Circle>().Where(c => c.ColorIndex == 1).Select(c => c.Center.X + "," + c.Center.Y).ToArray());
             // The older pairwise check adds no row for two contours whose extents overlap but which never cross.
             Dispose();
@@ -132,7 +132,7 @@ namespace CyroRio.Tests
                 "POLYLINE3D layer=Watercourse closed=1 vertices=\"300,-5,0;310,-5,0;310,5,0\"\nPOLYLINE3D layer=Road closed=1 vertices=\"300,20,0;310,20,0;310,30,0\"\n" +
                 "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"105,-8,0;115,-8,0;110,-5,0\"\nPOLYLINE3D layer=Minor_Contour_Line closed=1 vertices=\"165,12,0;175,12,0;170,15,0\"\n");
             Open(s);
-            Assert.Equal(new[] { "75:" + H<Polyline>(s, c => c.StartPoint.X == 100), "76:" + H<Polyline>(s, c => c.Layer == "Road") }, Check(75));
+            Assert.Equal(new[] { "75:" + HandleOf<Polyline>(s, c => c.StartPoint.X == 100), "76:" + HandleOf<Polyline>(s, c => c.Layer == "Road") }, Check(75));
             Assert.Equal(new[] { "108.333,0", "111.667,0", "170,20" }, s.Entities<Circle>().Select(c => FormattableString.Invariant($"{Math.Round(c.Center.X, 3)},{c.Center.Y}")).ToArray());
             Assert.Equal(new[] { 100.0, 101, 105 }, s.Entities<Polyline>().Where(c => c.Layer.EndsWith("Contour_Line")).Select(c => c.Elevation).ToArray());
         }
@@ -170,10 +170,10 @@ namespace CyroRio.Tests
             Open(s);
             Session.AnswerDialog<StationManager>(f => f.PointsList = Points("S1", 100, 10, 100.5, "S2", 150.5, 10, 101, "S3", 300, 300, 7,
                 "S4", 60, 10, 103.5, "S5", 180, 15, 104, "B1", 240, 10, 106, "S6", 120, 10, -2, "S7", 20, 100, 7));
-            Func<double, double, string> block = (x, y) => H<BlockReference>(s, b => b.Position.X == x && b.Position.Y == y);
+            Func<double, double, string> block = (x, y) => HandleOf<BlockReference>(s, b => b.Position.X == x && b.Position.Y == y);
             var rows = Check(35);
-            Assert.Equal(new[] { "36:" + block(150, 10), "37:" + block(20, 80), "38:" + H<DBText>(s, t => t.TextString == "X9"),
-                "39:" + H<DBText>(s, t => t.TextString == "S5"), "40:" + block(60, 10), "41:" + block(20, 60), "42:" + block(60, 10), "55:S3" },
+            Assert.Equal(new[] { "36:" + block(150, 10), "37:" + block(20, 80), "38:" + HandleOf<DBText>(s, t => t.TextString == "X9"),
+                "39:" + HandleOf<DBText>(s, t => t.TextString == "S5"), "40:" + block(60, 10), "41:" + block(20, 60), "42:" + block(60, 10), "55:S3" },
                 rows.OrderBy(r => r).ToArray());
             Assert.Contains(Session.Messages, m => m.Contains("لیست ایستگاهها خالی است"));
         }
@@ -185,7 +185,7 @@ namespace CyroRio.Tests
             var s = new Session(Contours + "POLYLINE3D layer=Major_Contour_Line closed=1 vertices=\"95,310,200;105,310,200;105,315,200\"\n");
             DrawStations(s, "NCCDRAWMAINSTN", Points("T1", 30, 4, 101, "T2", 60, 20, 103, "T3", 100, 300, 200));
             Open(s);
-            Func<double, string> block = x => H<BlockReference>(s, b => b.Position.X == x);
+            Func<double, string> block = x => HandleOf<BlockReference>(s, b => b.Position.X == x);
             Assert.Equal(new[] { "72:" + block(60), "71:" + block(100) }, Check(71));
         }
     }

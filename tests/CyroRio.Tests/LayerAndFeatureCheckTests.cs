@@ -34,8 +34,8 @@ namespace CyroRio.Tests
         }
 
         /// <summary>The handle of the i-th entity as LIST prints it, or of the named layer.</summary>
-        string E(int i) => s.List()[i].Split(' ')[1].Substring("handle=".Length);
-        string L(string name) { using (var tr = s.Db.TransactionManager.StartTransaction()) return ((LayerTable)tr.GetObject(s.Db.LayerTableId, OpenMode.ForRead))[name].Handle.ToString(); }
+        string EntityHandle(int i) => s.List()[i].Split(' ')[1].Substring("handle=".Length);
+        string LayerHandle(string name) { using (var tr = s.Db.TransactionManager.StartTransaction()) return ((LayerTable)tr.GetObject(s.Db.LayerTableId, OpenMode.ForRead))[name].Handle.ToString(); }
         LayerTableRecord Layer(string name) => (LayerTableRecord)((LayerTable)s.Db.LayerTableId.GetObject(OpenMode.ForRead))[name].GetObject(OpenMode.ForRead);
 
         /// <summary>Opens the row's menu as a click on its wand does, and chooses fix, fix all or remove.</summary>
@@ -59,7 +59,7 @@ namespace CyroRio.Tests
         {
             var rows = Check("LAYER name=Foo color=3\nLAYER name=Road color=2\nLAYER name=Trench color=30\nLTYPE name=Telbevex_DashDot\n" +
                 "LAYER name=Watercourse color=5 linetype=Telbevex_DashDot\nLAYER name=Pond color=9 frozen=1\nLTYPE name=Telbevex_Dash\nLAYER name=FOOTPATH color=1 linetype=Telbevex_Dash\n", 0, () => Properties.Settings.Default.ControlFrozenLayers = false);
-            Assert.Equal(new[] { "77:" + L("Foo"), "0:" + L("Road"), "3:" + L("Trench") }, rows);
+            Assert.Equal(new[] { "77:" + LayerHandle("Foo"), "0:" + LayerHandle("Road"), "3:" + LayerHandle("Trench") }, rows);
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace CyroRio.Tests
                 "LINE layer=Road linetype=Telbevex_Dash start=0,5 end=10,5\nLINE layer=Road start=0,10 end=10,10\nLWPOLYLINE layer=Road ltscale=2 vertices=\"0,20;10,20\"\n" +
                 "HATCH layer=Pond_H pattern=LINE scale=2 loops=\"0,30;10,30;10,40\"\nHATCH layer=Pond_H pattern=XYZ loops=\"20,30;30,30;30,40\"\nHATCH layer=Pond_H pattern=LINE loops=\"40,30;50,30;50,40\"\n" +
                 "HATCH layer=FOOTPATH color=3 pattern=LINE loops=\"60,30;70,30;70,40\"\n", 1);
-            Assert.Equal(new[] { "4:" + E(0), "6:" + E(1), "4:" + E(7), "16:" + E(3), "79:" + E(4), "80:" + E(5) }, rows);
+            Assert.Equal(new[] { "4:" + EntityHandle(0), "6:" + EntityHandle(1), "4:" + EntityHandle(7), "16:" + EntityHandle(3), "79:" + EntityHandle(4), "80:" + EntityHandle(5) }, rows);
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace CyroRio.Tests
         {
             var rows = Check(Blocks + "LAYER name=Tree color=3\nINSERT name=Foo_Block layer=Tree at=0,0\nINSERT name=Telbevex_TREE layer=Road at=10,0\n" +
                 "INSERT name=Telbevex_TREE layer=Tree at=20,0 scale=2,2,2\nINSERT name=Telbevex_TREE layer=Tree at=30,0\n", 17);
-            Assert.Equal(new[] { "17:" + E(0), "81:" + E(1), "18:" + E(2) }, rows);
+            Assert.Equal(new[] { "17:" + EntityHandle(0), "81:" + EntityHandle(1), "18:" + EntityHandle(2) }, rows);
         }
 
         [Fact]
@@ -85,10 +85,10 @@ namespace CyroRio.Tests
         {
             var rows = Check("LAYER name=Spot_Height color=1 frozen=1\nLAYER name=Spot_Text color=7 off=1\nLINE layer=Spot_Height start=0,0 end=1,1\n" +
                 "LINE layer=Spot_Text start=0,0 end=1,1\nTEXT layer=Spot_Text at=5,5 text=12.34\nTEXT layer=Spot_Text at=9,5 text=123.4\n", 19);
-            Assert.Equal(new[] { "21:" + L("Spot_Height"), "22:" + L("Spot_Text"), "20:" + E(0), "52:-", "19:" + E(1), "23:" + E(3) }, rows);
+            Assert.Equal(new[] { "21:" + LayerHandle("Spot_Height"), "22:" + LayerHandle("Spot_Text"), "20:" + EntityHandle(0), "52:-", "19:" + EntityHandle(1), "23:" + EntityHandle(3) }, rows);
 
             rows = Check("LAYER name=Spot_Text color=7\nMTEXT layer=Spot_Text at=5,5 text=12.34\n", 19);
-            Assert.Equal(new[] { "49:-", "19:" + E(0), "51:-" }, rows);
+            Assert.Equal(new[] { "49:-", "19:" + EntityHandle(0), "51:-" }, rows);
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace CyroRio.Tests
                 "POINT layer=Spot_Height at=50,0,5\nINSERT name=Telbevex_WELL layer=Well at=60,0\nINSERT name=Telbevex_TREE layer=Tree at=70,0\n" +
                 "BLOCK name=Telbevex_Auxilary_STATION base=0,0,0\nCIRCLE center=0,0 radius=1\nENDBLOCK\nINSERT name=Telbevex_Auxilary_STATION layer=Auxilary_STATION at=80,0\n" +
                 "POLYLINE3D layer=Building closed=1 vertices=\"40,0,0;50,0,0;50,10,0\"\n", 73);
-            Assert.Equal(new[] { "73:" + E(1), "74:" + E(9) }, rows);
+            Assert.Equal(new[] { "73:" + EntityHandle(1), "74:" + EntityHandle(9) }, rows);
         }
 
         [Fact]
@@ -118,7 +118,7 @@ namespace CyroRio.Tests
                 "POLYLINE2D layer=Ownership_Boundary closed=1 vertices=\"120,0;130,0;130,10;120,10\"\nTEXT layer=Identify_Code at=121,2 height=0.5 text=123456123456741\n" +
                 "CIRCLE layer=Identify_Code center=200,200 radius=1\nPOLYLINE3D layer=Ownership_Boundary closed=1 vertices=\"140,0,5;150,0,5;150,10,5;140,10,5\"\n" +
                 "TEXT layer=Identify_Code at=141,2 height=0.5 text=123456123456738\nTEXT layer=Identify_Code at=200,220 height=0.5 text=\"\"\n", 7);
-            Assert.Equal(new[] { "8:" + E(0), "9:" + E(1), "10:" + E(2), "11:" + E(3), "12:" + E(7), "13:" + E(9), "14:" + E(11), "15:" + E(16) }, rows);
+            Assert.Equal(new[] { "8:" + EntityHandle(0), "9:" + EntityHandle(1), "10:" + EntityHandle(2), "11:" + EntityHandle(3), "12:" + EntityHandle(7), "13:" + EntityHandle(9), "14:" + EntityHandle(11), "15:" + EntityHandle(16) }, rows);
             Assert.Empty(s.Entities<DBPoint>());
 
             // With the closed test (9) off a parcel is still outlined; with the code test (10) off one without a code is passed over.
@@ -131,7 +131,7 @@ namespace CyroRio.Tests
         {
             Assert.Equal(new[] { "56:-", "57:-", "60:-" }, Check("LINE layer=Road start=0,0 end=1,1\n", 56));
             var rows = Check("LAYER name=Sheet color=4 frozen=1\nLAYER name=Sheet_T color=4 off=1\nLAYER name=Boundary_Limit color=1 frozen=1\n", 56);
-            Assert.Equal(new[] { "61:" + L("Sheet"), "62:" + L("Sheet_T"), "63:" + L("Boundary_Limit") }, rows);
+            Assert.Equal(new[] { "61:" + LayerHandle("Sheet"), "62:" + LayerHandle("Sheet_T"), "63:" + LayerHandle("Boundary_Limit") }, rows);
 
             string Sheet(int x, int y, int w, params string[] labels) => "LWPOLYLINE layer=Sheet closed=1 vertices=\"" + x + "," + y + ";" + (x + w) + "," + y + ";" + (x + w) + "," + (y + 600) + ";" + x + "," + (y + 600) + "\"\n" +
                 string.Concat(labels.Select((t, i) => "TEXT layer=Sheet_T at=" + (x + 300) + "," + (y + 300 + 100 * i) + " text=" + t + "\n"));
@@ -141,8 +141,8 @@ namespace CyroRio.Tests
                 Sheet(2000, 0, 800) + Sheet(0, 1000, 800, "A3", "A4") + Sheet(1050, 1000, 800, "A5") +
                 "POLYLINE3D layer=Boundary_Limit closed=1 vertices=\"-300,0,0;-200,0,0;-200,100,0\"\nPOLYLINE3D layer=Sheet closed=1 vertices=\"-300,200,0;-200,200,0;-200,300,0\"\n" +
                 "LWPOLYLINE layer=Sheet vertices=\"3000,0;3800,0\"\n", 56);
-            Assert.Equal(new[] { "58:" + E(0), "58:" + E(16), "59:" + E(1), "65:" + E(2), "65:" + E(15), "66:" + E(3), "64:" + E(7), "67:" + E(9), "68:" + E(10), "70:" + E(13),
-                "64:" + E(17), "67:" + E(17), "70:" + E(17) }, rows);
+            Assert.Equal(new[] { "58:" + EntityHandle(0), "58:" + EntityHandle(16), "59:" + EntityHandle(1), "65:" + EntityHandle(2), "65:" + EntityHandle(15), "66:" + EntityHandle(3), "64:" + EntityHandle(7), "67:" + EntityHandle(9), "68:" + EntityHandle(10), "70:" + EntityHandle(13),
+                "64:" + EntityHandle(17), "67:" + EntityHandle(17), "70:" + EntityHandle(17) }, rows);
         }
 
         [Fact]
