@@ -180,7 +180,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         readonly TypedValue[] values;
         public SelectionFilter(TypedValue[] value) { values = value ?? new TypedValue[0]; }
-        public TypedValue[] GetFilter() => values;
 
         internal bool Accepts(Entity e)
         {

@@ -160,8 +160,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         BottomLeft = 7, BottomCenter = 8, BottomRight = 9, BaseLeft = 10, BaseCenter = 11, BaseRight = 12,
         BaseAlign = 13, BaseFit = 16, BaseMid = 19
     }
-    public enum TextHorizontalMode { TextLeft = 0, TextCenter = 1, TextRight = 2, TextAlign = 3, TextMid = 4, TextFit = 5 }
-    public enum TextVerticalMode { TextBase = 0, TextBottom = 1, TextVerticalMid = 2, TextTop = 3 }
 
     /// <summary>Where a text's box lies about its anchor, by attachment: the fractions of width and height left and below the anchor.</summary>
     internal static class TextBox
