@@ -32,7 +32,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static ObjectId Null => new ObjectId();
         public bool IsNull => Db == null;
         internal DBObject Object => Db != null && Db.Objects.TryGetValue(H, out var o) ? o : null;
-        public bool IsValid => Object != null;
         public bool IsErased => Object == null || Object.IsErased;
         public Handle Handle => new Handle(H);
         public Database Database => Db;
@@ -301,7 +300,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             DrawingFile.Read(this, fileName);
             Filename = fileName;
         }
-        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password) => ReadDwgFile(fileName, FileShare.Read, allowCPConversion, password);
         public void SaveAs(string fileName, DwgVersion version) { DrawingFile.Write(this, fileName); Filename = fileName; }
 
         /// <summary>Copies the source drawing's model space into a new block definition, with the
@@ -373,7 +371,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Color = 62, Int16 = 70, PolylineFlag = 70, LayerFlags = 70, ViewportVisibility = 67, LayoutName = 410
     }
 
-    public enum FileOpenMode { OpenForReadAndReadShare = 1, OpenForReadAndWriteNoShare, OpenForReadAndAllShare }
     public enum DwgVersion { Current = 0, AC1032 }
 
     /// <summary>The host's wildcard match (wcmatch): `*`, `?`, `#`, `@`, `,` between patterns and a

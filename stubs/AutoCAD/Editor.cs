@@ -597,12 +597,4 @@ namespace Autodesk.AutoCAD.EditorInput
         internal override SamplerStatus RunSampler(JigPrompts prompts) => Sampler(prompts);
         internal override void RunUpdate() => Update();
     }
-
-    public abstract class DrawJig : Jig
-    {
-        protected abstract SamplerStatus Sampler(JigPrompts prompts);
-        protected abstract bool WorldDraw(WorldDraw draw);
-        internal override SamplerStatus RunSampler(JigPrompts prompts) => Sampler(prompts);
-        internal override void RunUpdate() { }
-    }
 }

@@ -11,7 +11,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public static Point2d Origin => new Point2d(0, 0);
         public double GetDistanceTo(Point2d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y));
-        public Vector2d GetVectorTo(Point2d p) => new Vector2d(p.X - X, p.Y - Y);
         public bool IsEqualTo(Point2d p) => GetDistanceTo(p) < 1e-10;
         public double[] ToArray() => new[] { X, Y };
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
@@ -33,12 +32,10 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d(double[] xyz) { X = xyz[0]; Y = xyz[1]; Z = xyz.Length > 2 ? xyz[2] : 0; }
         public static Point3d Origin => new Point3d(0, 0, 0);
         public double DistanceTo(Point3d p) => Math.Sqrt((X - p.X) * (X - p.X) + (Y - p.Y) * (Y - p.Y) + (Z - p.Z) * (Z - p.Z));
-        public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
         public Point2d Convert2d(Plane plane) => new Point2d(X, Y);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
         public Point3d Add(Vector3d v) => this + v;
         public bool IsEqualTo(Point3d p) => DistanceTo(p) < 1e-10;
-        public bool IsEqualTo(Point3d p, Tolerance t) => DistanceTo(p) <= t.EqualPoint;
         public double[] ToArray() => new[] { X, Y, Z };
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
@@ -108,13 +105,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override bool Equals(object o) => o is Scale3d s && s == this;
         public override int GetHashCode() => X.GetHashCode();
         public override string ToString() => "(" + X + "," + Y + "," + Z + ")";
-    }
-
-    public struct Tolerance
-    {
-        public double EqualPoint { get; }
-        public double EqualVector { get; }
-        public Tolerance(double equalVector, double equalPoint) { EqualVector = equalVector; EqualPoint = equalPoint; }
     }
 
     /// <summary>A 4×4 affine transformation, row-major.</summary>

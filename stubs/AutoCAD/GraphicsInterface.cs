@@ -1,4 +1,4 @@
-// Stand-in of the CAD host's graphics interface: font descriptors for text styles and the jig's draw context.
+// Stand-in of the CAD host's graphics interface: font descriptors for text styles.
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
     public struct FontDescriptor
@@ -12,17 +12,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         {
             TypeFace = typeface; Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily;
         }
-    }
-
-    /// <summary>What a jig draws on; the stand-in shows nothing.</summary>
-    public class WorldDraw
-    {
-        public Geometry Geometry { get; } = new Geometry();
-    }
-
-    public class Geometry
-    {
-        public bool Draw(Autodesk.AutoCAD.DatabaseServices.Entity entity) => true;
     }
 }
 
