@@ -1907,7 +1907,7 @@ namespace CyroRio.UI
                 if (drv.Length == 0)
                     return;
 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
 
                 ac.AddLayer("Major_Contour_Line_T", Convert.ToInt16(drv[0]["color_dwg"]));
                 ObjectId textsid = ac.AddNewTextStyle("Telbevex_ContourLabel", "romanc.shx");
@@ -1982,7 +1982,7 @@ namespace CyroRio.UI
                             {
                                 points2.Add(p);
 
-                                double rotationPolyline = ac.GetPolylineTangentRotationAtPoint(ent1, p, 10 * dlt);
+                                double rotationPolyline = ac.GetPolylineTangentRotationAtPoint(ent1, p, 10 * scaleFactor);
                                 double rotationText = ((Math.PI * 3) / 2) + GetLabelOrientation(p);
                                 if (!double.IsNaN(rotationPolyline))
                                 {
@@ -1999,9 +1999,9 @@ namespace CyroRio.UI
                                         rotationText = rotationPolyline + Math.PI;
                                     }
                                 }                                
-                                // Label height is 2*dlt, which is 2 units at 1:1000. The text
+                                // Label height is 2*scaleFactor, which is 2 units at 1:1000. The text
                                 // shows the elevation to two decimals.
-                                ac.InsertMText(string.Format("{0:0.00}", elevation), p, 2 * dlt, rotationText, "Major_Contour_Line_T", 256, textsid, AttachmentPoint.MiddleCenter);
+                                ac.InsertMText(string.Format("{0:0.00}", elevation), p, 2 * scaleFactor, rotationText, "Major_Contour_Line_T", 256, textsid, AttachmentPoint.MiddleCenter);
                             }
                         }
                         lineEnt.Erase();
@@ -2292,10 +2292,10 @@ namespace CyroRio.UI
                 ac.AddLayer(layername + "_T", color, linetype);
                 ObjectId textsid = ac.AddNewTextStyle("Telbevex_SheetName", "ITALICT.shx");
 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
                 // One sheet is 800 by 600 drawing units at 1:1000, or 400 by 300 at 1:500.
-                double sheetLength = 800 * dlt;
-                double sheetWidth = 600 * dlt;
+                double sheetLength = 800 * scaleFactor;
+                double sheetWidth = 600 * scaleFactor;
                 DataTable drawnSheets = new DataTable();
                 drawnSheets.Columns.Add("plid", typeof(string));
                 
@@ -2485,9 +2485,9 @@ namespace CyroRio.UI
 
                             // Labels run A001, A002 and so on, shifted by firstSheetIndex. With a
                             // previous highest of 12, the first new sheet is A013. Text height is
-                            // 60*dlt.
+                            // 60*scaleFactor.
                             ac.InsertText(string.Format("A{0:000}",i+1+firstSheetIndex), 
-                            new Point3d(x, y, 0), 60 * dlt, 0, layername+ "_T", 256, AttachmentPoint.MiddleCenter,textsid);
+                            new Point3d(x, y, 0), 60 * scaleFactor, 0, layername+ "_T", 256, AttachmentPoint.MiddleCenter,textsid);
                         }
 
 
@@ -2723,7 +2723,7 @@ namespace CyroRio.UI
 
                 double azimuth = ac.ReturnAzimuthInDegrees(jigStart.X, jigStart.Y, jigEnd.X, jigEnd.Y);
                 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
 
                 
 
@@ -2732,7 +2732,7 @@ namespace CyroRio.UI
                 ImportBlockFromArchive("Telbevex_DIRECTION");
                 // Rotation is minus the azimuth, so an azimuth of 30° turns the arrow 30°
                 // clockwise.
-                ac.InsertBlock(jigStart, "Telbevex_DIRECTION", "Direction", dlt, dlt, dlt, -1 * (azimuth) * Math.PI / 180, false);
+                ac.InsertBlock(jigStart, "Telbevex_DIRECTION", "Direction", scaleFactor, scaleFactor, scaleFactor, -1 * (azimuth) * Math.PI / 180, false);
             }
         }
 
