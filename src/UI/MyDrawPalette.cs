@@ -1786,14 +1786,14 @@ namespace CyroRio.UI
                         // The current culture may write the decimal separator as '/'. It is mapped
                         // back to '.' so the split below works either way.
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
-                        string[] items = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heightParts = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
                         // The height is padded to six integer digits and only characters 5 and 6
                         // are kept. For example, 1234.567 gives "001234.57", so the label is
                         // "34.57". These are the last two digits only while |z| is below
                         // 1,000,000.
-                        string wholeMetres = items[0].Substring(4, 2);
-                        string decimals = items[1];
+                        string wholeMetres = heightParts[0].Substring(4, 2);
+                        string decimals = heightParts[1];
 
                         ptzstr = wholeMetres + "." + decimals;
 
@@ -1852,9 +1852,9 @@ namespace CyroRio.UI
 
                         double hsize = 1.5 * ltscale;
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
-                        string[] items1 = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heightParts = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-                        string wholeMetres = items1[0].Substring(4, 2);
+                        string wholeMetres = heightParts[0].Substring(4, 2);
                         if (z < 0)
                         {
                             // Negative heights take their integer part from -Ceiling(z), the
@@ -1864,7 +1864,7 @@ namespace CyroRio.UI
                             wholeMetres = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
                             wholeMetres = "-" + wholeMetres;
                         }
-                        string decimals = items1[1];
+                        string decimals = heightParts[1];
 
                         ptzstr = wholeMetres + "." + decimals;
 
