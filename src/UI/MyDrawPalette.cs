@@ -121,13 +121,13 @@ namespace CyroRio.UI
                 {
                     continue;
                 }
-                ToolStripMenuItem _t = (ToolStripMenuItem)t;
-                _t.Checked = false;
+                ToolStripMenuItem menuItem = (ToolStripMenuItem)t;
+                menuItem.Checked = false;
                 // Tags hold the scale as a string and a whole double prints without decimals. 500
                 // matches "500", while 2500 matches nothing and falls through to the custom item.
-                if (_t.Tag.Equals(CurrentMapScale.ToString()))
+                if (menuItem.Tag.Equals(CurrentMapScale.ToString()))
                 {
-                    _t.Checked = true;
+                    menuItem.Checked = true;
                     isfound = true;
                     break;
                 }
@@ -148,56 +148,56 @@ namespace CyroRio.UI
         {
             dataGridView_featlist.AutoGenerateColumns = false;
                        
-            DataGridViewImageColumn dgvic = new DataGridViewImageColumn();
-            dgvic.FillWeight = 12;
-            dgvic.DataPropertyName = "favorite";
+            DataGridViewImageColumn favoriteColumn = new DataGridViewImageColumn();
+            favoriteColumn.FillWeight = 12;
+            favoriteColumn.DataPropertyName = "favorite";
             // Column order matters: index 0 is the image checked in CellFormatting, and index 3 is
             // the class column toggled in FilterFeaturesList.
-            dataGridView_featlist.Columns.Add(dgvic);
+            dataGridView_featlist.Columns.Add(favoriteColumn);
 
-            DataGridViewTextBoxColumn dgvtbc = new DataGridViewTextBoxColumn();
-            dgvtbc.DataPropertyName = "Farsi_Name";
-            dgvtbc.HeaderText = "نام عارضه";
-            dgvtbc.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc);
+            DataGridViewTextBoxColumn farsiNameColumn = new DataGridViewTextBoxColumn();
+            farsiNameColumn.DataPropertyName = "Farsi_Name";
+            farsiNameColumn.HeaderText = "نام عارضه";
+            farsiNameColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(farsiNameColumn);
 
-            DataGridViewTextBoxColumn dgvtbc2 = new DataGridViewTextBoxColumn();
-            dgvtbc2.DataPropertyName = "English_Name";
-            dgvtbc2.HeaderText = "نام انگلیسی";
-            dgvtbc2.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc2);
+            DataGridViewTextBoxColumn englishNameColumn = new DataGridViewTextBoxColumn();
+            englishNameColumn.DataPropertyName = "English_Name";
+            englishNameColumn.HeaderText = "نام انگلیسی";
+            englishNameColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(englishNameColumn);
 
-            DataGridViewTextBoxColumn dgvtbc3 = new DataGridViewTextBoxColumn();
-            dgvtbc3.DataPropertyName = "class";
-            dgvtbc3.HeaderText = "دسته بندی";
-            dgvtbc3.FillWeight = 44;
-            dataGridView_featlist.Columns.Add(dgvtbc3);
+            DataGridViewTextBoxColumn classColumn = new DataGridViewTextBoxColumn();
+            classColumn.DataPropertyName = "class";
+            classColumn.HeaderText = "دسته بندی";
+            classColumn.FillWeight = 44;
+            dataGridView_featlist.Columns.Add(classColumn);
             
             dataGridView_search.AutoGenerateColumns = false;
 
-            DataGridViewButtonColumn dgvbc = new DataGridViewButtonColumn();
-            dgvbc.FillWeight = 20;
-            dgvbc.DataPropertyName = "select";
-            dgvbc.DefaultCellStyle.NullValue = "انتخاب";
-            DataGridViewTextBoxColumn dgvtbcs = new DataGridViewTextBoxColumn();
-            dgvtbcs.DataPropertyName = "Farsi_Name";
-            dgvtbcs.HeaderText = "نام عارضه";
-            dgvtbcs.FillWeight = 40;
-            DataGridViewTextBoxColumn dgvtbcs2 = new DataGridViewTextBoxColumn();
-            dgvtbcs2.DataPropertyName = "English_Name";
-            dgvtbcs2.HeaderText = "نام انگلیسی";
-            dgvtbcs2.FillWeight = 40;
-            DataGridViewTextBoxColumn dgvtbcs3 = new DataGridViewTextBoxColumn();
-            dgvtbcs3.DataPropertyName = "class";
-            dgvtbcs3.HeaderText = "دسته بندی";
-            dgvtbcs3.FillWeight = 40;
+            DataGridViewButtonColumn selectColumn = new DataGridViewButtonColumn();
+            selectColumn.FillWeight = 20;
+            selectColumn.DataPropertyName = "select";
+            selectColumn.DefaultCellStyle.NullValue = "انتخاب";
+            DataGridViewTextBoxColumn searchFarsiNameColumn = new DataGridViewTextBoxColumn();
+            searchFarsiNameColumn.DataPropertyName = "Farsi_Name";
+            searchFarsiNameColumn.HeaderText = "نام عارضه";
+            searchFarsiNameColumn.FillWeight = 40;
+            DataGridViewTextBoxColumn searchEnglishNameColumn = new DataGridViewTextBoxColumn();
+            searchEnglishNameColumn.DataPropertyName = "English_Name";
+            searchEnglishNameColumn.HeaderText = "نام انگلیسی";
+            searchEnglishNameColumn.FillWeight = 40;
+            DataGridViewTextBoxColumn searchClassColumn = new DataGridViewTextBoxColumn();
+            searchClassColumn.DataPropertyName = "class";
+            searchClassColumn.HeaderText = "دسته بندی";
+            searchClassColumn.FillWeight = 40;
 
             // Column 0 of the search grid is the select button. The search click handlers tell
             // button clicks from row double-clicks by this index.
-            dataGridView_search.Columns.Add(dgvbc);
-            dataGridView_search.Columns.Add(dgvtbcs);
-            dataGridView_search.Columns.Add(dgvtbcs2);
-            dataGridView_search.Columns.Add(dgvtbcs3);
+            dataGridView_search.Columns.Add(selectColumn);
+            dataGridView_search.Columns.Add(searchFarsiNameColumn);
+            dataGridView_search.Columns.Add(searchEnglishNameColumn);
+            dataGridView_search.Columns.Add(searchClassColumn);
         }
 
         private void MyDrawPalette_Load(object sender, EventArgs e)
@@ -438,7 +438,7 @@ namespace CyroRio.UI
         /// <summary>
         /// Search ignores the category and matches on either name within the checked type.
         /// </summary>
-        private void FilterFeaturesList1(string FeatureName)
+        private void FilterSearchList(string FeatureName)
         {
             DataRowView drv = (DataRowView)toolStripComboBox_category.ComboBox.SelectedItem;
            
@@ -679,13 +679,13 @@ namespace CyroRio.UI
             string blockname = drv["Block_Name"].ToString();
             string name = drv["Farsi_Name"].ToString();
 
-            Double huse_angle = 0;
-            Double huse_scale = CurrentMapScale / 1000;
-            try { huse_angle = Convert.ToDouble(drv["Hatch_Rotate"]); }
+            Double hatchAngle = 0;
+            Double hatchScale = CurrentMapScale / 1000;
+            try { hatchAngle = Convert.ToDouble(drv["Hatch_Rotate"]); }
             catch { }
             // The per-feature Hatch_Scale is multiplied by the map factor. For example, 2 at 1:500
             // gives 1.0. A non-numeric cell keeps the plain map factor.
-            try { huse_scale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
+            try { hatchScale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
             catch { }
 
             // CELTSCALE is a drawing-wide setting. It stays at this value after drawing ends.
@@ -778,7 +778,7 @@ namespace CyroRio.UI
 
                         Entity ent = ((Entity)objs[0]);
 
-                        ObjectId hatchid= ac_add.InsertHatch(ent, hatchname, huse_scale, huse_angle);
+                        ObjectId hatchid= ac_add.InsertHatch(ent, hatchname, hatchScale, hatchAngle);
 
                         Point3d ptcenter = ppr.Value;
 
@@ -788,7 +788,7 @@ namespace CyroRio.UI
                             {
                                 Hatch h = (Hatch)aTrans.GetObject(hatchid, OpenMode.ForWrite);
                                 // The table stores degrees, so 45 becomes 0.785 rad.
-                                h.PatternAngle = huse_angle * Math.PI / 180;
+                                h.PatternAngle = hatchAngle * Math.PI / 180;
 
                                 // The pattern origin is set to the picked point.
                                 h.Origin = new Point2d(ptcenter.X, ptcenter.Y);
@@ -886,7 +886,7 @@ namespace CyroRio.UI
 
         private void toolStripTextBox_filter_TextChanged(object sender, EventArgs e)
         {
-            FilterFeaturesList1(toolStripTextBox_filter.Text);
+            FilterSearchList(toolStripTextBox_filter.Text);
             if (toolStripTextBox_filter.Text == "")
             {
                 tableLayoutPanel2.RowStyles[3].Height = 0;
@@ -965,9 +965,9 @@ namespace CyroRio.UI
 
             ac_add.ZoomExtents();
 
-            double newHatchScale=CurrentMapScale / 1000;
+            double newScaleFactor=CurrentMapScale / 1000;
 
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CELTSCALE", newHatchScale);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("CELTSCALE", newScaleFactor);
             
             #region Hatch
             TypedValue[] filList = new TypedValue[1] { 
@@ -986,7 +986,7 @@ namespace CyroRio.UI
                             Hatch hatch = (Hatch)aTrans.GetObject(item, OpenMode.ForWrite);
                             // Every hatch gets the bare map factor, without the per-feature
                             // Hatch_Scale used when drawing.
-                            hatch.PatternScale = newHatchScale;
+                            hatch.PatternScale = newScaleFactor;
              
                             hatch.EvaluateHatch(true);
                         }
@@ -1013,7 +1013,7 @@ namespace CyroRio.UI
                             BlockReference bref = (BlockReference)aTrans.GetObject(item, OpenMode.ForWrite);
                             // Every block reference in the drawing gets the same uniform factor,
                             // whatever it was inserted with.
-                            bref.ScaleFactors = new Scale3d(newHatchScale, newHatchScale, newHatchScale);
+                            bref.ScaleFactors = new Scale3d(newScaleFactor, newScaleFactor, newScaleFactor);
                         }
                         aTrans.Commit();
                     }
@@ -1040,7 +1040,7 @@ namespace CyroRio.UI
                         foreach (ObjectId item in res2.Value.GetObjectIds())
                         {
                             Entity ent = (Entity)aTrans.GetObject(item, OpenMode.ForWrite);
-                            ent.LinetypeScale = newHatchScale;
+                            ent.LinetypeScale = newScaleFactor;
                         }
                         aTrans.Commit();
                     }
@@ -1130,14 +1130,14 @@ namespace CyroRio.UI
                     Entity ent = (Entity)aTrans.GetObject(psr.Value.GetObjectIds()[0], OpenMode.ForRead);
                     // The last part of the .NET type name is used. For example,
                     // "...DatabaseServices.Polyline" gives "POLYLINE" and DBText gives "DBTEXT".
-                    string _type = ent.GetType().ToString().ToUpper().Split('.')[ent.GetType().ToString().ToUpper().Split('.').Length -1];
+                    string typeName = ent.GetType().ToString().ToUpper().Split('.')[ent.GetType().ToString().ToUpper().Split('.').Length -1];
                     
                     string layername = ent.Layer;
 
                     string msg = "";
                     string entType = "";
                     
-                    switch (_type)
+                    switch (typeName)
                     {
                         case "POLYLINE":
                         case "LWPOLYLINE":
@@ -1205,13 +1205,13 @@ namespace CyroRio.UI
             string hatchname = drv["Hatch_Name"].ToString();
             string blockname = drv["Block_Name"].ToString();
             Double weight = 0;
-            Double huse_angle = 0;
-            Double huse_scale = CurrentMapScale / 1000;
+            Double hatchAngle = 0;
+            Double hatchScale = CurrentMapScale / 1000;
             try { weight = Convert.ToDouble(drv["weight_dwg"]); }
             catch { }
-            try { huse_angle = Convert.ToDouble(drv["Hatch_Rotate"]); }
+            try { hatchAngle = Convert.ToDouble(drv["Hatch_Rotate"]); }
             catch { }
-            try { huse_scale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
+            try { hatchScale = Convert.ToDouble(drv["Hatch_Scale"]) * ltscale; }
             catch { }
             LineWeight  lweight = LineWeight.ByLayer;
             // Weights are in millimetres. Only 0, 0.2, 0.3, 0.4 and 0.5 map to a line weight, and
@@ -1279,17 +1279,17 @@ namespace CyroRio.UI
             
             if (toolStripButton_line.Checked)
             {
-                ConvertSelectedPolyLines(drv, layername, huse_scale, weight);
+                ConvertSelectedPolyLines(drv, layername, hatchScale, weight);
             }
 
             if (toolStripButton_block.Checked)
             {
-                ConvertSelectedBlocks(drv, layername, blockname, huse_scale);
+                ConvertSelectedBlocks(drv, layername, blockname, hatchScale);
             }
 
             if (toolStripButton_hatch.Checked)
             {
-                ConvertSelectedHatchs(drv, layername, hatchname, huse_scale, huse_angle);
+                ConvertSelectedHatchs(drv, layername, hatchname, hatchScale, hatchAngle);
             }
 
             if (toolStripButton_text.Checked)
@@ -1477,7 +1477,7 @@ namespace CyroRio.UI
             // The menu Tag (Basic, Main or Auxilary) chooses the archive block. The second name is
             // also the layer the height and name labels go on.
             string blockname = "Telbevex_" + e.ClickedItem.Tag.ToString() + "_STATION";
-            string blockname2 = e.ClickedItem.Tag.ToString() + "_STATION";
+            string stationLayer = e.ClickedItem.Tag.ToString() + "_STATION";
             CAD_Additions ac_add = new CAD_Additions();
             ImportBlockFromArchive(blockname);
 
@@ -1497,7 +1497,7 @@ namespace CyroRio.UI
                         double z = Convert.ToDouble(drv["z"]);
 
                         Point3d pt = new Point3d(x, y, z);
-                        ac_add.InsertBlock(pt, blockname, blockname2, ltscale, ltscale, ltscale, 0, false);
+                        ac_add.InsertBlock(pt, blockname, stationLayer, ltscale, ltscale, ltscale, 0, false);
 
                         ObjectId textsid = ac_add.AddNewTextStyle("Telbevex_ITALIC", "ITALICC.shx");
 
@@ -1515,14 +1515,14 @@ namespace CyroRio.UI
                         {
                             ptz = new Point3d(x - offsetx + 0.47459716 * ltscale - 0.6 * ltscale, y - 0.120 * ltscale - hsize / 3, z);
                         }
-                        ac_add.InsertText(ptzstr, ptz, hsize, 0, blockname2, 256, AttachmentPoint.BottomLeft, textsid);
+                        ac_add.InsertText(ptzstr, ptz, hsize, 0, stationLayer, 256, AttachmentPoint.BottomLeft, textsid);
 
                         // The name label is centred roughly over the station. For example, "ST12"
                         // at hsize 2.5 gives offsetx 13.333, so the label starts 5.33 units left
                         // of x.
                         offsetx = (1.3333333333 * hsize) + name.Length * hsize;
                         Point3d pt1 = new Point3d(x - offsetx /2.5, y + 3.4 * ltscale*1.5 - hsize / 3, z); 
-                        ac_add.InsertText(name, pt1, hsize, 0, blockname2, 256, AttachmentPoint.BottomLeft, textsid);
+                        ac_add.InsertText(name, pt1, hsize, 0, stationLayer, 256, AttachmentPoint.BottomLeft, textsid);
                     }
 
                     tr.Commit();
@@ -1786,16 +1786,16 @@ namespace CyroRio.UI
                         // The current culture may write the decimal separator as '/'. It is mapped
                         // back to '.' so the split below works either way.
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
-                        string[] items = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heightParts = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
                         // The height is padded to six integer digits and only characters 5 and 6
                         // are kept. For example, 1234.567 gives "001234.57", so the label is
                         // "34.57". These are the last two digits only while |z| is below
                         // 1,000,000.
-                        string a = items[0].Substring(4, 2);
-                        string b = items[1];
+                        string wholeMetres = heightParts[0].Substring(4, 2);
+                        string decimals = heightParts[1];
 
-                        ptzstr = a + "." + b;
+                        ptzstr = wholeMetres + "." + decimals;
 
                         // The label is placed 2.14285714*hsize left of and 0.38094953*hsize below
                         // the point. At 1:1000 (hsize 1.5) that is 3.21 left and 0.57 down.
@@ -1852,21 +1852,21 @@ namespace CyroRio.UI
 
                         double hsize = 1.5 * ltscale;
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
-                        string[] items1 = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heightParts = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-                        string a = items1[0].Substring(4, 2);
+                        string wholeMetres = heightParts[0].Substring(4, 2);
                         if (z < 0)
                         {
                             // Negative heights take their integer part from -Ceiling(z), the
                             // whole metres of |z|, padded with zeros to six characters. For
                             // example, -123.4 gives "000123", then "23", and the label becomes
                             // "-23.40"; -5.2 gives "-05.20".
-                            a = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
-                            a = "-" + a;
+                            wholeMetres = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
+                            wholeMetres = "-" + wholeMetres;
                         }
-                        string b = items1[1];
+                        string decimals = heightParts[1];
 
-                        ptzstr = a + "." + b;
+                        ptzstr = wholeMetres + "." + decimals;
 
                         Point3d ptz = new Point3d(x - 2.14285714 * hsize, y - 0.38094953 * hsize, z);
 
@@ -1907,7 +1907,7 @@ namespace CyroRio.UI
                 if (drv.Length == 0)
                     return;
 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
 
                 ac.AddLayer("Major_Contour_Line_T", Convert.ToInt16(drv[0]["color_dwg"]));
                 ObjectId textsid = ac.AddNewTextStyle("Telbevex_ContourLabel", "romanc.shx");
@@ -1925,7 +1925,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -1982,7 +1982,7 @@ namespace CyroRio.UI
                             {
                                 points2.Add(p);
 
-                                double rotationPolyline = ac.GetPolylineTangentRotationAtPoint(ent1, p, 10 * dlt);
+                                double rotationPolyline = ac.GetPolylineTangentRotationAtPoint(ent1, p, 10 * scaleFactor);
                                 double rotationText = ((Math.PI * 3) / 2) + GetLabelOrientation(p);
                                 if (!double.IsNaN(rotationPolyline))
                                 {
@@ -1999,9 +1999,9 @@ namespace CyroRio.UI
                                         rotationText = rotationPolyline + Math.PI;
                                     }
                                 }                                
-                                // Label height is 2*dlt, which is 2 units at 1:1000. The text
+                                // Label height is 2*scaleFactor, which is 2 units at 1:1000. The text
                                 // shows the elevation to two decimals.
-                                ac.InsertMText(string.Format("{0:0.00}", elevation), p, 2 * dlt, rotationText, "Major_Contour_Line_T", 256, textsid, AttachmentPoint.MiddleCenter);
+                                ac.InsertMText(string.Format("{0:0.00}", elevation), p, 2 * scaleFactor, rotationText, "Major_Contour_Line_T", 256, textsid, AttachmentPoint.MiddleCenter);
                             }
                         }
                         lineEnt.Erase();
@@ -2028,7 +2028,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2137,7 +2137,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2196,7 +2196,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2270,10 +2270,10 @@ namespace CyroRio.UI
                                 // The sheet number is everything after the first character. For
                                 // example, "A012" gives 12. Any text on this layer that is not a
                                 // letter followed by a number throws here.
-                                int txt = Convert.ToInt16(text.TextString.Substring(1, text.TextString.Length - 1));
-                                if (txt > firstSheetIndex)
+                                int sheetNumber = Convert.ToInt16(text.TextString.Substring(1, text.TextString.Length - 1));
+                                if (sheetNumber > firstSheetIndex)
                                 {
-                                    firstSheetIndex = txt;
+                                    firstSheetIndex = sheetNumber;
                                 }
                             }
 
@@ -2292,12 +2292,12 @@ namespace CyroRio.UI
                 ac.AddLayer(layername + "_T", color, linetype);
                 ObjectId textsid = ac.AddNewTextStyle("Telbevex_SheetName", "ITALICT.shx");
 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
                 // One sheet is 800 by 600 drawing units at 1:1000, or 400 by 300 at 1:500.
-                double sheetLength = 800 * dlt;
-                double sheetWidth = 600 * dlt;
-                DataTable dt = new DataTable();
-                dt.Columns.Add("plid", typeof(string));
+                double sheetLength = 800 * scaleFactor;
+                double sheetWidth = 600 * scaleFactor;
+                DataTable drawnSheets = new DataTable();
+                drawnSheets.Columns.Add("plid", typeof(string));
                 
                 using (cadDoc.LockDocument())
                 {
@@ -2337,9 +2337,9 @@ namespace CyroRio.UI
                                 polyline.Closed = true;
                                 polyline.Elevation = pline.Elevation;
 
-                                DataRow drw = dt.NewRow();
+                                DataRow drw = drawnSheets.NewRow();
                                 drw["plid"] = sheetid.Handle.Value.ToString();
-                                dt.Rows.Add(drw);
+                                drawnSheets.Rows.Add(drw);
 
                                 // A row ends after the first sheet whose right edge passes maxX.
                                 // For example, with left 12300, width 800 and maxX 14000, the row
@@ -2384,7 +2384,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2407,9 +2407,9 @@ namespace CyroRio.UI
 
                         foreach (ObjectId item in psr1.Value.GetObjectIds())
                         {
-                            // Only sheets drawn in this run are recorded in dt by handle. Older
+                            // Only sheets drawn in this run are recorded in drawnSheets by handle. Older
                             // sheet polylines on the layer are never erased or renumbered here.
-                            DataRow[] drw= dt.Select("plid='" + item.Handle.Value.ToString() + "'");
+                            DataRow[] drw= drawnSheets.Select("plid='" + item.Handle.Value.ToString() + "'");
                             if (drw.Length==0)
                             {
                                 continue;
@@ -2436,7 +2436,7 @@ namespace CyroRio.UI
                          new TypedValue((int)DxfCode.Operator, "or>"),
                          new TypedValue((int)DxfCode.Operator, "<and"),
                         new TypedValue((int)DxfCode.Operator, "<not"),
-                        new TypedValue(-4, "&"),
+                        new TypedValue((int)DxfCode.Operator, "&"),
                         new TypedValue((int)DxfCode.Int16, 88),
                         new TypedValue((int)DxfCode.Operator, "not>"),
                          new TypedValue((int)DxfCode.Operator, "and>"),
@@ -2452,42 +2452,42 @@ namespace CyroRio.UI
                         {
                             return;
                         }
-                        DataTable dt1 = new DataTable();
-                        dt1.Columns.Add("id", typeof(ObjectId));
-                        dt1.Columns.Add("x", typeof(double));
-                        dt1.Columns.Add("y", typeof(double));
-                        dt1.Columns.Add("name", typeof(string));
+                        DataTable sheetCentres = new DataTable();
+                        sheetCentres.Columns.Add("id", typeof(ObjectId));
+                        sheetCentres.Columns.Add("x", typeof(double));
+                        sheetCentres.Columns.Add("y", typeof(double));
+                        sheetCentres.Columns.Add("name", typeof(string));
 
                         foreach (ObjectId item in psr1.Value.GetObjectIds())
                         {
                             Entity ent = (Entity)aTrans.GetObject(item, OpenMode.ForRead);
-                            DataRow[] drw = dt.Select("plid='" + item.Handle.Value.ToString() + "'");
+                            DataRow[] drw = drawnSheets.Select("plid='" + item.Handle.Value.ToString() + "'");
                             if (drw.Length == 0)
                             {
                                 continue;
                             }
-                            DataRow drw1 = dt1.NewRow();
+                            DataRow drw1 = sheetCentres.NewRow();
                             drw1["id"] = item;
                             
                             drw1["x"] = (ent.GeometricExtents.MaxPoint.X + ent.GeometricExtents.MinPoint.X) / 2;
                             drw1["y"] = (ent.GeometricExtents.MaxPoint.Y + ent.GeometricExtents.MinPoint.Y) / 2;
-                            dt1.Rows.Add(drw1);
+                            sheetCentres.Rows.Add(drw1);
                         }
-                        DataView dv = new DataView(dt1);
+                        DataView dv = new DataView(sheetCentres);
                         // Sorting by centre y descending, then x ascending, numbers sheets row by
                         // row from the top-left.
                         dv.Sort = "y desc , x asc";
-                        dt1 = dv.ToTable();
-                        for (int i = 0; i < dt1.Rows.Count; i++)
+                        sheetCentres = dv.ToTable();
+                        for (int i = 0; i < sheetCentres.Rows.Count; i++)
                         {
-                            double x = (double)dt1.Rows[i]["x"];
-                            double y = (double)dt1.Rows[i]["y"];
+                            double x = (double)sheetCentres.Rows[i]["x"];
+                            double y = (double)sheetCentres.Rows[i]["y"];
 
                             // Labels run A001, A002 and so on, shifted by firstSheetIndex. With a
                             // previous highest of 12, the first new sheet is A013. Text height is
-                            // 60*dlt.
+                            // 60*scaleFactor.
                             ac.InsertText(string.Format("A{0:000}",i+1+firstSheetIndex), 
-                            new Point3d(x, y, 0), 60 * dlt, 0, layername+ "_T", 256, AttachmentPoint.MiddleCenter,textsid);
+                            new Point3d(x, y, 0), 60 * scaleFactor, 0, layername+ "_T", 256, AttachmentPoint.MiddleCenter,textsid);
                         }
 
 
@@ -2528,12 +2528,12 @@ namespace CyroRio.UI
             ac.ZoomExtents();
             double width = currDB.Extmax.X - currDB.Extmin.X;
             double height = currDB.Extmax.Y - currDB.Extmin.Y;
-            double export = Math.Max(width, height);
+            double squareSide = Math.Max(width, height);
             Point3d pt = new Point3d((currDB.Extmax.X + currDB.Extmin.X) / 2, (currDB.Extmax.Y + currDB.Extmin.Y) / 2, 0);
             // A square of side max(width, height) centred on the drawing extents is searched in
             // steps of at least the entered size. For example, extents 3000 by 1000 from the
             // origin give a square from (0,-1000) to (3000,2000).
-            ac.GetExtents(0, new Extents3d(new Point3d(pt.X - (export / 2), pt.Y - (export / 2), 0), new Point3d(pt.X + (export / 2), pt.Y + (export / 2), 0)), increament);
+            ac.GetExtents(0, new Extents3d(new Point3d(pt.X - (squareSide / 2), pt.Y - (squareSide / 2), 0), new Point3d(pt.X + (squareSide / 2), pt.Y + (squareSide / 2), 0)), increament);
             
 
             // Only the smallest cells found (lowest diag among non-root rows) are used, and all
@@ -2550,7 +2550,7 @@ namespace CyroRio.UI
                     BlockTable bt = trans.GetObject(currDB.BlockTableId, OpenMode.ForRead) as BlockTable;
                     BlockTableRecord btr = trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 
-                    DBObjectCollection deletedRows = new DBObjectCollection();
+                    DBObjectCollection cellOutlines = new DBObjectCollection();
 
 
                     if (firstLayerChildRows.Length == 0)
@@ -2586,17 +2586,17 @@ namespace CyroRio.UI
                         ObjectId sheetid = ac.Draw2DPolyline(pts, layername, color, 0, true, true);
                         Entity ent = (Entity)trans.GetObject(sheetid, OpenMode.ForWrite);
 
-                        deletedRows.Add(ent);
+                        cellOutlines.Add(ent);
 
                         // The rectangles are only needed as curves for the regions. They are
                         // erased but stay open in this transaction for CreateFromCurves.
                         ent.Erase();
                     }
 
-                    DBObjectCollection deltedregions = new DBObjectCollection();
-                    deltedregions = Autodesk.AutoCAD.DatabaseServices.Region.CreateFromCurves(deletedRows);
+                    DBObjectCollection regions = new DBObjectCollection();
+                    regions = Autodesk.AutoCAD.DatabaseServices.Region.CreateFromCurves(cellOutlines);
                     
-                    foreach (Autodesk.AutoCAD.DatabaseServices.DBObject item in deltedregions)
+                    foreach (Autodesk.AutoCAD.DatabaseServices.DBObject item in regions)
                     {
                         Autodesk.AutoCAD.DatabaseServices.Region r= (Autodesk.AutoCAD.DatabaseServices.Region)item;
                         r.Layer = layername;
@@ -2723,7 +2723,7 @@ namespace CyroRio.UI
 
                 double azimuth = ac.ReturnAzimuthInDegrees(jigStart.X, jigStart.Y, jigEnd.X, jigEnd.Y);
                 
-                double dlt = CurrentMapScale / 1000;
+                double scaleFactor = CurrentMapScale / 1000;
 
                 
 
@@ -2732,7 +2732,7 @@ namespace CyroRio.UI
                 ImportBlockFromArchive("Telbevex_DIRECTION");
                 // Rotation is minus the azimuth, so an azimuth of 30° turns the arrow 30°
                 // clockwise.
-                ac.InsertBlock(jigStart, "Telbevex_DIRECTION", "Direction", dlt, dlt, dlt, -1 * (azimuth) * Math.PI / 180, false);
+                ac.InsertBlock(jigStart, "Telbevex_DIRECTION", "Direction", scaleFactor, scaleFactor, scaleFactor, -1 * (azimuth) * Math.PI / 180, false);
             }
         }
 

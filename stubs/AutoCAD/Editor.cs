@@ -180,7 +180,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         readonly TypedValue[] values;
         public SelectionFilter(TypedValue[] value) { values = value ?? new TypedValue[0]; }
-        public TypedValue[] GetFilter() => values;
 
         internal bool Accepts(Entity e)
         {
@@ -597,13 +596,5 @@ namespace Autodesk.AutoCAD.EditorInput
         public Entity GetEntity() => Entity;
         internal override SamplerStatus RunSampler(JigPrompts prompts) => Sampler(prompts);
         internal override void RunUpdate() => Update();
-    }
-
-    public abstract class DrawJig : Jig
-    {
-        protected abstract SamplerStatus Sampler(JigPrompts prompts);
-        protected abstract bool WorldDraw(WorldDraw draw);
-        internal override SamplerStatus RunSampler(JigPrompts prompts) => Sampler(prompts);
-        internal override void RunUpdate() { }
     }
 }
