@@ -41,7 +41,7 @@ namespace CyroRio
 
                 /*****************************Layer Creation***********************************************/
                 cadAdd.AddLayer("Major_Contour_Line_T", (int)Convert.ToInt16(drs[0]["color_dwg"]));
-                ObjectId VSMtext = cadAdd.AddNewTextStyle("Telbevex_ContourLabel", "romanc.shx");
+                ObjectId labelStyleId = cadAdd.AddNewTextStyle("Telbevex_ContourLabel", "romanc.shx");
 
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())
                 {
@@ -127,23 +127,23 @@ namespace CyroRio
                         selPln.ConvertFrom(spln2d, false);
                     }
 
-                    double gradientLine = cadAdd.GetPolylineTangentRotationAtPoint(selPln, insPtLbl, 10 * MapMeter);
+                    double tangentAngle = cadAdd.GetPolylineTangentRotationAtPoint(selPln, insPtLbl, 10 * MapMeter);
                     // This fallback angle is used unchanged when the tangent comes back NaN.
-                    double gradientLine2 = (Math.PI * 1.5) + new UI.MyDrawPalette().GetLabelOrientation(insPtLbl);
+                    double labelAngle = (Math.PI * 1.5) + new UI.MyDrawPalette().GetLabelOrientation(insPtLbl);
 
-                    if (!double.IsNaN(gradientLine))
+                    if (!double.IsNaN(tangentAngle))
                     {
                         // The tangent fixes only the line's axis, so it and its reverse are both
                         // valid. Keep whichever lies within 100 degrees of the fallback angle so
                         // labels keep a consistent reading direction. The angles are compared
                         // the short way round the circle, so 0 and 2π count as equal.
-                        if (Math.Abs(Math.IEEERemainder(gradientLine - gradientLine2, 2 * Math.PI)) < (Math.PI / 180.0) * 100)
+                        if (Math.Abs(Math.IEEERemainder(tangentAngle - labelAngle, 2 * Math.PI)) < (Math.PI / 180.0) * 100)
                         {
-                            gradientLine2 = gradientLine;
+                            labelAngle = tangentAngle;
                         }
                         else
                         {
-                            gradientLine2 = gradientLine + Math.PI;
+                            labelAngle = tangentAngle + Math.PI;
                         }
                     }
                     //Probably PersainCAD and Windows in Persian language will conflict with decimal separator being ','
@@ -151,7 +151,7 @@ namespace CyroRio
                     // The elevation is formatted with two decimals in the current culture, then
                     // its decimal separator is forced to '.', so 1250.5 prints as "1250.50" even
                     // under a ',' culture.
-                    cadAdd.InsertMText(string.Format("{0:0.00}", selPln.Elevation).Replace(decimalSep, "."), insPtLbl, 2 * (MapMeter), gradientLine2, "Major_Contour_Line_T", 256, VSMtext, AttachmentPoint.MiddleCenter);
+                    cadAdd.InsertMText(string.Format("{0:0.00}", selPln.Elevation).Replace(decimalSep, "."), insPtLbl, 2 * (MapMeter), labelAngle, "Major_Contour_Line_T", 256, labelStyleId, AttachmentPoint.MiddleCenter);
 
                     tr.Commit();
                 }
