@@ -40,7 +40,7 @@ namespace CyroRio
                 double MapMeter = Properties.Settings.Default.CurrentMapScale / 1000.0;
 
                 /*****************************Layer Creation***********************************************/
-                cadAdd.AddLayer("Major_Contour_Line_T", (int)Convert.ToInt16(drs[0]["color_dwg"]));
+                cadAdd.AddLayer("Major_Contour_Line_T", Convert.ToInt16(drs[0]["color_dwg"]));
                 ObjectId labelStyleId = cadAdd.AddNewTextStyle("Telbevex_ContourLabel", "romanc.shx");
 
                 using (Transaction tr = currDB.TransactionManager.StartTransaction())

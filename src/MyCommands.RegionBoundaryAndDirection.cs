@@ -102,7 +102,7 @@ namespace CyroRio
                     // Only the text before the first separator is used as the linetype name.
                     telbevexLineStyle = telbevexLineStyle.Split(',', ';', '\'', '.', '/', ' ')[0];
                     ObjectId id2 = cad_tools.LoadLineTypeFromFile(telbevexLineStyle, myPath + "\\TELBEVEX.lin");
-                    cad_tools.AddLayer(telbevexLineLayer, (short)telbevexLineColor, telbevexLineStyle);
+                    cad_tools.AddLayer(telbevexLineLayer, telbevexLineColor, telbevexLineStyle);
                     // Later entities are created on the boundary layer.
                     Application.SetSystemVariable("clayer", telbevexLineLayer);
 

@@ -271,7 +271,7 @@ namespace CyroRio
                                 // is floored and Y is ceiled. At scale 1, MinX 1234.5 becomes 1200
                                 // and MaxY 5678 becomes 5700. Columns then step right by
                                 // sheetWidht and rows step down by sheetHeight.
-                                Point2d point = new Point2d(((double)scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + j * sheetWidht, ((double)scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - i * sheetHeight);
+                                Point2d point = new Point2d((scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + j * sheetWidht, (scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - i * sheetHeight);
 
                                 points.Add(point);
                                 points.Add(new Point2d(point.X + sheetWidht, point.Y));
@@ -294,12 +294,12 @@ namespace CyroRio
                                 // one column is always drawn. Origin 1200, width 800, MaxX 2500:
                                 // the first right edge is 2000 and the loop continues; the second
                                 // is 2800, so it breaks with two columns.
-                                if (((double)scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + (j + 1) * sheetWidht > ext.MaxPoint.X)
+                                if ((scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + (j + 1) * sheetWidht > ext.MaxPoint.X)
                                     break;
                             }
                             // The same rule applies downward: stop after the row whose bottom edge
                             // drops below MinY.
-                            if (((double)scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - (i + 1) * sheetHeight < ext.MinPoint.Y)
+                            if ((scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - (i + 1) * sheetHeight < ext.MinPoint.Y)
                                 break;
                         }
                         tran.Commit();
