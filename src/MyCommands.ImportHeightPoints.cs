@@ -55,23 +55,23 @@ namespace CyroRio
 
 			// The standard table must hold a "Spot_Text" row. An empty result makes rows[0] throw.
 			var rows = tmpDS.Tables["standard"].Select("Layer_DWG='" + "Spot_Text" + "'");
-			string ST_TextStyle = rows[0]["style_dwg"].ToString();
+			string lineTypeName = rows[0]["style_dwg"].ToString();
 			// The first token of style_dwg is the linetype name, loaded from TELBEVEX.lin in the
 			// install folder and given to the layers.
-			ST_TextStyle = ST_TextStyle.Split(';', ',', '\'', '.', '/', ' ')[0];
-			ObjectId ltyID = cadAdd.LoadLineTypeFromFile(ST_TextStyle, installFolder + "\\" + "TELBEVEX.lin");
-			cadAdd.AddLayer("Spot_Text", Convert.ToInt16(rows[0]["Color_DWG"]), ST_TextStyle);
-			cadAdd.AddLayer("Spot_Code", 2, ST_TextStyle);
-			cadAdd.AddLayer("Spot_Number", 3, ST_TextStyle);
+			lineTypeName = lineTypeName.Split(';', ',', '\'', '.', '/', ' ')[0];
+			ObjectId ltyID = cadAdd.LoadLineTypeFromFile(lineTypeName, installFolder + "\\" + "TELBEVEX.lin");
+			cadAdd.AddLayer("Spot_Text", Convert.ToInt16(rows[0]["Color_DWG"]), lineTypeName);
+			cadAdd.AddLayer("Spot_Code", 2, lineTypeName);
+			cadAdd.AddLayer("Spot_Number", 3, lineTypeName);
 
 			rows = tmpDS.Tables["standard"].Select("Layer_DWG='" + "Spot_Height" + "'");
-			ST_TextStyle = rows[0]["style_dwg"].ToString();
-			ST_TextStyle = ST_TextStyle.Split(';', ',', '\'', '.', '/', ' ')[0];
-			ltyID = cadAdd.LoadLineTypeFromFile(ST_TextStyle, installFolder + "\\" + "TELBEVEX.lin");
-			cadAdd.AddLayer("Spot_Height", Convert.ToInt16(rows[0]["Color_DWG"]), ST_TextStyle);
+			lineTypeName = rows[0]["style_dwg"].ToString();
+			lineTypeName = lineTypeName.Split(';', ',', '\'', '.', '/', ' ')[0];
+			ltyID = cadAdd.LoadLineTypeFromFile(lineTypeName, installFolder + "\\" + "TELBEVEX.lin");
+			cadAdd.AddLayer("Spot_Height", Convert.ToInt16(rows[0]["Color_DWG"]), lineTypeName);
 
 		
-			ObjectId idDs2 = cadAdd.AddNewTextStyle("Telbevex_Spot_Text", "romans.shx");
+			ObjectId spotTextStyleId = cadAdd.AddNewTextStyle("Telbevex_Spot_Text", "romans.shx");
 
 			// Example: a map scale of 500 gives 0.5, so the elevation text height is 1.5 × 0.5 =
 			// 0.75.
@@ -143,7 +143,7 @@ namespace CyroRio
 
                                     HeightString = intPart + "." + fracPart;
 
-                                    cadAdd.InsertText(HeightString, insertPoint, textSize, 0, "Spot_Text", 256, AttachmentPoint.BottomLeft, idDs2);
+                                    cadAdd.InsertText(HeightString, insertPoint, textSize, 0, "Spot_Text", 256, AttachmentPoint.BottomLeft, spotTextStyleId);
                                     cadAdd.Draw3DPoint(new Point3d(x, y, z), "Spot_Height", 256);
 
                                     //در صورتی که فایل یک ستون کد نداشته باشد
@@ -155,19 +155,19 @@ namespace CyroRio
                                         insertPoint = new Point3d(x, y + textSize, z);
                                         if (fields[form.nameIndex].Length != 0)
                                             cadAdd.InsertText(fields[form.nameIndex].Trim(), insertPoint,
-                                                textSize / 3, 0, "Spot_Code", 256, AttachmentPoint.BottomCenter, idDs2);
+                                                textSize / 3, 0, "Spot_Code", 256, AttachmentPoint.BottomCenter, spotTextStyleId);
                                         else
                                             cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0, "Spot_Code", 256,
-                                                AttachmentPoint.BottomCenter, idDs2);
+                                                AttachmentPoint.BottomCenter, spotTextStyleId);
                                     }
                                     else
                                         cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0, "Spot_Code", 256,
-                                            AttachmentPoint.BottomCenter, idDs2);
+                                            AttachmentPoint.BottomCenter, spotTextStyleId);
 
                                     // This shares the code label's anchor but is top-aligned, so
                                     // the number sits just below the code.
                                     cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0, "Spot_Number", 256,
-                                        AttachmentPoint.TopCenter, idDs2);
+                                        AttachmentPoint.TopCenter, spotTextStyleId);
                                 }
                                 catch
                                 {
@@ -221,7 +221,7 @@ namespace CyroRio
 										HeightString = intPart + "." + fracPart;
 										Point3d insertPoint = new Point3d(x - 2.14285714 * textSize, y - 0.38094953 * textSize, z);
 										cadAdd.InsertText(HeightString, insertPoint, textSize, 0,
-											"Spot_Text", 256, AttachmentPoint.BottomLeft, idDs2);
+											"Spot_Text", 256, AttachmentPoint.BottomLeft, spotTextStyleId);
 
 										cadAdd.Draw3DPoint(new Point3d(x, y, z), "Spot_Height", 256);
 
@@ -233,18 +233,18 @@ namespace CyroRio
 												cadAdd.InsertText(
 													worksheet.Cells[i, form.nameIndex + 1].Value.ToString()
 														.Trim(), insertPoint, textSize / 3, 0,
-													"Spot_Code", 256, AttachmentPoint.BottomCenter, idDs2);
+													"Spot_Code", 256, AttachmentPoint.BottomCenter, spotTextStyleId);
 											else
 												cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0,
-													"Spot_Code", 256, AttachmentPoint.BottomCenter, idDs2);
+													"Spot_Code", 256, AttachmentPoint.BottomCenter, spotTextStyleId);
 										}
 										else
 											cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0,
-												"Spot_Code", 256, AttachmentPoint.BottomCenter, idDs2);
+												"Spot_Code", 256, AttachmentPoint.BottomCenter, spotTextStyleId);
 
 
 										cadAdd.InsertText(i.ToString(), insertPoint, textSize / 3, 0,
-											"Spot_Number", 256, AttachmentPoint.TopCenter, idDs2);
+											"Spot_Number", 256, AttachmentPoint.TopCenter, spotTextStyleId);
 									}
 									catch
 									{
