@@ -69,9 +69,7 @@ namespace CyroRio
                     pm.SetLimit(res.Value.Count);
                     pm.Start("در حال تبدیل نقاط به متن نقطه ارتفاعی");
 
-                    // Inside this loop, ed is the point's ObjectId and hides the editor field of
-                    // the same name.
-                    foreach (ObjectId ed in res.Value.GetObjectIds())
+                    foreach (ObjectId pointId in res.Value.GetObjectIds())
                     {
                         pm.MeterProgress();
                         // DoEvents lets the progress meter repaint during long loops.
@@ -79,44 +77,44 @@ namespace CyroRio
 
 
 
-                        DBPoint dBPoint = (DBPoint)tr.GetObject(ed, OpenMode.ForRead);
+                        DBPoint dBPoint = (DBPoint)tr.GetObject(pointId, OpenMode.ForRead);
                         double x = dBPoint.Position.X;
                         double y = dBPoint.Position.Y;
                         double z = dBPoint.Position.Z;
 
 
                         double textsize = 1.5 * scale1;
-                        string ss = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
+                        string decimalSep = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator.ToString();
                         // The six-digit, zero-padded whole part is what makes Substring(4, 2)
                         // valid. The culture's decimal separator is replaced with "." so the Split
                         // on '.' below always finds the fraction, whatever the locale. The
                         // fraction is rounded to two places here.
-                        string rr = string.Format("{0:000000.00}", Math.Abs(z)).Replace(ss, ".");
+                        string heightString = string.Format("{0:000000.00}", Math.Abs(z)).Replace(decimalSep, ".");
                         
-                        string[] rr_s = rr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] heightParts = heightString.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
                         // Only the last two digits of the whole part are kept. For example, z =
-                        // 1234.567 formats as "001234.57", rr_s[0] is "001234", Substring(4, 2) is
-                        // "34", and the label reads "34.57". A height of 5 keeps its leading zero
-                        // and becomes "05.00".
-                        string ss_s = rr_s[0].Substring(4, 2);
+                        // 1234.567 formats as "001234.57", heightParts[0] is "001234",
+                        // Substring(4, 2) is "34", and the label reads "34.57". A height of 5 keeps
+                        // its leading zero and becomes "05.00".
+                        string intPart = heightParts[0].Substring(4, 2);
                         // The offsets scale with the text height, so the label sits in the same
                         // place relative to its point at any map scale.
-                        Point3d po = new Point3d(x - 2.14285714 * textsize, y - 0.38094953 * textsize, z);
+                        Point3d insertPoint = new Point3d(x - 2.14285714 * textsize, y - 0.38094953 * textsize, z);
                         if (z < 0)
                         {
-                            ss_s = "-" + ss_s;
+                            intPart = "-" + intPart;
                             // When a "-" is prefixed, the label is shifted further left by an
                             // amount that scales with the map scale.
-                            po = new Point3d(x - 2.14285714 * textsize - (1.856463154*scale1), y - 0.38094953 * textsize, z);
+                            insertPoint = new Point3d(x - 2.14285714 * textsize - (1.856463154*scale1), y - 0.38094953 * textsize, z);
                         }
 
-                        string rr_s2 = rr_s[1];
+                        string fracPart = heightParts[1];
 
-                        rr = ss_s + "." + rr_s2;
+                        heightString = intPart + "." + fracPart;
 
 
                         // Colour 256 is ByLayer, so the label takes the Spot_Text layer colour.
-                        cAD_Additions.InsertText(rr , po , textsize,0, "Spot_Text", 256, AttachmentPoint.BottomLeft, textstyle);
+                        cAD_Additions.InsertText(heightString , insertPoint , textsize,0, "Spot_Text", 256, AttachmentPoint.BottomLeft, textstyle);
                     }
                     pm.Stop();
                     tr.Commit();
