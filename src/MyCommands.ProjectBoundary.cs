@@ -56,8 +56,8 @@ namespace CyroRio
                             {
                                 // The cast holds because the filter admits only POINT entities.
                                 // Elevation is dropped and only X and Y are kept.
-                                DBPoint curPLine = (DBPoint)trans.GetObject(objectId, OpenMode.ForRead);
-                                coordList.Add(new Coordinate(curPLine.Position.X, curPLine.Position.Y));
+                                DBPoint spotPoint = (DBPoint)trans.GetObject(objectId, OpenMode.ForRead);
+                                coordList.Add(new Coordinate(spotPoint.Position.X, spotPoint.Position.Y));
                             }
                         }
                     }
@@ -220,13 +220,13 @@ namespace CyroRio
 					// or "DASHED 2" both give "DASHED".
 					objstyle = objstyle.Split(new[] { ',', ';', '\'', '.', '/', ' ' })[0];
 					//Set Layer and Style----------------
-					var sIDtype = CADAx.LoadLineTypeFromFile(objstyle, supportPath + "\\TELBEVEX.lin");
+					var lineTypeId = CADAx.LoadLineTypeFromFile(objstyle, supportPath + "\\TELBEVEX.lin");
 					CADAx.AddLayer(objlayer, objColor, objstyle);
 					using (Transaction transaction = currDB.TransactionManager.StartTransaction())
 					{
 						Entity ent = (Entity)transaction.GetObject(bndryID, OpenMode.ForWrite);
 						ent.Layer = objlayer;
-						ent.LinetypeId = sIDtype;
+						ent.LinetypeId = lineTypeId;
 						// Colour 256 is ByLayer, so the entity shows the colour set on the layer
 						// from color_dwg.
 						ent.ColorIndex = 256;
@@ -273,8 +273,8 @@ namespace CyroRio
 						{
 							foreach (ObjectId objectId in spt.Value.GetObjectIds())
 							{
-								DBPoint curPLine = (DBPoint)trans.GetObject(objectId, OpenMode.ForRead);
-								coordList.Add(new Coordinate(curPLine.Position.X, curPLine.Position.Y));
+								DBPoint spotPoint = (DBPoint)trans.GetObject(objectId, OpenMode.ForRead);
+								coordList.Add(new Coordinate(spotPoint.Position.X, spotPoint.Position.Y));
 							}
 						}
 					}
@@ -412,7 +412,7 @@ namespace CyroRio
 					string objstyle = rows[0]["style_dwg"].ToString();
 					objstyle = objstyle.Split(new[] { ',', ';', '\'', '.', '/', ' ' })[0];
 					//Set Layer and Style----------------
-					var sIDtype = CADAx.LoadLineTypeFromFile(objstyle, supportPath + "\\TELBEVEX.lin");
+					var lineTypeId = CADAx.LoadLineTypeFromFile(objstyle, supportPath + "\\TELBEVEX.lin");
 					CADAx.AddLayer(objlayer, objColor, objstyle);
 
 					ObjectIdCollection objIdColl = new ObjectIdCollection();
@@ -488,15 +488,15 @@ namespace CyroRio
 									if (!geometryCollection.Geometries[geomIndex].GeometryType.ToString().ToUpper().Contains("POLYGON")) continue;
 									NetTopologySuite.Geometries.Polygon curPolyGon = (NetTopologySuite.Geometries.Polygon)geometryCollection.Geometries[geomIndex];
 									var holes = curPolyGon.Holes;
-									foreach (var multiG in holes)
+									foreach (var hole in holes)
 									{
 										// Holes are filtered by the area of their bounding box,
 										// not their true area. A 10 by 5 hole measures 50 here
 										// whatever its shape, and it is dropped if 50 is below the
 										// minimum-area value.
-										if ((multiG).Envelope.Area< Convert.ToDouble(autoBoundaryForm.numericUpDown_minarea.Value)) continue;
+										if ((hole).Envelope.Area< Convert.ToDouble(autoBoundaryForm.numericUpDown_minarea.Value)) continue;
 										pointCollection = new Point2dCollection();
-										foreach (var curCord in multiG.Coordinates)
+										foreach (var curCord in hole.Coordinates)
 										{
 											pointCollection.Add(new Point2d(curCord.X, curCord.Y));
 										}
@@ -515,7 +515,7 @@ namespace CyroRio
 						{
 							Entity ent = (Entity)transaction.GetObject(ID, OpenMode.ForWrite);
 							ent.Layer = objlayer;
-							ent.LinetypeId = sIDtype;
+							ent.LinetypeId = lineTypeId;
 							ent.ColorIndex = 256;
 							ent.LinetypeScale = Settings.Default.CurrentMapScale / 1000.0;
 						}
