@@ -29,17 +29,17 @@ namespace CyroRio
             myPath = myPath.TrimEnd('\\');
 
 
-            PromptDoubleOptions pointOptions = new PromptDoubleOptions("\nمقدار حداقل بازه جستجو را وارد کنید:");
+            PromptDoubleOptions distanceOptions = new PromptDoubleOptions("\nمقدار حداقل بازه جستجو را وارد کنید:");
             // The value must be positive. It is passed to GetExtents as the search distance.
-            pointOptions.AllowZero = false;
-            pointOptions.AllowNegative = false;
-            pointOptions.AllowNone = false;
-            pointOptions.DefaultValue = 100;
+            distanceOptions.AllowZero = false;
+            distanceOptions.AllowNegative = false;
+            distanceOptions.AllowNone = false;
+            distanceOptions.DefaultValue = 100;
 
-            PromptDoubleResult pointResult= ed.GetDouble(pointOptions);
-            if (pointResult.Status != PromptStatus.OK) return;
+            PromptDoubleResult distanceResult= ed.GetDouble(distanceOptions);
+            if (distanceResult.Status != PromptStatus.OK) return;
 
-            double dist = pointResult.Value;
+            double dist = distanceResult.Value;
 
             
 
@@ -140,10 +140,10 @@ namespace CyroRio
                     // One region is made for each closed loop of curves.
                     dbCol_gharzi = Region.CreateFromCurves(dbCol);
 
-                    foreach (DBObject curve in dbCol_gharzi)
+                    foreach (DBObject regionObject in dbCol_gharzi)
                     {
 
-                        Region acRegion = (Region)curve;
+                        Region acRegion = (Region)regionObject;
 
 
                         acRegion.Layer = telbevexLineLayer;
@@ -183,9 +183,9 @@ namespace CyroRio
                             {
                                 try
                                 {                    
-                                    Region subtractRegion = (Region)transaction.GetObject(newRegions[i], OpenMode.ForWrite);
-                                    sourceRegion.BooleanOperation(BooleanOperationType.BoolUnite, subtractRegion);
-                                    subtractRegion.Dispose();
+                                    Region otherRegion = (Region)transaction.GetObject(newRegions[i], OpenMode.ForWrite);
+                                    sourceRegion.BooleanOperation(BooleanOperationType.BoolUnite, otherRegion);
+                                    otherRegion.Dispose();
                                 }
                                 catch { }
                             }
@@ -266,17 +266,17 @@ namespace CyroRio
                 PromptPointResult p_Result = ed.GetPoint("\nنقطه شروع را انتخاب نمایید:\n");
                 if (p_Result.Status != PromptStatus.OK) return;
                 Point3d pointCenter = p_Result.Value;
-                Point3d BasePoint = LineJigger.Jig(pointCenter, false);
+                Point3d directionPoint = LineJigger.Jig(pointCenter, false);
                 // If the jig returns this fixed point, the command ends without inserting
                 // anything.
-                if (BasePoint.Equals(new Point3d(-1.5, -1.2, -1.1)))
+                if (directionPoint.Equals(new Point3d(-1.5, -1.2, -1.1)))
                 {
                     return;
                 }
 
                 
 
-                double anAngle = cad_tools.ReturnAzimuthInDegrees(pointCenter.X, pointCenter.Y, BasePoint.X, BasePoint.Y);
+                double anAngle = cad_tools.ReturnAzimuthInDegrees(pointCenter.X, pointCenter.Y, directionPoint.X, directionPoint.Y);
                 // The stored map scale is divided by 1000 to give the block scale. A scale of 2000
                 // gives 2.0 on all three axes.
                 double myMapScale= Properties.Settings.Default.CurrentMapScale/1000.0;
