@@ -269,7 +269,7 @@ namespace CyroRio
                 Point3d directionPoint = LineJigger.Jig(pointCenter, false);
                 // If the jig returns this fixed point, the command ends without inserting
                 // anything.
-                if (directionPoint.Equals(new Point3d(-1.5, -1.2, -1.1)))
+                if (directionPoint.Equals(LineJigger.NoPoint))
                 {
                     return;
                 }

@@ -518,7 +518,7 @@ namespace CyroRio
 
                 // This point is treated as the jig's no-result value; the command then ends
                 // without selecting or labelling anything.
-                if (ptEnd.Equals(new Point3d(-1.5, -1.2, -1.1)))
+                if (ptEnd.Equals(LineJigger.NoPoint))
                 {
                     return;
                 }
