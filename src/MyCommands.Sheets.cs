@@ -279,16 +279,16 @@ namespace CyroRio
                                 points.Add(new Point2d(point.X, point.Y - sheetHeight));
                                 // Colour 256 is ByLayer, so sheets take the colour of the sheet
                                 // layer.
-                                ObjectId barshdor = cadAdd.Draw2DPolyline(points, sheetLayer, 256, true);
-                                Polyline yyy = (Polyline)tran.GetObject(barshdor, OpenMode.ForWrite);
-                                yyy.Closed = true;
+                                ObjectId sheetId = cadAdd.Draw2DPolyline(points, sheetLayer, 256, true);
+                                Polyline sheetPline = (Polyline)tran.GetObject(sheetId, OpenMode.ForWrite);
+                                sheetPline.Closed = true;
                                 // New sheets share the boundary's elevation.
-                                yyy.Elevation = poly.Elevation;
+                                sheetPline.Elevation = poly.Elevation;
                                 DataRow row = sheetTable.NewRow();
                                 // Handles of the sheets drawn in this run are recorded so that the
                                 // pruning and labelling passes below ignore sheets already
                                 // elsewhere in the drawing.
-                                row["plid"] = barshdor.Handle.Value.ToString();
+                                row["plid"] = sheetId.Handle.Value.ToString();
                                 sheetTable.Rows.Add(row);
                                 // Stop after the sheet whose right edge passes MaxX, so at least
                                 // one column is always drawn. Origin 1200, width 800, MaxX 2500:
