@@ -29,7 +29,7 @@ namespace CyroRio
             // Spacing between ticks along the top line, in drawing units, grows with the scale.
             // For example, a scale of 2000 gives a tick every 2 units. A scale of zero would give
             // a zero step, and the sampling loops below would never advance.
-            double deviderror = (MapScale / 1000);     //خطا در ترسیم
+            double tickSpacing = (MapScale / 1000);     //خطا در ترسیم
 
             CAD_Additions TELBEVEXFunctions = new CAD_Additions();
 
@@ -205,7 +205,7 @@ namespace CyroRio
                         // step per pass, so the loop equals dist > 0. pldist runs along the whole
                         // top line, so each segment takes the samples that fall on it, with its
                         // own angle. For a 25.5-unit first segment at step 1 it runs 26 times.
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try
                             {
@@ -236,8 +236,8 @@ namespace CyroRio
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -262,8 +262,8 @@ namespace CyroRio
                             }
 
                             k++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }
@@ -286,7 +286,7 @@ namespace CyroRio
         {
             double MapScale = Settings.Default.CurrentMapScale;
 
-            double deviderror = (MapScale / 1000);     //خطا در ترسیم
+            double tickSpacing = (MapScale / 1000);     //خطا در ترسیم
 
             CAD_Additions TELBEVEXFunctions = new CAD_Additions();
 
@@ -495,7 +495,7 @@ namespace CyroRio
 
                         // Same sampling rule as the trench: loop while this segment's remaining
                         // length is positive, with pldist running along the whole top line.
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try
                             {
@@ -515,8 +515,8 @@ namespace CyroRio
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -539,8 +539,8 @@ namespace CyroRio
                             }
 
                             z++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }
@@ -564,7 +564,7 @@ namespace CyroRio
 
                         double dist = pl2_top.GetDistanceAtParameter(i + 1) - pldist;
 
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try { ProfilePNT = pl2_top.GetPointAtDist(pldist); } catch { break; }
 
@@ -579,8 +579,8 @@ namespace CyroRio
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -599,8 +599,8 @@ namespace CyroRio
                                 currLine.EndPoint = pts1[0];
                             }
                             z++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }
