@@ -293,7 +293,7 @@ namespace CyroRio
                     strlineType = strlineType.Split(',', ';', '\'', '.', '/', ' ')[0];
 
                     // The linetype is loaded before the layer that refers to it is created.
-                    ObjectId LTId_DashDotX2 = cad.LoadLineTypeFromFile(strlineType, path + "\\TELBEVEX.lin");
+                    ObjectId lineTypeId = cad.LoadLineTypeFromFile(strlineType, path + "\\TELBEVEX.lin");
                     cad.AddLayer(stnlayer, color, strlineType);
                     Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("clayer", stnlayer);
 
@@ -507,10 +507,10 @@ namespace CyroRio
             CAD_Additions cad = new CAD_Additions();
             using (DocumentLock lk = caddoc.LockDocument())
             {
-                PromptPointResult pResctand = ed.GetPoint("\nنقطه شروع را انتخاب نمایید:\n");
-                if (pResctand.Status != PromptStatus.OK) return;
+                PromptPointResult startResult = ed.GetPoint("\nنقطه شروع را انتخاب نمایید:\n");
+                if (startResult.Status != PromptStatus.OK) return;
 
-                Point3d ptStart = pResctand.Value;
+                Point3d ptStart = startResult.Value;
 
                 Point3d ptEnd;
 
@@ -569,21 +569,21 @@ namespace CyroRio
                     {
                         double tempElevation = 0;
 
-                        Entity antmp = tr.GetObject(id, OpenMode.ForRead) as Entity;
+                        Entity contourEnt = tr.GetObject(id, OpenMode.ForRead) as Entity;
 
                         // LWPOLYLINEs are used directly. A Polyline2d is converted into an
                         // in-memory Polyline for its elevation and tangent, and the source entity
                         // is left untouched. Any other entity leaves an empty polyline with
                         // elevation 0.
-                        Polyline anTemp = new Polyline();
-                        if (antmp is Polyline) anTemp = (Polyline)antmp;
-                        else if (antmp is Polyline2d)
+                        Polyline contourPline = new Polyline();
+                        if (contourEnt is Polyline) contourPline = (Polyline)contourEnt;
+                        else if (contourEnt is Polyline2d)
                         {
-                            Polyline2d pol2d = (Polyline2d)antmp;
-                            anTemp.ConvertFrom(pol2d, false);
+                            Polyline2d pol2d = (Polyline2d)contourEnt;
+                            contourPline.ConvertFrom(pol2d, false);
                         }
 
-                        tempElevation = anTemp.Elevation;
+                        tempElevation = contourPline.Elevation;
 
                         // The temporary line is drawn at this contour's elevation so the 3D
                         // intersection with it can find points; it is erased once the contour is
@@ -593,22 +593,22 @@ namespace CyroRio
 
 
 
-                        Point3dCollection tmpcol = new Point3dCollection();
-                        Point3dCollection actualiintPts = new Point3dCollection();
-                        antmp.IntersectWith(ln, 0, tmpcol, System.IntPtr.Zero, System.IntPtr.Zero);
+                        Point3dCollection intersections = new Point3dCollection();
+                        Point3dCollection labelledPoints = new Point3dCollection();
+                        contourEnt.IntersectWith(ln, 0, intersections, System.IntPtr.Zero, System.IntPtr.Zero);
                         //for all intersect points draw agent
-                        foreach (Point3d p in tmpcol)
+                        foreach (Point3d p in intersections)
                         {
                             // A crossing reported more than once gets only one label.
-                            if (actualiintPts.Contains(p)) continue;
-                            else actualiintPts.Add(p);
+                            if (labelledPoints.Contains(p)) continue;
+                            else labelledPoints.Add(p);
                             // When the tangent is known, the label follows the contour if it is
                             // within 100 degrees of the preferred direction, or is turned by PI
                             // otherwise, measured the short way round the circle. Example: ang 0.1
                             // and myRotation 6.28 are 0.1 apart, so the rotation becomes 0.1; ang
                             // 3.24 and myRotation 0.1 are 3.14 apart, more than 1.745, so it becomes
                             // 6.38. NaN keeps the preferred direction.
-                            double ang = cad.GetPolylineTangentRotationAtPoint(anTemp, p, 10 * maprefscale);
+                            double ang = cad.GetPolylineTangentRotationAtPoint(contourPline, p, 10 * maprefscale);
                             double myRotation = (3 * System.Math.PI / 2) + new MyDrawPalette().GetLabelOrientation(p);
                             if (!Double.IsNaN(ang))
                             {
