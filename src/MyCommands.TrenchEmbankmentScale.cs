@@ -228,7 +228,7 @@ namespace CyroRio
                             // its 10-unit length and its side of the top line only set a
                             // direction. pts1[0] is the first hit reported, and any later
                             // crossings of the bottom line are ignored.
-                            pl2_bottom.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             // If the tick never meets the bottom line, it is erased, but the walk
                             // still advances. k is left unchanged, so the short/long alternation
@@ -510,7 +510,7 @@ namespace CyroRio
 
                             Point3dCollection pts1 = new Point3dCollection();
                             // The first pass only draws ticks that reach the first bottom line.
-                            pl2_bottom1.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom1.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             if (pts1.Count == 0)
                             {
@@ -574,7 +574,7 @@ namespace CyroRio
                             currLine.Layer = "Embankment"; currLine.ColorIndex = 256;
 
                             Point3dCollection pts1 = new Point3dCollection();
-                            pl2_bottom2.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom2.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             if (pts1.Count == 0)
                             {

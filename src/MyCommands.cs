@@ -595,7 +595,7 @@ namespace CyroRio
 
                         Point3dCollection intersections = new Point3dCollection();
                         Point3dCollection labelledPoints = new Point3dCollection();
-                        contourEnt.IntersectWith(ln, 0, intersections, System.IntPtr.Zero, System.IntPtr.Zero);
+                        contourEnt.IntersectWith(ln, Intersect.OnBothOperands, intersections, System.IntPtr.Zero, System.IntPtr.Zero);
                         //for all intersect points draw agent
                         foreach (Point3d p in intersections)
                         {
