@@ -47,26 +47,26 @@ namespace CyroRio
                 return;
             }
             TypedValue[] acTypValAr = new TypedValue[14];
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-            acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-            acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-            acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
             acTypValAr.SetValue(
               new TypedValue((int)DxfCode.Color, 8),
               8
             );
-            acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
             acTypValAr.SetValue(
               new TypedValue((int)DxfCode.LayerName, "Boundary_Limit"),
               12
             );
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
             SelectionFilter acSelFtr = new SelectionFilter(acTypValAr);
 
@@ -113,26 +113,26 @@ namespace CyroRio
 
                 // Existing sheets are polylines on the sheet layer whose colour is not 8.
                 acTypValAr = new TypedValue[14];
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                 acTypValAr.SetValue(
                   new TypedValue((int)DxfCode.Color, 8),
                   8
                 );
-                acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                 acTypValAr.SetValue(
                   new TypedValue((int)DxfCode.LayerName, sheetLayer),
                   12
                 );
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                 acSelFtr = new SelectionFilter(acTypValAr);
                 int sheetMaxNumber = 0;
@@ -162,9 +162,9 @@ namespace CyroRio
                                 Entity sheetToDel = (Entity)tran.GetObject(id, OpenMode.ForWrite);
                                 acTypValAr = new TypedValue[4];
                                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "TEXT"), 0);
-                                acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
+                                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                                 acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, sheetLayer + "_T"),2);
-                                acTypValAr.SetValue(new TypedValue(-4, "and>"), 3);
+                                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 3);
 
                                 acSelFtr = new SelectionFilter(acTypValAr);
                                 // Labels lying inside each old sheet, on the "_T" layer, are
@@ -191,9 +191,9 @@ namespace CyroRio
                     {
                         acTypValAr = new TypedValue[4];
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "TEXT"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, sheetLayer + "_T"), 2);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 3);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 3);
 
                         acSelFtr = new SelectionFilter(acTypValAr);
                         // This search covers the whole drawing, not only the boundary, so
@@ -324,26 +324,26 @@ namespace CyroRio
                         limit = newCon.SimplifyPolylineNTS(limit, limit.NumberOfVertices/7);
 
                         acTypValAr = new TypedValue[14];
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                        acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                        acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                        acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.Color, 8),
                           8
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.LayerName, sheetLayer),
                           12
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr);
 
@@ -377,26 +377,26 @@ namespace CyroRio
                     using (Transaction tran3 = currDB.TransactionManager.StartTransaction())
                     {
                         acTypValAr = new TypedValue[14];
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                        acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                        acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                        acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.Color, 8),
                           8
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.LayerName, sheetLayer),
                           12
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr);
                         PromptSelectionResult selres2 = ed.SelectAll(acSelFtr1);
