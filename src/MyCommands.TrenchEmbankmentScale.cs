@@ -29,7 +29,7 @@ namespace CyroRio
             // Spacing between ticks along the top line, in drawing units, grows with the scale.
             // For example, a scale of 2000 gives a tick every 2 units. A scale of zero would give
             // a zero step, and the sampling loops below would never advance.
-            double deviderror = (MapScale / 1000);     //خطا در ترسیم
+            double tickSpacing = (MapScale / 1000);     //خطا در ترسیم
 
             CAD_Additions TELBEVEXFunctions = new CAD_Additions();
 
@@ -205,7 +205,7 @@ namespace CyroRio
                         // step per pass, so the loop equals dist > 0. pldist runs along the whole
                         // top line, so each segment takes the samples that fall on it, with its
                         // own angle. For a 25.5-unit first segment at step 1 it runs 26 times.
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try
                             {
@@ -228,7 +228,7 @@ namespace CyroRio
                             // its 10-unit length and its side of the top line only set a
                             // direction. pts1[0] is the first hit reported, and any later
                             // crossings of the bottom line are ignored.
-                            pl2_bottom.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             // If the tick never meets the bottom line, it is erased, but the walk
                             // still advances. k is left unchanged, so the short/long alternation
@@ -236,8 +236,8 @@ namespace CyroRio
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -262,8 +262,8 @@ namespace CyroRio
                             }
 
                             k++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }
@@ -286,7 +286,7 @@ namespace CyroRio
         {
             double MapScale = Settings.Default.CurrentMapScale;
 
-            double deviderror = (MapScale / 1000);     //خطا در ترسیم
+            double tickSpacing = (MapScale / 1000);     //خطا در ترسیم
 
             CAD_Additions TELBEVEXFunctions = new CAD_Additions();
 
@@ -495,7 +495,7 @@ namespace CyroRio
 
                         // Same sampling rule as the trench: loop while this segment's remaining
                         // length is positive, with pldist running along the whole top line.
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try
                             {
@@ -510,13 +510,13 @@ namespace CyroRio
 
                             Point3dCollection pts1 = new Point3dCollection();
                             // The first pass only draws ticks that reach the first bottom line.
-                            pl2_bottom1.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom1.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -539,8 +539,8 @@ namespace CyroRio
                             }
 
                             z++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }
@@ -564,7 +564,7 @@ namespace CyroRio
 
                         double dist = pl2_top.GetDistanceAtParameter(i + 1) - pldist;
 
-                        while (dist + deviderror > deviderror)
+                        while (dist + tickSpacing > tickSpacing)
                         {
                             try { ProfilePNT = pl2_top.GetPointAtDist(pldist); } catch { break; }
 
@@ -574,13 +574,13 @@ namespace CyroRio
                             currLine.Layer = "Embankment"; currLine.ColorIndex = 256;
 
                             Point3dCollection pts1 = new Point3dCollection();
-                            pl2_bottom2.IntersectWith(currLine, Intersect.ExtendArgument, pts1, (IntPtr)0, (IntPtr)0);
+                            pl2_bottom2.IntersectWith(currLine, Intersect.ExtendArgument, pts1, IntPtr.Zero, IntPtr.Zero);
 
                             if (pts1.Count == 0)
                             {
                                 currLine.Erase();
-                                pldist += deviderror;
-                                dist -= deviderror;
+                                pldist += tickSpacing;
+                                dist -= tickSpacing;
                                 continue;
                             }
 
@@ -599,8 +599,8 @@ namespace CyroRio
                                 currLine.EndPoint = pts1[0];
                             }
                             z++;
-                            pldist += deviderror;
-                            dist -= deviderror;
+                            pldist += tickSpacing;
+                            dist -= tickSpacing;
                         }
 
                     }

@@ -47,26 +47,26 @@ namespace CyroRio
                 return;
             }
             TypedValue[] acTypValAr = new TypedValue[14];
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-            acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
             acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-            acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-            acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-            acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
             acTypValAr.SetValue(
               new TypedValue((int)DxfCode.Color, 8),
               8
             );
-            acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
             acTypValAr.SetValue(
               new TypedValue((int)DxfCode.LayerName, "Boundary_Limit"),
               12
             );
-            acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+            acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
             SelectionFilter acSelFtr = new SelectionFilter(acTypValAr);
 
@@ -113,26 +113,26 @@ namespace CyroRio
 
                 // Existing sheets are polylines on the sheet layer whose colour is not 8.
                 acTypValAr = new TypedValue[14];
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                 acTypValAr.SetValue(
                   new TypedValue((int)DxfCode.Color, 8),
                   8
                 );
-                acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                 acTypValAr.SetValue(
                   new TypedValue((int)DxfCode.LayerName, sheetLayer),
                   12
                 );
-                acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                 acSelFtr = new SelectionFilter(acTypValAr);
                 int sheetMaxNumber = 0;
@@ -162,9 +162,9 @@ namespace CyroRio
                                 Entity sheetToDel = (Entity)tran.GetObject(id, OpenMode.ForWrite);
                                 acTypValAr = new TypedValue[4];
                                 acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "TEXT"), 0);
-                                acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
+                                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                                 acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, sheetLayer + "_T"),2);
-                                acTypValAr.SetValue(new TypedValue(-4, "and>"), 3);
+                                acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 3);
 
                                 acSelFtr = new SelectionFilter(acTypValAr);
                                 // Labels lying inside each old sheet, on the "_T" layer, are
@@ -191,9 +191,9 @@ namespace CyroRio
                     {
                         acTypValAr = new TypedValue[4];
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "TEXT"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.LayerName, sheetLayer + "_T"), 2);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 3);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 3);
 
                         acSelFtr = new SelectionFilter(acTypValAr);
                         // This search covers the whole drawing, not only the boundary, so
@@ -271,7 +271,7 @@ namespace CyroRio
                                 // is floored and Y is ceiled. At scale 1, MinX 1234.5 becomes 1200
                                 // and MaxY 5678 becomes 5700. Columns then step right by
                                 // sheetWidht and rows step down by sheetHeight.
-                                Point2d point = new Point2d(((double)scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + j * sheetWidht, ((double)scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - i * sheetHeight);
+                                Point2d point = new Point2d((scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + j * sheetWidht, (scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - i * sheetHeight);
 
                                 points.Add(point);
                                 points.Add(new Point2d(point.X + sheetWidht, point.Y));
@@ -279,27 +279,27 @@ namespace CyroRio
                                 points.Add(new Point2d(point.X, point.Y - sheetHeight));
                                 // Colour 256 is ByLayer, so sheets take the colour of the sheet
                                 // layer.
-                                ObjectId barshdor = cadAdd.Draw2DPolyline(points, sheetLayer, 256, true);
-                                Polyline yyy = (Polyline)tran.GetObject(barshdor, OpenMode.ForWrite);
-                                yyy.Closed = true;
+                                ObjectId sheetId = cadAdd.Draw2DPolyline(points, sheetLayer, 256, true);
+                                Polyline sheetPline = (Polyline)tran.GetObject(sheetId, OpenMode.ForWrite);
+                                sheetPline.Closed = true;
                                 // New sheets share the boundary's elevation.
-                                yyy.Elevation = poly.Elevation;
+                                sheetPline.Elevation = poly.Elevation;
                                 DataRow row = sheetTable.NewRow();
                                 // Handles of the sheets drawn in this run are recorded so that the
                                 // pruning and labelling passes below ignore sheets already
                                 // elsewhere in the drawing.
-                                row["plid"] = barshdor.Handle.Value.ToString();
+                                row["plid"] = sheetId.Handle.Value.ToString();
                                 sheetTable.Rows.Add(row);
                                 // Stop after the sheet whose right edge passes MaxX, so at least
                                 // one column is always drawn. Origin 1200, width 800, MaxX 2500:
                                 // the first right edge is 2000 and the loop continues; the second
                                 // is 2800, so it breaks with two columns.
-                                if (((double)scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + (j + 1) * sheetWidht > ext.MaxPoint.X)
+                                if ((scale * 100) * Math.Floor(ext.MinPoint.X / (scale * 100)) + (j + 1) * sheetWidht > ext.MaxPoint.X)
                                     break;
                             }
                             // The same rule applies downward: stop after the row whose bottom edge
                             // drops below MinY.
-                            if (((double)scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - (i + 1) * sheetHeight < ext.MinPoint.Y)
+                            if ((scale * 100) * Math.Ceiling(ext.MaxPoint.Y / (scale * 100)) - (i + 1) * sheetHeight < ext.MinPoint.Y)
                                 break;
                         }
                         tran.Commit();
@@ -324,26 +324,26 @@ namespace CyroRio
                         limit = newCon.SimplifyPolylineNTS(limit, limit.NumberOfVertices/7);
 
                         acTypValAr = new TypedValue[14];
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                        acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                        acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                        acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.Color, 8),
                           8
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.LayerName, sheetLayer),
                           12
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr);
 
@@ -377,26 +377,26 @@ namespace CyroRio
                     using (Transaction tran3 = currDB.TransactionManager.StartTransaction())
                     {
                         acTypValAr = new TypedValue[14];
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 0);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 1);
-                        acTypValAr.SetValue(new TypedValue(-4, "<or"), 2);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 0);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 1);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<or"), 2);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE"), 3);
                         acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "POLYLINE"), 4);
-                        acTypValAr.SetValue(new TypedValue(-4, "or>"), 5);
-                        acTypValAr.SetValue(new TypedValue(-4, "<and"), 6);
-                        acTypValAr.SetValue(new TypedValue(-4, "<not"), 7);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "or>"), 5);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<and"), 6);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "<not"), 7);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.Color, 8),
                           8
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "not>"), 9);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 10);
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 11);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "not>"), 9);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 10);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 11);
                         acTypValAr.SetValue(
                           new TypedValue((int)DxfCode.LayerName, sheetLayer),
                           12
                         );
-                        acTypValAr.SetValue(new TypedValue(-4, "and>"), 13);
+                        acTypValAr.SetValue(new TypedValue((int)DxfCode.Operator, "and>"), 13);
 
                         SelectionFilter acSelFtr1 = new SelectionFilter(acTypValAr);
                         PromptSelectionResult selres2 = ed.SelectAll(acSelFtr1);
