@@ -1792,10 +1792,10 @@ namespace CyroRio.UI
                         // are kept. For example, 1234.567 gives "001234.57", so the label is
                         // "34.57". These are the last two digits only while |z| is below
                         // 1,000,000.
-                        string wholeMetres = heightParts[0].Substring(4, 2);
-                        string decimals = heightParts[1];
+                        string intPart = heightParts[0].Substring(4, 2);
+                        string fracPart = heightParts[1];
 
-                        ptzstr = wholeMetres + "." + decimals;
+                        ptzstr = intPart + "." + fracPart;
 
                         // The label is placed 2.14285714*hsize left of and 0.38094953*hsize below
                         // the point. At 1:1000 (hsize 1.5) that is 3.21 left and 0.57 down.
@@ -1854,19 +1854,19 @@ namespace CyroRio.UI
                         string ptzstr = string.Format("{0:000000.00}", Math.Abs(z)).Replace("/", ".");
                         string[] heightParts = ptzstr.Split(new char[] { '.', '/' }, StringSplitOptions.RemoveEmptyEntries);
 
-                        string wholeMetres = heightParts[0].Substring(4, 2);
+                        string intPart = heightParts[0].Substring(4, 2);
                         if (z < 0)
                         {
                             // Negative heights take their integer part from -Ceiling(z), the
                             // whole metres of |z|, padded with zeros to six characters. For
                             // example, -123.4 gives "000123", then "23", and the label becomes
                             // "-23.40"; -5.2 gives "-05.20".
-                            wholeMetres = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
-                            wholeMetres = "-" + wholeMetres;
+                            intPart = (-Math.Ceiling(z)).ToString().PadLeft(6, '0').Substring(4, 2);
+                            intPart = "-" + intPart;
                         }
-                        string decimals = heightParts[1];
+                        string fracPart = heightParts[1];
 
-                        ptzstr = wholeMetres + "." + decimals;
+                        ptzstr = intPart + "." + fracPart;
 
                         Point3d ptz = new Point3d(x - 2.14285714 * hsize, y - 0.38094953 * hsize, z);
 
